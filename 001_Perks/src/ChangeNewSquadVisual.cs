@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ChangeNewSquadVisual : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+
+/// <summary>
+/// Each hit rolls a pit chance and a fire chance from curves indexed by how far through the barrage
+/// it is.
+/// </summary>
+public class MassiveArtilleryUltra : UltraBase
+{
+	[Space]
+	[SerializeField]
+	private AnimationCurve chanceToFireAfterExplode;
+
+	[SerializeField]
+	private AnimationCurve chanceToSpawnPit;
+
+	private int currentHit;
+
+	public override UltraType Type => UltraType.MassiveArtillery;
+
+	protected override void ExecuteUltra(Vector2 position, bool startByTeam1, int seed)
+	{
+		base.ExecuteUltra(position, startByTeam1, seed);
+		// This reset runs before any hit can land, because the coroutine first waits
+		// delayBeforeStart.
+		currentHit = 0;
+	}
+
+	protected override void OnArtilleryHitedGround(Vector2 position, bool byTeam1)
+	{
+		bool flag = ShouldDoSomethingByCurve(chanceToSpawnPit);
+		bool flag2 = ShouldDoSomethingByCurve(chanceToFireAfterExplode);
+		TryPlayHitSound(position.x, AudioManager.instance.CanonExplodePriority);
+		if (flag2)
+		{
+			ExplosiveManager.instance.ExplodeCanonHitExplosionWithFire(position, byTeam1, randomParticles: true, leaveDirt: false, playSound: true, flag);
+		}
+		else
+		{
+			ExplosiveManager.instance.ExplodeCanonHitExplosion(position, byTeam1, randomParticles: true, leaveDirt: false, playSound: true, flag);
+		}
+		currentHit++;
+	}
+
+	private bool ShouldDoSomethingByCurve(AnimationCurve curve)
+	{
+		// Progress is hit index over artilleryCount, so hit 10 of 40 reads each curve at 0.25. The
+		// roll uses UnityEngine.Random rather than the ultra's seed.
+		float num = (float)currentHit / (float)artilleryCount;
+		float num2 = curve.Evaluate(num);
+		return Random.Range(0f, 1f) < num2;
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Implementers reset their own state on Clear.
+/// </summary>
+public interface IClearable {
+    void Clear();
+}
