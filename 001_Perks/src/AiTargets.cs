@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+namespace AI {
 /// <summary>
 /// Danger zones are intervals on the battlefield x axis, each spanning PositionX ± Radius. Zones
 /// may overlap, and the list is kept in the order zones were added.
@@ -273,4 +274,5 @@ public sealed class AiTargets
     /// The starting capacity is 32, and the list grows past it as needed.
     /// </summary>
     private List<Zone> zones = new List<Zone>(32);
+}
 }

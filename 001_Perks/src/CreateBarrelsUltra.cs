@@ -1,6 +1,4 @@
-using Helpers;
 using UnityEngine;
-using CachedTime;
 
 public class CreateBarrelsUltra : UltraBase
 {

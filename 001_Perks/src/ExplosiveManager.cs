@@ -1,6 +1,5 @@
 using Mirror;
 using NaughtyAttributes;
-using RepeatingAction;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using MiveNo.RepeatingAction;
 
 public class Graves : MonoBehaviour
 {

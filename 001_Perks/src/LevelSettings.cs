@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using LevelMapCreating;
 using Mirror;
 using Perks;
 

@@ -1,4 +1,3 @@
-using MiveNo.RepeatingAction;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Mirror;
-using MiveNo.RepeatingAction;
 public class LevelWinnerMultiplayerBackground : MonoBehaviour
 {
     [SerializeField] FlagManagerSO flagManager;

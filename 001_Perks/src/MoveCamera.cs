@@ -1,4 +1,3 @@
-using CustomCollections;
 using System;
 using System.Collections;
 using System.Collections.Generic;

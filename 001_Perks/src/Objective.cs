@@ -1,4 +1,3 @@
-using CachedTime;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

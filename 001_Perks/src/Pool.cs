@@ -559,7 +559,7 @@ public class Pool : MonoBehaviour
         var explosiveBarrel = EnviormentManager.instance.ExplosiveBarrelPrefab;
 
         PoolGeneric<CoinsPickUp> coinPickUpPool = new PoolGeneric<CoinsPickUp>(coinPickUpPrefab, 16, allPooledItemsParent);
-        PoolGeneric<WoodPickUp> woodPickUpPool = new PoolGeneric<WoodPickUp>(woodPickUpPrefab, 16, allPooledItemsParent);
+        PoolGeneric<PoolItems.WoodPickUp> woodPickUpPool = new PoolGeneric<PoolItems.WoodPickUp>(woodPickUpPrefab, 16, allPooledItemsParent);
         PoolGeneric<ExplosiveBarrel> explosiveBarrelPool = new PoolGeneric<ExplosiveBarrel>(explosiveBarrel, 64, allPooledItemsParent);
 
         pools.Add(typeof(CoinsPickUp), coinPickUpPool);

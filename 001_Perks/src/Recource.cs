@@ -1,4 +1,3 @@
-using RepeatingAction;
 using UnityEngine;
 
 public class Recource : MonoBehaviour, IPosition

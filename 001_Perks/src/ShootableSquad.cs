@@ -1,5 +1,4 @@
 using NaughtyAttributes;
-using RepeatingAction;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using Mirror;
-using RepeatingAction;
 
 /// <summary>
 /// Holds a fixed pool of MaxCivilsCount civilians created at Start. Spawning pops from the pool and

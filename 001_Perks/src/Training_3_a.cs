@@ -1,6 +1,5 @@
 using AI;
 using Game.Interaction;
-using MyLocalization;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Localization;
 
 namespace ArmySelector
 {
@@ -408,7 +407,7 @@ namespace ArmySelector
 
 		private void UpdateDescriptionButtonText()
 		{
-			var localization = Localization.Localization.Instance;
+			var localization = Localization.Instance;
 			string key;
 
 			if (currentPressedButton == null)

@@ -43,7 +43,7 @@ namespace ArmySelector
         /// </summary>
         public void SetNoneDescription()
         {
-            mainDescription.text = Localization.Localization.Instance.GetPhrase("DESC_EMPY");
+            mainDescription.text = Localization.Instance.GetPhrase("DESC_EMPY");
         }
 
         public void SetDescription(string text)

@@ -2,7 +2,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Mirror;
-using Localization;
 
 namespace ArmySelector
 {
@@ -35,14 +34,14 @@ namespace ArmySelector
 			get
 			{
 				// Looked up on every read, so the text follows the current language.
-				return nameIsKey ? Localization.Localization.Instance.GetPhrase(name) : name;
+				return nameIsKey ? Localization.Instance.GetPhrase(name) : name;
 			}
 		}
 		public string Description
         {
 			get
             {
-				return descriptionIsKey ? Localization.Localization.Instance.GetPhrase(description) : description;
+				return descriptionIsKey ? Localization.Instance.GetPhrase(description) : description;
             }
         }
 		

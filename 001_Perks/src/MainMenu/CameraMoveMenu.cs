@@ -1,5 +1,4 @@
 using Obstacles;
-using PlayerHealthAndEffects;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,0 +1,131 @@
+// Stand-in for Unity's Animator and RuntimeAnimatorController: holds the controller, speed, culling mode, parameter values and the state last
+// passed to Play; there is no state machine and nothing is animated.
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+
+    public partial class RuntimeAnimatorController : Object
+    {
+    }
+
+    public partial struct AnimatorStateInfo
+    {
+        internal AnimatorStateInfo(int shortNameHash, int fullPathHash, float normalizedTime)
+        {
+            this.shortNameHash = shortNameHash;
+            this.fullPathHash = fullPathHash;
+            this.normalizedTime = normalizedTime;
+        }
+
+        public int shortNameHash { get; }
+        public int fullPathHash { get; }
+        public float normalizedTime { get; }
+
+        // Matches either the short state name or the full "Layer.State" path.
+        public bool IsName(string name)
+        {
+            int hash = Animator.StringToHash(name);
+            return hash == shortNameHash || hash == fullPathHash;
+        }
+    }
+
+    public partial class Animator : Behaviour
+    {
+        [SerializeField] private RuntimeAnimatorController m_Controller;
+        [SerializeField] private AnimatorCullingMode m_CullingMode = AnimatorCullingMode.AlwaysAnimate;
+        private float speedValue = 1f;
+
+        private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+        private readonly Dictionary<int, int> ints = new Dictionary<int, int>();
+        private readonly HashSet<int> triggers = new HashSet<int>();
+        private readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
+
+        // Assigning a different controller starts it afresh: parameters and states are cleared.
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => m_Controller;
+            set
+            {
+                if (ReferenceEquals(m_Controller, value))
+                    return;
+                m_Controller = value;
+                bools.Clear();
+                floats.Clear();
+                ints.Clear();
+                triggers.Clear();
+                states.Clear();
+            }
+        }
+
+        public float speed
+        {
+            get => speedValue;
+            set => speedValue = value;
+        }
+
+        public AnimatorCullingMode cullingMode
+        {
+            get => m_CullingMode;
+            set => m_CullingMode = value;
+        }
+
+        // CRC-32 of the UTF-8 name: stable across runs and the same for equal names.
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFFu;
+            foreach (byte b in Encoding.UTF8.GetBytes(name ?? string.Empty))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 1u) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+            }
+            return unchecked((int)~crc);
+        }
+
+        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
+        public void SetBool(int id, bool value) => bools[id] = value;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => bools.TryGetValue(id, out bool v) ? v : triggers.Contains(id);
+
+        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
+        public void SetFloat(int id, float value) => floats[id] = value;
+        public float GetFloat(string name) => GetFloat(StringToHash(name));
+        public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
+
+        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
+        public void SetInteger(int id, int value) => ints[id] = value;
+        public int GetInteger(string name) => GetInteger(StringToHash(name));
+        public int GetInteger(int id) => ints.TryGetValue(id, out int v) ? v : 0;
+
+        // With no transitions to consume them, triggers stay set (GetBool reads them).
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(int id) => triggers.Add(id);
+
+        // Layer -1 means the base layer; a normalizedTime of -infinity keeps the time at 0.
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            if (layer < 0)
+                layer = 0;
+            string shortName = stateName ?? string.Empty;
+            int dot = shortName.LastIndexOf('.');
+            string fullPath = stateName;
+            if (dot >= 0)
+                shortName = shortName.Substring(dot + 1);
+            else
+                fullPath = (layer == 0 ? "Base Layer" : "Layer " + layer) + "." + shortName;
+            float time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            states[layer] = new AnimatorStateInfo(StringToHash(shortName), StringToHash(fullPath), time);
+        }
+
+        // The state last started with Play on that layer; before any Play it matches no name.
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+            => states.TryGetValue(layerIndex, out AnimatorStateInfo info) ? info : default;
+
+        // No layer weights are ever set here: the base layer is always 1 and the others stay at 0.
+        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : 0f;
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for Unity's UI Button: only the members the game calls, plus Click() for hosts and tests.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public partial class Button : Selectable
+    {
+        [Serializable]
+        public partial class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField] private ButtonClickedEvent onClickValue = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get => onClickValue;
+            set => onClickValue = value;
+        }
+
+        // A user click: ignored unless interactable, enabled and active.
+        public void Click()
+        {
+            if (IsClickable())
+                onClickValue.Invoke();
+        }
+    }
+}
