@@ -517,7 +517,7 @@ public class AllSquadsController : MonoBehaviour
     }
 
     //NETWORK!
-    public void SquadMoved(SquadMultplayerInfo squadInfo, Vector2 targetToMove, bool rushing)
+    public void SquadMoved(SquadMultplayerInfo squadInfo, Vector2 targetToMove, bool rushing = false)
     {
         squadMoved?.Invoke(squadInfo, targetToMove,rushing);
     }

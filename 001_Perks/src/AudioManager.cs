@@ -558,7 +558,7 @@ public class AudioManager : MonoBehaviour
         PlayWarSound(1f, STANDART_PRIORITY, DistanceToStereoPan(signedDistance));
     }
 
-    public void PlayLineInfRifleShotSound(float signedDistance)
+    public void PlayLineInfRifleShotSound(float signedDistance = 0f)
     {
         if (!IsOnBackground)
         {
@@ -621,7 +621,7 @@ public class AudioManager : MonoBehaviour
     /// <summary>
     /// In the background this effect keeps its clip but plays at LowVolume (0.3).
     /// </summary>
-    public void PlayBulletHitGroundSound(float signedDistance)
+    public void PlayBulletHitGroundSound(float signedDistance = 0f)
     {
         float volume = IsOnBackground ? LowVolume : 1f;
         newClip = manager.bulletGroundHit[UnityEngine.Random.Range(0, manager.bulletGroundHit.Length)];
@@ -635,14 +635,14 @@ public class AudioManager : MonoBehaviour
         PlayWarSound(volume, STANDART_PRIORITY, DistanceToStereoPan(signedDistance));
     }
 
-    public void PlayBulletHumanHit(float signedDistance)
+    public void PlayBulletHumanHit(in float signedDistance = 0f)
     {
         float volume = IsOnBackground ? LowVolume : 1f;
         newClip = manager.bulletBodyHit[UnityEngine.Random.Range(0, manager.bulletBodyHit.Length)];
         PlayWarSound(volume, STANDART_PRIORITY, DistanceToStereoPan(signedDistance));
     }    
 
-    public void PlayCanonShotSound(float signedDistance)
+    public void PlayCanonShotSound(float signedDistance = 0f)
     {
         if (!IsOnBackground)
         {
@@ -667,21 +667,21 @@ public class AudioManager : MonoBehaviour
         PlayWarSound(1f, STANDART_PRIORITY, DistanceToStereoPan(signedDistance));
     }
 
-    public void PlayBuildObjectSound(float signedDistance)
+    public void PlayBuildObjectSound(float signedDistance = 0f)
     {
         float volume = IsOnBackground ? LowVolume : 1f;
         newClip = manager.buildObject;
         PlayWarSound(volume, STANDART_PRIORITY, DistanceToStereoPan(signedDistance));
     }
 
-    public void PlayBayonetFightingSound(float signedDistance)
+    public void PlayBayonetFightingSound(in float signedDistance)
     {
         float volume = IsOnBackground ? LowVolume : 1f;
         newClip = manager.bayonetFight[UnityEngine.Random.Range(0, manager.bayonetFight.Length)];
         PlayWarSound(volume, STANDART_PRIORITY, DistanceToStereoPan(signedDistance));
     }
 
-    public void PlayWoodCutSound(float signedDistance)
+    public void PlayWoodCutSound(float signedDistance = 0f)
     {
         float volume = IsOnBackground ? LowVolume : 1f;
         newClip = manager.woodCut[UnityEngine.Random.Range(0, manager.woodCut.Length)];
@@ -695,7 +695,7 @@ public class AudioManager : MonoBehaviour
         PlayWarSound(volume, STANDART_PRIORITY, DistanceToStereoPan(signedDistance));
     }
 
-    public void PlayWoodPickUpSound(float signedDistance)
+    public void PlayWoodPickUpSound(float signedDistance = 0f)
     {
         float volume = IsOnBackground ? LowVolume : 1f;
         newClip = manager.uiWoodLogs;
@@ -1376,7 +1376,7 @@ public void PlayVoiceCharge(VoiceLanguage language)
         }       
     }
 
-    public void ChangeMusicSmooth(AudioClip newMusic, float changeTime = 1f)
+    public void ChangeMusicSmooth(AudioClip newMusic = null, float changeTime = 1f)
     {
         if (musicSource == null) return;
 

@@ -59,18 +59,18 @@ public class AutoSquadsConnector : ITick {
         for (int i = 0; i < count; i++) {
             // начинаем проверять только с squad, у которых еще не установлена цель, чтобы не было закольцованности
             var s1 = squads[i];
-            if (s1.IsActive)
+            if (s1.IsActive == SquadActiveState.Active)
                 continue;
             
             for (int j = i + 1; j < count; j++) {
                 var s2 = squads[j];
-                if (s2.IsActive)
+                if (s2.IsActive == SquadActiveState.Active)
                     continue;
                 
                 if (DistanceBetweenSquads(s1, s2) < MaxDistanceToAdd &&
                     DistanceBetweenTargetToMove(s1, s2) < MaxDistanceBetweenTargetToMove &&
                     s1.CanAddSquad(s2)) {
-                    s1.AddSquad(s2, needPlaySound: false, callOnSelfByClick: false, needAddToBattleClient: true);
+                    s1.AddSquad(s2, false, true, true);
                     // Returns after one merge, so the list is not walked further after AddSquad
                     // may have changed it.
                     return;

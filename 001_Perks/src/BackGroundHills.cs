@@ -62,7 +62,7 @@ public class BackGroundHills : MonoBehaviour {
             finalX -= 25;
         }
 
-        if (LevelSettings.instance.backgroundCanonType == BackGrondCreateType.Dinamic) {
+        if (LevelSettings.instance.backgroundCreateType == BackGrondCreateType.Dinamic) {
             // Each step moves right by at least MinDistBetwX, so that value must be positive for
             // the loop to end.
             while (TempV.x <= finalX) {

@@ -7,8 +7,8 @@ public class BackToMainMenu : MonoBehaviour {
         // game would reach the menu frozen and silent.
         Time.timeScale = 1;
         AudioListener.pause = false;
-        if (ObjectPool.instance!=null) {
-            Destroy(ObjectPool.instance.gameObject);
+        if (Pool.instance!=null) {
+            Destroy(Pool.instance.gameObject);
         }
         if (LevelEditorSettings.instance != null) {
             Destroy(LevelEditorSettings.instance.gameObject);

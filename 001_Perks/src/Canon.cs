@@ -266,7 +266,7 @@ public class Canon : Killable
     {
         if (!setSortingOrderByPosition)
         {//background canon
-            if (LevelSettings.instance.backgroundCanonType != BackgroundCanonType.Explode)
+            if (LevelSettings.instance.backgroundCanonType != LevelSettings.BackgroundCanonType.Explode)
             {
                 switch (canonCount)
                 {

@@ -536,7 +536,7 @@ public class CanonSquad : MonoBehaviour, ISquad, ISquadShootInfo, IMultiplayerSq
     /// </summary>
     public void DestroySquad()
     {
-        if (IsActive != SquadActiveState.Inactive)
+        if (IsActive != SquadActiveState.NotActive)
         {
             AllSquadsController.instance.SelectedSquads.RemoveSquad(this);
         }

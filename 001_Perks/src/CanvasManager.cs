@@ -805,7 +805,7 @@ public class CanvasManager : MonoBehaviour
         for (int i = 0; i < buttonsCount; i++)
         {
             InfantrySquadType type = (InfantrySquadType)i;
-            SquadGeneralInfo groupInfo = info.GetGeneralSquadInfoOfType(team1, type);
+            GeneralSquadInfo groupInfo = info.GetGeneralSquadInfoOfType(team1, type);
             DescriptionSO InfantryInfo = groupInfo.AllInfo;
             // The index is the enum value, so an enum item beyond the array length throws here.
             infantryButtons[i].price.Set(InfantryInfo);

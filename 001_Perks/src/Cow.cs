@@ -197,7 +197,7 @@ public class Cow : Destroyable
     /// the rigidbody, is not called again. Destroy takes effect at the end of the frame, so
     /// TryPlayDeadSound can still read the rigidbody.
     /// </summary>
-    public override void Eliminate(Vector2 senderPosition, bool byTeam1)
+    public override void Eliminate(Vector2 senderPosition = default, bool byTeam1 = false)
     {
         if(isAlive)
         {

@@ -22,7 +22,7 @@ public class CreateCivilsInField : MonoBehaviour
             // still yields 40.
             count /= 4;
         }
-        var squad = AllSquadsController.instance.CreateCivilsSquad(inTeam1, count * 4, transform.position);
+        AllSquadsController.instance.CreateCivilsSquad(inTeam1, count * 4, transform.position);
 
         Destroy(gameObject);
     }

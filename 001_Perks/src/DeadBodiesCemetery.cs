@@ -128,8 +128,8 @@ public class DeadBodiesCemetery : MonoBehaviour
         // Without another click the next level loads 5 seconds after counting ends.
         yield return CachedWaitTime.GetWaitTime(5f);
 
-        if(ObjectPool.instance !=null)
-            Destroy(ObjectPool.instance.gameObject);
+        if(Pool.instance !=null)
+            Destroy(Pool.instance.gameObject);
 
         if (LevelEditorSettings.instance != null)
             Destroy(LevelEditorSettings.instance.gameObject);

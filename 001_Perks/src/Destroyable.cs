@@ -39,7 +39,6 @@ public abstract class Destroyable : MonoBehaviour
         }
 
         Vector2 fireSourcePosition = transform.position;
-        float startScale = 1f;
 
         // The int maximum is exclusive, hence +1; for example, min 1 and max 3 gives 1 to 3 fires.
         int fireCount = Random.Range(minFireCount, maxFireCount + 1);
@@ -63,15 +62,13 @@ public abstract class Destroyable : MonoBehaviour
             float lifeTime = duration;
 
             ShootsManager.instance.ShowFire(
-                startPosition: spawnPosition,
-                type: fireType,
+                position: spawnPosition,
+                fireType: fireType,
                 flipX: CachedMath.RandomBool,
-                timeOffset: randomTimeOffset,
-                startScale: startScale,
-                lifeTime: lifeTime,
-                flySpeed: flySpeed,
-                changeSortingOrder: true,
-                noTilting: true);
+                startDelay: randomTimeOffset,
+                fadeInOutTime: 1f,
+                showTime: lifeTime,
+                animationSpeed: flySpeed);
         }
 
         // burned latches only when the override returns true. The base returns false, so the tint

@@ -554,7 +554,7 @@ public class ExplosiveManager : MonoBehaviour
         }
     }
 
-    public void ExplodeCanonHitExplosionWithFire(Vector2 explosionPosition, bool team1Explosion, bool getCanKillFromSettings = true, bool playSound = true, bool showDirt = true, bool showPit = true)
+    public void ExplodeCanonHitExplosionWithFire(Vector2 explosionPosition, bool team1Explosion, bool getCanKillFromSettings = true, bool playSound = true, bool showDirt = true, bool makePit = true)
     {
         // The int overload of Range excludes its maximum, so the default of 4 gives 1 to 3 fires;
         // a maximum of 1 still gives one.
@@ -586,10 +586,10 @@ public class ExplosiveManager : MonoBehaviour
 
         ShootsManager.instance.ShowVisualMolotovExplosion(firePosotion, false, sortingOrder, MolotovVisualType.Bottom);
 
-        ExplodeCanonHitExplosion(explosionPosition, team1Explosion, getCanKillFromSettings, playSound, showDirt, showPit);
+        ExplodeCanonHitExplosion(explosionPosition, team1Explosion, getCanKillFromSettings, playSound, showDirt, makePit);
     }
 
-    public void ExplodeCanonHitExplosion(Vector2 explosionPosition, bool team1Explosion, bool getCanKillFromSettings = true, bool playSound = true, bool showDirt = true, bool showPit = true)
+    public void ExplodeCanonHitExplosion(Vector2 explosionPosition, bool team1Explosion, bool getCanKillFromSettings = true, bool playSound = true, bool showDirt = true, bool makePit = true, bool visual = true, bool damage = true)
     {
         explosionPosition.y = ClampExplosionPositionY(explosionPosition.y);
 
@@ -618,15 +618,21 @@ public class ExplosiveManager : MonoBehaviour
             }
         }
 
-        ShootsManager.instance.CreateVisualExplosion(explosionPosition, showDirt);
+        if (visual)
+        {
+            ShootsManager.instance.CreateVisualExplosion(explosionPosition, showDirt);
+        }
 
-        if (showPit)
+        if (makePit)
         {
             var groundType = LevelGroundInfo.Instance.GetTypeAtPoint(explosionPosition);
             Pool.instance.CreatePit(explosionPosition, isGiant, groundType);
         }
 
-        explosion.Kill(explosionPosition, canKillUnarmed, team1Explosion, dontKillMe, isGiant, inCameraView);
+        if (damage)
+        {
+            explosion.Kill(explosionPosition, canKillUnarmed, team1Explosion, dontKillMe, isGiant, inCameraView);
+        }
 
         if (team1Explosion)
         {

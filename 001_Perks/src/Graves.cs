@@ -48,8 +48,8 @@ public class Graves : MonoBehaviour
             timer = 0;
             if (DeadBodiesCemetery.instance.allCounted)
             {
-                if (ObjectPool.instance != null)
-                    Destroy(ObjectPool.instance.gameObject);
+                if (Pool.instance != null)
+                    Destroy(Pool.instance.gameObject);
 
                 if (LevelEditorSettings.instance != null)
                     Destroy(LevelEditorSettings.instance.gameObject);

@@ -87,6 +87,7 @@ public class LevelSettings : MonoBehaviour
     public LevelType levelType;
     public Weather weather;
     public BackgroundCanonType backgroundCanonType;
+    public BackGrondCreateType backgroundCreateType;
     public ExplosionHolesType explosionHolesType;
     [Space]
     public Vector3 StartPos;
@@ -174,7 +175,8 @@ public class LevelSettings : MonoBehaviour
     public enum BackgroundCanonType
     {
         FarPosition,
-        NearPosition
+        NearPosition,
+        Explode
     }
     #endregion
 
@@ -184,7 +186,8 @@ public class LevelSettings : MonoBehaviour
     public enum ExplosionHolesType
     {
         WithoutBackground,
-        WithBackground
+        WithBackground,
+        WithoutBottomBorder
     }
     #endregion
 

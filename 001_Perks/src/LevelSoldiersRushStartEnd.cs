@@ -63,7 +63,7 @@ public class LevelSoldiersRushStartEnd : MonoBehaviour
         // French voices for a French rush, otherwise Russian. The battle-cry loop then mixes
         // English into the Russian side.
         voiceLanguage =
-            value ? VoiceLanguage.fr : VoiceLanguage.ru;
+            value ? VoiceLanguage.Fr : VoiceLanguage.Ru;
     }
 
     public void EndLevel(float waitTime)
@@ -204,7 +204,7 @@ public class LevelSoldiersRushStartEnd : MonoBehaviour
                 int playAudioOrder = Random.Range(0, 12);
 
                 if(!frenchIsRushing)
-                    voiceLanguage = Random.Range(0, 3) == 1 ? VoiceLanguage.en : VoiceLanguage.ru;
+                    voiceLanguage = Random.Range(0, 3) == 1 ? VoiceLanguage.En : VoiceLanguage.Ru;
 
                 switch (playAudioOrder)
                 {

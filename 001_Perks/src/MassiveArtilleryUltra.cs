@@ -32,11 +32,11 @@ public class MassiveArtilleryUltra : UltraBase
 		TryPlayHitSound(position.x, AudioManager.instance.CanonExplodePriority);
 		if (flag2)
 		{
-			ExplosiveManager.instance.ExplodeCanonHitExplosionWithFire(position, byTeam1, randomParticles: true, leaveDirt: false, playSound: true, flag);
+			ExplosiveManager.instance.ExplodeCanonHitExplosionWithFire(position, byTeam1, showDirt: false, playSound: true, makePit: flag);
 		}
 		else
 		{
-			ExplosiveManager.instance.ExplodeCanonHitExplosion(position, byTeam1, randomParticles: true, leaveDirt: false, playSound: true, flag);
+			ExplosiveManager.instance.ExplodeCanonHitExplosion(position, byTeam1, showDirt: false, playSound: true, makePit: flag);
 		}
 		currentHit++;
 	}

@@ -237,8 +237,8 @@ public class Menu : MonoBehaviour
         // reset before leaving.
         Time.timeScale = 1;
         AudioListener.pause = false;
-        if (ObjectPool.instance != null)
-            Destroy(ObjectPool.instance.gameObject);
+        if (Pool.instance != null)
+            Destroy(Pool.instance.gameObject);
         if (LevelEditorSettings.instance != null)
             Destroy(LevelEditorSettings.instance.gameObject);
         if (LevelSettings.instance != null && LevelSettings.instance.IsMultiplayerLevel)

@@ -21,7 +21,7 @@ public class MineTerritoryUltra : UltraBase
 		if (currentHitedTrap % addDirtEveryNTrap == 0)
 		{
 			GroundType typeAtPoint = LevelGroundInfo.Instance.GetTypeAtPoint(position);
-			Pool.instance.CreatePit(position, withCollider: false, typeAtPoint);
+			Pool.instance.CreatePit(position, isGiant: false, typeAtPoint);
 		}
 		ShakeCamera(position.x);
 	}

@@ -154,7 +154,7 @@ public class MoneyManager : MonoBehaviour
         }
     }
 
-    public void OnCanonKilled(bool inTeam1, bool canonExploded)
+    public void OnCanonKilled(bool inTeam1, bool canonExploded = false)
     {
         SetKiller(inTeam1);
 

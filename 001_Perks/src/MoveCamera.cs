@@ -537,8 +537,8 @@ public class MoveCamera : MonoBehaviour
         var count = Physics2D.RaycastNonAlloc(clickPosition, Vector2.zero, clickedResult, 20f, clickLayer);
         for (int i = 0; i < count; i++)
         {
-            var target = clickedResult[i].transform.GetComponentInChildren<IClickable>();
-            allClickedTargets.Add(target);
+            var clickable = clickedResult[i].transform.GetComponentInChildren<IClickable>();
+            allClickedTargets.Add(clickable);
         }
 
         // Targets are still gathered when soldier control is off, but none is clicked.

@@ -563,7 +563,7 @@ public class Pool : MonoBehaviour
         PoolGeneric<ExplosiveBarrel> explosiveBarrelPool = new PoolGeneric<ExplosiveBarrel>(explosiveBarrel, 64, allPooledItemsParent);
 
         pools.Add(typeof(CoinsPickUp), coinPickUpPool);
-        pools.Add(typeof(WoodPickUp), woodPickUpPool);
+        pools.Add(typeof(PoolItems.WoodPickUp), woodPickUpPool);
         pools.Add(typeof(ExplosiveBarrel), explosiveBarrelPool);
     }
 

@@ -219,7 +219,7 @@ public class PvtSoldier : SquadSoldier
         FirstChanceToShoot = generalSquadInfo.ChanceToShoot;
         MinChanceBayonet = generalSquadInfo.MinChanceBayonet;
         BayonetSkill = generalSquadInfo.BayonetSkill;
-        BayonetScript.ChanceToKillOnCharge = generalSquadInfo.ChanceToKillOnCharge;
+        ((BayonetFightSquad)BayonetScript).ChanceToKillOnCharge = generalSquadInfo.ChanceToKillOnCharge;
         CoverChanceToSurvive = generalSquadInfo.CoverChanceToSurvive;
         MovingChanceToSurvive = generalSquadInfo.MovingChanceToSurvive;
         AddChanceToSurviveByShoot = generalSquadInfo.AdditionalChanceToSurvive;
@@ -421,7 +421,7 @@ public class PvtSoldier : SquadSoldier
         if (CachedMath.InCameraViewBig(currentPosition.x))
         {
             AudioManager.instance.PlayRifleShotSound(headSquadScript.ActualSoldiersType, Distance);
-            MoveCamera.instance.AddToShakeCamera(shakeAdd: 0.003f, shakeTime: 0.07f, shakePower: 2f);
+            MoveCamera.instance.AddToShakeCamera(0.003f, 0.07f, 2f);
         }
         else
         {
@@ -615,7 +615,7 @@ public class PvtSoldier : SquadSoldier
         }
         else
         {
-            TargetPosition = ShootsManager.instance.ShowBulletHit(TargetToKillPosition, closeToHead: true, closeToStomach: true);
+            TargetPosition = ShootsManager.instance.ShowBulletHit(TargetToKillPosition, true, true);
         }
 
         // The ground-hit sound plays 1 in 5 times and the bullet trail 3 in 10 times, to limit
@@ -755,7 +755,7 @@ public class PvtSoldier : SquadSoldier
                 float Distance = currentPosition.x - CachedMath.CameraPositionX;
                 AudioManager.instance.PlayBulletHumanHit(Distance);
             }
-            Pool.instance.ShowDyingSoldier(currentPosition, sprAnimator.Controller, PvtSoldier.idDead[RandomAnimOfDeath], ThisSpriteRenderer.flipX, solid: true);
+            Pool.instance.ShowDyingSoldier(currentPosition, sprAnimator.Controller, PvtSoldier.idDead[RandomAnimOfDeath], ThisSpriteRenderer.flipX, true);
         }
         else
         {
@@ -903,7 +903,7 @@ public class PvtSoldier : SquadSoldier
     {
         if (IsAlive && CachedMath.InCameraView(currentPosition.x))
         {
-            if (headSquadScript.Language == Language.Fr)
+            if (headSquadScript.Language == VoiceLanguage.Fr)
             {
                 AudioManager.instance.PlayVoiceFrBattleCry();
             } else

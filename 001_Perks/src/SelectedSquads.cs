@@ -118,7 +118,7 @@ public class SelectedSquads
 		return position;
 	}
 
-	public void AddSquad(ISquad squad, Vector2 offsetFromClick, bool recalculateOffsets)
+	public void AddSquad(ISquad squad, Vector2 offsetFromClick, bool recalculateOffsets = false)
 	{
 		squad.SetSelected(true);
 

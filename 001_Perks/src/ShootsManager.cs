@@ -237,7 +237,7 @@ public class ShootsManager : MonoBehaviour {
     }
 
     public Vector2 ShowRifleShoot(
-        Vector2 position, bool flipX, int sortingOrder, bool addRifleOffset) {
+        Vector2 position, bool flipX, int sortingOrder, bool addRifleOffset = true) {
         // The rifle offset is mirrored in x with flipX. The moved position is returned so callers
         // can use the same spot.
         if (addRifleOffset) {
@@ -444,7 +444,7 @@ public class ShootsManager : MonoBehaviour {
         return pos;
     }
 
-    public void ShowBulletHit(Vector2 pos, bool showBulletPit) {
+    public void ShowBulletHit(Vector2 pos, bool showBulletPit = false) {
         // The smoke plays only in camera view, but the pit is added regardless, since it remains
         // after the smoke.
         if (CachedMath.InCameraView(pos.x)) { 

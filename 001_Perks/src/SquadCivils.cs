@@ -431,7 +431,7 @@ public class SquadCivils : MonoBehaviour, ISquad, ISquadShootInfo
     public void InstantiateCivilians(int count, Vector2 target, bool isActive)
     {
         spawnPoints = CivilsSpawnPoint.GetCivilsSpawnPoints(inTeam1);
-        AllSquadsScript.SquadCreated(SquadInfo.SquadType.Civils, count / 4, false, false, false, target, inTeam1, 228, 101);
+        AllSquadsScript.SquadCreated((int)SquadInfo.SquadType.Civils, count / 4, false, false, false, target, inTeam1, 228, 101);
         count /= 4;
 
         for (int i = 0; i < count; i++)
@@ -490,7 +490,7 @@ public class SquadCivils : MonoBehaviour, ISquad, ISquadShootInfo
 
     public void UpdateSquadInfo()
     {
-        if (IsActive == SquadActiveState.NonActive)
+        if (IsActive == SquadActiveState.NotActive)
         {
             return;
         }
@@ -512,7 +512,7 @@ public class SquadCivils : MonoBehaviour, ISquad, ISquadShootInfo
     {
         if (civilians.Count == 0)
         {
-            if (IsActive != SquadActiveState.NonActive)
+            if (IsActive != SquadActiveState.NotActive)
             {
                 AllSquadsScript.SelectedSquads.RemoveSquad(this);
             }

@@ -13,7 +13,7 @@ public class SquadInfo
     /// Unlike Set, this leaves squadIconType unassigned. It keeps the default first value, LineInf,
     /// until Set runs.
     /// </summary>
-    public SquadInfo(SquadType type, int count, bool hasOfficer, bool hasFlagMan, bool hasFleitMan, float enduranceNormalized, bool enduranceIsLow)
+    public SquadInfo(SquadType type, int count, bool hasOfficer = false, bool hasFlagMan = false, bool hasFleitMan = false, float enduranceNormalized = 1f, bool enduranceIsLow = false)
     {
         squadType = type;
         soldiersCount = count;
@@ -47,6 +47,8 @@ public class SquadInfo
         Shotgun,
         Artillery,
         Canon,
+        // Marks where the squads without officers start (SquadInformationUI); the values stay as they were.
+        ForCBigCannon = Canon,
         Civils,
     }
 }

@@ -301,7 +301,7 @@ public class SquadScript : MonoBehaviour, ISquad, ISquadShootInfo, IMultiplayerS
 		if (language == VoiceLanguage.RuOrUa)
 		{
 			bool ukr = CachedMath.RandomBool;
-			language = ukr ? VoiceLanguage.Ukr : VoiceLanguage.Ru;
+			language = ukr ? VoiceLanguage.Ua : VoiceLanguage.Ru;
 		}
 
 		maxEndurance = generalSquadInfo.MaxEndurance;
@@ -1562,7 +1562,7 @@ public class SquadScript : MonoBehaviour, ISquad, ISquadShootInfo, IMultiplayerS
 		// this one. canAddSquad is set by SetRenderOfAddSquad.
 		if (SecondClick && canAddSquad)
 		{
-			AddSquad(AllSquadsScript.SelectedSquads.FirstSquad, true, true, true);
+			AddSquad((SquadScript)AllSquadsScript.SelectedSquads.FirstSquad, true, true, true);
 			SecondClick = false;
 		}
 

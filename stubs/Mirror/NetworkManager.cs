@@ -25,13 +25,26 @@ namespace Mirror
         public virtual void OnDestroy()
         {
             if (ReferenceEquals(singleton, this))
+            {
                 singleton = null;
+                NetworkServer.Shutdown();
+            }
         }
 
-        public void StartHost() => mode = NetworkManagerMode.Host;
+        public void StartHost()
+        {
+            mode = NetworkManagerMode.Host;
+            NetworkServer.Listen();
+            // The host's own client joins at once and gets its player.
+            OnServerAddPlayer(NetworkServer.localConnection);
+        }
 
-        public void StopHost() => mode = NetworkManagerMode.Offline;
+        public void StopHost()
+        {
+            mode = NetworkManagerMode.Offline;
+            NetworkServer.Shutdown();
+        }
 
-        public void StopClient() => mode = NetworkManagerMode.Offline;
+        public void StopClient() => StopHost();
     }
 }

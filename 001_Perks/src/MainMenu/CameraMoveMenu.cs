@@ -361,7 +361,7 @@ namespace MainMenu
         }
 
 
-        public void SetNewCameraProperites(Vector2 minPos, Vector2 maxPos, bool teleportCamera)
+        public void SetNewCameraProperites(Vector2 minPos, Vector2 maxPos, bool teleportCamera = false)
         {
             SetNewCameraProperites(minPos, maxPos, MainCamera.orthographicSize, teleportCamera);
         }

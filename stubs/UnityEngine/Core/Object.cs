@@ -73,7 +73,7 @@ namespace UnityEngine
                 if (go is T g)
                     found.Add(g);
                 foreach (Component c in go.components)
-                    if (c is T t && (!(c is Behaviour b) || b.enabled))
+                    if (c is T t)
                         found.Add(t);
             }
             return found.ToArray();
@@ -87,7 +87,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy)
                     continue;
                 foreach (Component c in go.components)
-                    if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled))
+                    if (type.IsInstanceOfType(c))
                         found.Add(c);
             }
             return found.ToArray();

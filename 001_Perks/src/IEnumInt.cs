@@ -1,0 +1,7 @@
+/// <summary>
+/// Something identified by an enum value, given as its int.
+/// </summary>
+public interface IEnumInt
+{
+    int EnumAsInt { get; }
+}

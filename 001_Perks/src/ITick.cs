@@ -1,0 +1,7 @@
+/// <summary>
+/// A task AllSquadsController runs once per tick.
+/// </summary>
+public interface ITick
+{
+    void Tick();
+}

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using Mirror;
+using UnityEngine;
+
+/// <summary>
+/// A player in the multiplayer room: name, team and general's skin, and the chat. A chat message is
+/// sent by the owner's command and reaches this player's copy on every client, whose
+/// PlayerLastMessageChanged the ChatUI listens to.
+/// </summary>
+public class NWarsRoomPlayer : NetworkRoomPlayer
+{
+    private static readonly List<NWarsRoomPlayer> allPlayers = new List<NWarsRoomPlayer>(4);
+
+    [SyncVar]
+    private string playerName;
+
+    [SyncVar]
+    private bool inTeam1;
+
+    // Each item is one skin slot: x the part index (negative for none), y the colour as an int.
+    private readonly List<Vector2Int> skinItems = new List<Vector2Int>(8);
+
+    private string lastMessage;
+
+    public event Action<NWarsRoomPlayer, string> PlayerLastMessageChanged;
+
+    public event Action<bool, NWarsRoomPlayer> Disconneced;
+
+    public string Name
+    {
+        get { return playerName; }
+    }
+
+    public bool InTeam1
+    {
+        get { return inTeam1; }
+    }
+
+    public int SkinItemsCount
+    {
+        get { return skinItems.Count; }
+    }
+
+    public static NWarsRoomPlayer GetPlayerByTeam(bool team1)
+    {
+        foreach (NWarsRoomPlayer player in allPlayers)
+        {
+            if (player.inTeam1 == team1)
+                return player;
+        }
+
+        return null;
+    }
+
+    public Vector2Int GetSkinItemByIndex(int index)
+    {
+        return skinItems[index];
+    }
+
+    public override void OnStartClient()
+    {
+        allPlayers.Add(this);
+        ChatUI.Instance.AddPlayerToListen(this);
+    }
+
+    public override void OnStartLocalPlayer()
+    {
+        ChatUI.Instance.SetSenderRoomPlayer(this);
+    }
+
+    public override void OnStopClient()
+    {
+        allPlayers.Remove(this);
+        Disconneced?.Invoke(isLocalPlayer, this);
+    }
+
+    [Command]
+    public void CmdSetPlayerInfo(string newName, bool team1)
+    {
+        playerName = newName;
+        inTeam1 = team1;
+    }
+
+    [Command]
+    public void CmdSetSkinItems(Vector2Int[] items)
+    {
+        skinItems.Clear();
+        skinItems.AddRange(items);
+    }
+
+    [Command]
+    public void CmdSendChatMessage(string message)
+    {
+        RpcSetLastMessage(message);
+    }
+
+    [ClientRpc]
+    private void RpcSetLastMessage(string message)
+    {
+        lastMessage = message;
+        PlayerLastMessageChanged?.Invoke(this, lastMessage);
+    }
+}
