@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 /// <summary>
@@ -28,6 +29,11 @@ public class LevelData : ScriptableObject
     [SerializeField] private Vector2Int[] team1Skin = new Vector2Int[0];
     [SerializeField] private Vector2Int[] team2Skin = new Vector2Int[0];
 
+    [Header("Army")]
+    [SerializeField] private TeamArmy team1Army = new TeamArmy();
+    [SerializeField] private TeamArmy team2Army = new TeamArmy();
+    [SerializeField] private GeneralFieldCanonInfoGroup allFieldCanonInfoGroup;
+
     public bool StartAsTeam1 { get { return startAsTeam1; } }
 
     /// <summary>
@@ -49,5 +55,48 @@ public class LevelData : ScriptableObject
             team1Skin = skinData;
         else
             team2Skin = skinData;
+    }
+
+    private TeamArmy ArmyOfTeam(bool team1) => team1 ? team1Army : team2Army;
+
+    /// <summary>
+    /// How many squad types, from the first in InfantrySquadType order, the team can hire.
+    /// </summary>
+    public int GetUsedSquadsCountOfTeam(bool team1) => ArmyOfTeam(team1).usedSquadsCount;
+
+    /// <summary>
+    /// Squads are listed in InfantrySquadType order, one for every type, used or not.
+    /// </summary>
+    public GeneralSquadInfo GetGeneralSquadInfoOfType(bool team1, InfantrySquadType type) => ArmyOfTeam(team1).squads[(int)type];
+
+    public GeneralEngineerInfo GetEngineerInfoOfTeam(bool team1) => ArmyOfTeam(team1).engineer;
+
+    public GeneralFieldCanonInfo GetFieldCanonInfoOfTeam(bool team1) => ArmyOfTeam(team1).fieldCanon;
+
+    public GeneralFarCanonInfo GetFarCanonInfoOfTeam(bool team1) => ArmyOfTeam(team1).farCanon;
+
+    public int GetUltraAttacksCountOfTeam(bool team1) => ArmyOfTeam(team1).ultraAttacks.Length;
+
+    public GeneralUltraInfo GetUltraAttackInfoOfTeamByIndex(bool team1, int index) => ArmyOfTeam(team1).ultraAttacks[index];
+
+    public Skins.SkinPartGroup GetSkinPartGroup(bool team1) => ArmyOfTeam(team1).skinParts;
+
+    public GeneralFieldCanonInfoGroup GetAllFieldCanonInfoGroup() => allFieldCanonInfoGroup;
+
+    public GeneralFieldCanonInfo GetFieldCanonInfoByEnum(FieldCanonType fieldCanonType) => allFieldCanonInfoGroup.GetInfoByEnum(fieldCanonType);
+
+    /// <summary>
+    /// The units one team takes into a level.
+    /// </summary>
+    [Serializable]
+    private class TeamArmy
+    {
+        public GeneralSquadInfo[] squads = new GeneralSquadInfo[0];
+        public int usedSquadsCount;
+        public GeneralEngineerInfo engineer;
+        public GeneralFieldCanonInfo fieldCanon;
+        public GeneralFarCanonInfo farCanon;
+        public GeneralUltraInfo[] ultraAttacks = new GeneralUltraInfo[0];
+        public Skins.SkinPartGroup skinParts;
     }
 }
