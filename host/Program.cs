@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -24,11 +25,11 @@ public static class Program
 
         Debug.writeToConsole = false;
         Application.logMessageReceived += (condition, stackTrace, type) =>
-            Console.WriteLine(type == LogType.Log ? condition : "[" + type + "] " + condition);
+            Console.WriteLine(type == LogType.Log ? condition : "[" + type + "] " + condition + "\n" + stackTrace);
         SceneManager.sceneLoaded += (scene, mode) =>
             Console.WriteLine("[frame " + Time.frameCount + "] scene loaded: " + scene.name);
 
-        CreateBootObject();
+        Boot();
 
         for (int i = 0; i < frames; i++)
             Engine.Tick(1f / 60f);
@@ -38,23 +39,77 @@ public static class Program
     }
 
     /// <summary>
-    /// The persistent root: ChangeLevel with its fade image. Built inactive and woken once its
-    /// fields are set, as a loaded scene is.
+    /// The persistent root: ChangeLevel with its fade image, and beside it the audio (AudioManager
+    /// with its mixers, clips and sources, DynamicSoundUpdater) and the dialog, question and
+    /// objective panels. Built inactive and woken once its fields are set, as a loaded scene is.
     /// </summary>
-    static void CreateBootObject()
+    public static ChangeLevel Boot()
     {
-        GameObject boot = new GameObject("Boot");
-        boot.SetActive(false);
-
-        GameObject fade = new GameObject("Fade");
-        fade.transform.SetParent(boot.transform);
-        Image fadeImage = fade.AddComponent<Image>();
-        fadeImage.color = new Color(0, 0, 0, 0);
-
+        GameObject boot = Child(null, "Boot");
         ChangeLevel changeLevel = boot.AddComponent<ChangeLevel>();
-        Set(changeLevel, "fadeImage", fadeImage);
+        Image fade = Child(boot, "Fade", typeof(Image)).GetComponent<Image>();
+        fade.color = new Color(0, 0, 0, 0);
+        Set(changeLevel, "fadeImage", fade);
+
+        AudioManager audio = Child(boot, "Audio", typeof(AudioSource), typeof(AudioManager)).GetComponent<AudioManager>();
+        AudioManagerSO clips = Clips(ScriptableObject.CreateInstance<AudioManagerSO>());
+        audio.GetComponent<AudioSource>().clip = clips.MusicBackground[0];
+        Set(audio, "manager", clips);
+        Set(audio, "voice", Clips(ScriptableObject.CreateInstance<VoiceManagerSO>()));
+        Set(audio, "soundsMixer", Activator.CreateInstance(typeof(AudioMixer), true));
+        Set(audio, "musicsMixer", Activator.CreateInstance(typeof(AudioMixer), true));
+        Set(audio, "objectForAudioSources", Child(boot, "Audio Sources"));
+        Child(boot, "Dynamic Sounds", typeof(DynamicSoundUpdater));
+
+        DialogSystem dialog = Child(boot, "Dialog", typeof(RectTransform), typeof(DialogSystem)).GetComponent<DialogSystem>();
+        Set(changeLevel, "dialogSystem", dialog);
+        Set(dialog, "skipButton", Child(dialog.gameObject, "Skip", typeof(Button)));
+        foreach (string text in new[] { "mainText", "speaker" })
+            Set(dialog, text, Child(dialog.gameObject, text, typeof(Text)).GetComponent<Text>());
+        GameObject head = Child(dialog.gameObject, "Head", typeof(RectTransform), typeof(Image));
+        Set(dialog, "head", head.GetComponent<Image>());
+        Set(dialog, "headRect", head.GetComponent<RectTransform>());
+
+        QuestionSystem question = Child(boot, "Question", typeof(RectTransform), typeof(QuestionSystem)).GetComponent<QuestionSystem>();
+        Set(question, "questionText", Child(question.gameObject, "Text", typeof(Text)).GetComponent<Text>());
+        Set(question, "backgroundRect", question.GetComponent<RectTransform>());
+        GameObject[] answers = new GameObject[3];
+        for (int i = 0; i < answers.Length; i++)
+        {
+            answers[i] = Child(question.gameObject, "Answer " + i, typeof(Image), typeof(Button));
+            Child(answers[i], "Text", typeof(Text));
+        }
+        Set(question, "answers", answers);
+
+        Objective objective = Child(boot, "Objective", typeof(RectTransform), typeof(Objective)).GetComponent<Objective>();
+        Set(objective, "text", Child(objective.gameObject, "Text", typeof(Text)).GetComponent<Text>());
+        Set(objective, "moveCurve", AnimationCurve.EaseInOut(0, 0, 1, 1));
 
         boot.SetActive(true);
+        return changeLevel;
+    }
+
+    /// <summary>Children are active; the root stays inactive until Boot wakes it.</summary>
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.SetParent(parent?.transform);
+        foreach (Type type in components)
+            go.AddComponent(type);
+        go.SetActive(parent != null);
+        return go;
+    }
+
+    /// <summary>The game's sound assets as silent one-second clips, one per clip field (two per list).</summary>
+    static T Clips<T>(T asset)
+    {
+        foreach (FieldInfo f in typeof(T).GetFields())
+            if (f.FieldType == typeof(AudioClip))
+                f.SetValue(asset, AudioClip.Create(f.Name, 44100, 1, 44100, false));
+            else if (f.FieldType == typeof(AudioClip[]))
+                f.SetValue(asset, new[] { AudioClip.Create(f.Name + " 1", 44100, 1, 44100, false), AudioClip.Create(f.Name + " 2", 44100, 1, 44100, false) });
+        return asset;
     }
 
     static void Set(object target, string field, object value)

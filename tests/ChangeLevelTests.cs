@@ -4,28 +4,31 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// The start: the boot object of the first scene, ChangeLevel's scene switches and saved progress.
-public class ChangeLevelTests : World
+/// <summary>The persistent root as the StartLogo scene holds it (the host's boot object), and the scenes loaded.</summary>
+public abstract class StartWorld : World
 {
-    private readonly List<string> loaded = new List<string>();
+    protected readonly List<string> loaded = new List<string>();
 
-    /// <summary>The persistent root as the StartLogo scene holds it: ChangeLevel and its fade image.</summary>
-    private ChangeLevel Boot()
+    protected ChangeLevel Boot(params string[] scenes)
     {
-        SceneManager.SetBuildScenes("StartLogo", "MainMenu", "Intro");
+        SceneManager.SetBuildScenes(scenes.Length > 0 ? scenes : new[] { "StartLogo", "MainMenu", "Intro" });
         SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
-        GameObject boot = Make("Boot", typeof(ChangeLevel));
-        GameObject fade = Make("Fade", typeof(Image));
-        fade.transform.SetParent(boot.transform);
-        fade.SetActive(true);
-        Image image = fade.GetComponent<Image>();
-        image.color = new Color(0, 0, 0, 0);
-        ChangeLevel changeLevel = boot.GetComponent<ChangeLevel>();
-        Set(changeLevel, "fadeImage", image);
-        boot.SetActive(true);
-        return changeLevel;
+        return Program.Boot();
     }
 
+    /// <summary>An active object under parent (null: the scene root).</summary>
+    protected static GameObject Active(string name, Transform parent, params System.Type[] components)
+    {
+        GameObject go = Make(name, components);
+        go.transform.SetParent(parent);
+        go.SetActive(true);
+        return go;
+    }
+}
+
+// The start: the boot object of the first scene, ChangeLevel's scene switches and saved progress.
+public class ChangeLevelTests : StartWorld
+{
     [Fact]
     public void BootObjectLoadsTheMainMenuBehindAFadeAndOutlivesTheLoad()
     {

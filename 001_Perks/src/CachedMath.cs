@@ -34,7 +34,14 @@ public static partial class CachedMath
     public static float CameraSizeX { get { CheckCamera(); return cameraSizeX; } }
     public static float CameraSizeBigX { get { CheckCamera(); return cameraSizeBigX; } }
 
-    public static float ScreenAspectRatio => camera != null ? camera.aspect : (float)Screen.width / Screen.height;
+    public static float ScreenAspectRatio
+    {
+        get
+        {
+            CheckCamera();
+            return camera != null ? camera.aspect : (float)Screen.width / Screen.height;
+        }
+    }
 
     public static bool RandomBool => Random.Range(0, 2) == 0;
 

@@ -1,4 +1,7 @@
 using System.Collections;
+using System.Collections.Generic;
+using MainMenu;
+using Perks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -6,10 +9,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Persistent root of the game, held by the first scene (StartLogo). It switches scenes behind a
 /// fade, keeps the campaign progress in PlayerPrefs and carries the level's perks into the level.
-/// The parts that use the level and perk classes are in ChangeLevel.Levels.cs, the calls to the
-/// singletons beside it in ChangeLevel.Singletons.cs.
 /// </summary>
-public partial class ChangeLevel : MonoBehaviour
+public class ChangeLevel : MonoBehaviour
 {
     public enum MainMenuStartPoint { NearMapTent, Map, RandomInBase }
 
@@ -35,6 +36,11 @@ public partial class ChangeLevel : MonoBehaviour
     [SerializeField] private Image fadeImage;
 
     /// <summary>
+    /// The dialog panel starts inactive, so it gets no Awake of its own.
+    /// </summary>
+    [SerializeField] private DialogSystem dialogSystem;
+
+    /// <summary>
     /// Level index that LevelFinished saves; -1 saves nothing.
     /// </summary>
     int levelToSave = -1;
@@ -45,6 +51,11 @@ public partial class ChangeLevel : MonoBehaviour
     bool loading;
 
     Coroutine fade;
+
+    LevelInfo currentLevel;
+
+    List<PerkScriptable> team1Perks = new List<PerkScriptable>();
+    List<PerkScriptable> team2Perks = new List<PerkScriptable>();
 
     /// <summary>
     /// -1 before any level is completed, so the map opens the first level.
@@ -61,7 +72,7 @@ public partial class ChangeLevel : MonoBehaviour
             instance = this;
             DontDestroyOnLoad(gameObject);
             SceneManager.sceneLoaded += OnSceneLoaded;
-            InitializeSingletons();
+            dialogSystem.Initialize();
         }
         else
         {
@@ -76,14 +87,13 @@ public partial class ChangeLevel : MonoBehaviour
             LoadMainMenu(MainMenuStartPoint.RandomInBase, 1);
     }
 
+    /// <summary>
+    /// AudioManager in turn resets the dialog and question systems for the new scene.
+    /// </summary>
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        LevelLoadedHooks();
+        AudioManager.instance.LevelLoaded();
     }
-
-    partial void InitializeSingletons();
-
-    partial void LevelLoadedHooks();
 
     public string GetLevelName()
     {
@@ -97,6 +107,49 @@ public partial class ChangeLevel : MonoBehaviour
 
         StartPoint = startPoint;
         StartCoroutine(Load(MainMenuScene, fadeTime));
+    }
+
+    public void LoadLevel(LevelInfo levelInfo, float fadeTime)
+    {
+        if (loading)
+            return;
+
+        currentLevel = levelInfo;
+        StartCoroutine(Load(levelInfo.LevelName, fadeTime));
+    }
+
+    /// <summary>
+    /// Loads the level chained after the current one, to be recorded as completed in its turn, or
+    /// the map when there is none.
+    /// </summary>
+    public void LoadNextLevel()
+    {
+        if (loading)
+            return;
+
+        LevelInfo nextLevel = currentLevel == null ? null : currentLevel.LoadLevelOnEnd;
+        if (nextLevel == null)
+        {
+            LoadMainMenu(MainMenuStartPoint.Map, 1);
+            return;
+        }
+
+        SaveNextLevelOnFinish(nextLevel.LevelIndex);
+        LoadLevel(nextLevel, 1);
+    }
+
+    /// <summary>
+    /// The lists are kept as given; the level's LevelSettings takes them in its Start.
+    /// </summary>
+    public void AddLevelPerks(List<PerkScriptable> team1LevelPerks, List<PerkScriptable> team2LevelPerks)
+    {
+        team1Perks = team1LevelPerks;
+        team2Perks = team2LevelPerks;
+    }
+
+    public List<PerkScriptable> GetTeamPerks(bool team1)
+    {
+        return team1 ? team1Perks : team2Perks;
     }
 
     /// <summary>

@@ -55,9 +55,12 @@ public class SoldiersSquadInfo
         currentSoldiersCount--;
     }
 
+    /// <summary>
+    /// Null when the type has no squads; the battle cry then tries another type.
+    /// </summary>
     public SquadScript GetRandomSquad()
     {
-        return squads.RandomItem();
+        return squads.Count == 0 ? null : squads.RandomItem();
     }
 
     /// <summary>

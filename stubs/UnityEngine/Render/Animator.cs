@@ -125,7 +125,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
             => states.TryGetValue(layerIndex, out AnimatorStateInfo info) ? info : default;
 
-        // No layer weights are ever set here: the base layer is always 1 and the others stay at 0.
-        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : 0f;
+        // The base layer is always 1; the others hold what SetLayerWeight set (0 until then).
+        public float GetLayerWeight(int layerIndex) => StoredLayerWeight(layerIndex);
     }
 }

@@ -22,6 +22,20 @@ public class LevelEditorTests : World
         Frames(1);
     }
 
+    /// <summary>A save or load list: child 0 the header, then slots with a button, a name and a date.</summary>
+    static GameObject SlotList(int children)
+    {
+        GameObject list = new GameObject("List");
+        for (int i = 0; i < children; i++)
+        {
+            GameObject slot = new GameObject("Slot" + i, typeof(Button));
+            slot.transform.SetParent(list.transform);
+            new GameObject("Name", typeof(Text)).transform.SetParent(slot.transform);
+            new GameObject("Date", typeof(Text)).transform.SetParent(slot.transform);
+        }
+        return list;
+    }
+
     [Fact]
     public void TapsPlaceTreeFenceAndSquadAndRecordThemAndSlotsAreListed()
     {
@@ -67,9 +81,9 @@ public class LevelEditorTests : World
 
         var placed = Get<List<ObjectsManager.LevelObject>>(manager, "levelObjects");
         Assert.Equal(new[] { ObjectsManager.ObjectKind.Tree, ObjectsManager.ObjectKind.Fence, ObjectsManager.ObjectKind.Squad }, placed.ConvertAll(o => o.Kind));
-        Assert.Equal(new Vector3(1, 1, 0), placed[0].Object.transform.position);
+        Assert.True(new Vector3(1, 1, 0) == placed[0].Object.transform.position);
         Assert.Same(oak, placed[0].Object.GetComponent<Animator>().runtimeAnimatorController);
-        Assert.Equal(new Vector3(-2, 0, 0), placed[1].Position);
+        Assert.True(new Vector3(-2, 0, 0) == placed[1].Position);
         Assert.Equal(14, placed[1].Object.transform.childCount);
         Assert.Equal(5, placed[2].Object.transform.childCount);
         Assert.Same(pvt, placed[2].Object.transform.GetChild(0).GetComponent<Animator>().runtimeAnimatorController);
@@ -78,6 +92,23 @@ public class LevelEditorTests : World
         Object.Destroy(placed[0].Object);
         Frames(1);
         Assert.Equal(2, placed.Count);
+
+        // The save and load lists show each slot's name and date; an empty slot cannot be loaded.
+        PlayerPrefs.SetString("LELevelName0", "Ford");
+        PlayerPrefs.SetString("LELevelDate0", "01.05.2024");
+        PlayerPrefs.SetString("LELevelDate3", "02.05.2024");
+        Make("Slots", typeof(SaveLoadLevel)).SetActive(true);
+        LECanvasManager canvas = Make("Canvas", typeof(LECanvasManager)).GetComponent<LECanvasManager>();
+        GameObject save = SlotList(4), load = SlotList(5);
+        Set(canvas, "SaveGame", save); // as its Start finds them in the settings panel
+        Set(canvas, "LoadGame", load);
+        canvas.SetLevelsNamesAndDates();
+        Text Label(GameObject list, int slot, int line) => list.transform.GetChild(slot).GetChild(line).GetComponent<Text>();
+        Assert.Equal(new[] { "Ford", "Ford", "01.05.2024", "", "02.05.2024" }, new[] { Label(save, 1, 0).text, Label(load, 1, 0).text, Label(load, 1, 1).text, Label(load, 2, 1).text, Label(load, 4, 1).text });
+        bool[] loadable = new bool[4];
+        for (int i = 1; i <= 4; i++)
+            loadable[i - 1] = load.transform.GetChild(i).GetComponent<Button>().interactable;
+        Assert.Equal(new[] { true, false, false, true }, loadable);
         Assert.Empty(Errors);
     }
 }

@@ -27,10 +27,15 @@ public class MainMenuCampTests : World
     [Fact]
     public void TapsWalkTheGeneralIntoATentAndOutAndTheFifthSecretTapSetsDevMode()
     {
-        GameObject audio = Make("Audio", typeof(AudioManager));
-        AudioManager.instance = audio.GetComponent<AudioManager>();
-        Set(AudioManager.instance, "uiSource", audio.AddComponent<AudioSource>());
-        Set(AudioManager.instance, "manager", ScriptableObject.CreateInstance<AudioManagerSO>());
+        GameObject audio = Make("Audio", typeof(AudioSource), typeof(AudioManager));
+        AudioManager audioManager = audio.GetComponent<AudioManager>();
+        audioManager.enabled = false; // only Awake's setup: Start wants the battle's dynamic sounds
+        AudioManagerSO sounds = ScriptableObject.CreateInstance<AudioManagerSO>();
+        sounds.uiMenuClick = AudioClip.Create("click", 100, 1, 44100, false);
+        Set(audioManager, "manager", sounds);
+        Set(audioManager, "objectForAudioSources", new GameObject("Sources"));
+        Set(audioManager, "soundsMixer", (UnityEngine.Audio.AudioMixer)System.Activator.CreateInstance(typeof(UnityEngine.Audio.AudioMixer), true));
+        Set(audioManager, "musicsMixer", (UnityEngine.Audio.AudioMixer)System.Activator.CreateInstance(typeof(UnityEngine.Audio.AudioMixer), true));
         GameObject dialog = Make("Dialog", typeof(DialogSystem));
         dialog.GetComponent<DialogSystem>().Initialize();
 
@@ -49,6 +54,7 @@ public class MainMenuCampTests : World
         cam.tag = "MainCamera";
         camera = cam.GetComponent<Camera>();
         camera.orthographicSize = 2.5f;
+        Make("StartField").transform.SetParent(cam.transform);
         Set(cam.GetComponent<CameraMoveMenu>(), "minBounds", new Vector2(-20, -5));
         Set(cam.GetComponent<CameraMoveMenu>(), "maxBounds", new Vector2(20, 5));
 
@@ -79,19 +85,19 @@ public class MainMenuCampTests : World
 
         // A tap on the ground walks him there.
         Tap(new Vector2(2, -2.5f));
-        Assert.Equal(new Vector2(2, -2.5f), g.TargetToMove);
+        Assert.True(new Vector2(2, -2.5f) == g.TargetToMove);
         Frames(60);
-        Assert.Equal(new Vector2(2, -2.5f), (Vector2)general.transform.position);
+        Assert.True(new Vector2(2, -2.5f) == (Vector2)general.transform.position);
 
         // A tap on the tent walks him to its entry, in, and the interior opens.
         Tap(tent.transform.position);
         Frames(200);
         Assert.True(Get<bool>(interior.GetComponent<LevelEditorTent>(), "entered"));
-        Assert.Equal(new Vector2(50, 0), (Vector2)cam.transform.position);
+        Assert.True(new Vector2(50, 0) == (Vector2)cam.transform.position);
 
         // The exit button puts him back in the camp.
         Tap(exit.transform.position);
-        Assert.Equal(new Vector2(5, -2.5f), (Vector2)general.transform.position);
+        Assert.True(new Vector2(5, -2.5f) == (Vector2)general.transform.position);
         Assert.False(Get<bool>(interior.GetComponent<LevelEditorTent>(), "entered"));
 
         for (int i = 0; i < 4; i++)

@@ -5,8 +5,7 @@ using Xunit;
 
 /// <summary>
 /// J31 story quests walked as the general, J33 the charge levels' soldier change, J34 the sniper
-/// level's enemy counter, then the rules of the story-level trigger zones. Draft until these files
-/// are in the build (they wait on the battle core: MoveCamera, AllSquadsController, LevelData).
+/// level's enemy counter, then the rules of the story-level trigger zones.
 /// </summary>
 public class ScriptedLevelTests : World
 {
@@ -26,6 +25,7 @@ public class ScriptedLevelTests : World
         go.transform.position = position;
         T general = go.GetComponent<T>();
         Set(general, "speed", 3f);
+        general.showDirt = false;
         // The hands carry nothing until an item is given.
         foreach (string hand in new[] { "itemIn1Hand", "itemIn2Hand" })
         {
@@ -46,20 +46,6 @@ public class ScriptedLevelTests : World
         return go.GetComponent<T>();
     }
 
-    private static DialogSystem Dialogs()
-    {
-        GameObject go = Make("Dialog", typeof(DialogSystem));
-        DialogSystem dialogs = go.GetComponent<DialogSystem>();
-        Set(dialogs, "skipButton", new GameObject("Skip"));
-        Set(dialogs, "mainText", new GameObject("Main").AddComponent<Text>());
-        Set(dialogs, "speaker", new GameObject("Speaker").AddComponent<Text>());
-        Set(dialogs, "head", new GameObject("Head").AddComponent<Image>());
-        Set(dialogs, "headRect", new GameObject("HeadRect").AddComponent<RectTransform>());
-        go.SetActive(true);
-        dialogs.Initialize();
-        return dialogs;
-    }
-
     private static Dialog Line(string text) => new Dialog(new Speech("General", text, false, null, Speech.HeadPosition.Left, true));
 
     [Fact]
@@ -67,7 +53,7 @@ public class ScriptedLevelTests : World
     {
         MainMenu.General general = General<MainMenu.General>(new Vector2(0f, -3f));
         Camera();
-        DialogSystem dialogs = Dialogs();
+        Program.Boot();
         MessageOnEnter talk = At<MessageOnEnter>(5f), survived = At<MessageOnEnter>(9f), dead = At<MessageOnEnter>(12f);
         Set(talk, "message", Line("Hold the guns"));
         GameObject quest = Make("Quest", typeof(ArtilleryQuest));
@@ -87,7 +73,8 @@ public class ScriptedLevelTests : World
         Assert.True(artillery.HasGeneralAnswer);
         Assert.True(survived.gameObject.activeSelf);
         Assert.False(dead.gameObject.activeSelf);
-        Assert.Same(dialogs, DialogSystem.instance);
+        // The zone's message is on screen.
+        Assert.True(DialogSystem.instance.InDialog);
         Assert.Empty(Errors);
     }
 
@@ -162,7 +149,9 @@ public class ScriptedLevelTests : World
         Assert.Equal(1, respawned);
         Assert.False(soldiers[0].gameObject.activeSelf);
         Assert.True(soldiers[1].gameObject.activeSelf);
-        Assert.Equal(5f, general.transform.position.x, 2);
+        // He takes the soldier's place and runs on 10 units along the rush.
+        Assert.InRange(general.transform.position.x, 5f, 5.5f);
+        Assert.Equal(15f, general.TargetToMove.x, 2);
         Assert.False(general.GetComponent<Animator>().GetBool("Dead"));
         Assert.True(camera.CameraEnabled);
         Assert.Equal(1, changer.transform.childCount);

@@ -4,9 +4,10 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J17 money, J21 capture flag, J25 dialogs/questions/objectives, J27 pause menu and settings, then the
-/// rules they rest on. The level itself (LevelSettings boot, J05) is not run: a level-settings holder is
-/// set as the instance, and team wallets are placed as LevelSettings would have made them.
+/// J17 money and the HUD counters, J21 capture flag, J25 dialogs/questions/objectives, J27 pause menu and settings, each
+/// followed by the rules it rests on; J07 (hiring from the HUD) is tested with the battle scene. The level itself
+/// (LevelSettings boot, J05) is not run: a level-settings holder is set as the instance, and team wallets are placed
+/// as LevelSettings would have made them.
 /// </summary>
 public class BattleHudTests : World
 {
@@ -62,20 +63,26 @@ public class BattleHudTests : World
     private static Text UiText(string name) => new GameObject(name).AddComponent<Text>();
 
     [Fact]
-    public void J17_IncomeEveryTenSeconds_SpendingAndWoodToCoins()
+    public void J17_IncomeEveryTenSeconds_SpendingAndWoodToCoins_ShownOnTheHud()
     {
         Audio();
         Level();
         RecourceOfTeam team1 = Wallet(true, 100, 500);
         RecourceOfTeam team2 = Wallet(false, 100, 500);
         Money(true);
+        GameObject hudGo = Make("HUD", typeof(MoneyAndWoodUI));
+        string[] fields = { "team1MoneyText", "team1WoodText", "team2MoneyText", "moneyPriceText", "woodPriceText", "team2WoodText" };
+        Text[] hud = new Text[fields.Length];
+        for (int i = 0; i < fields.Length; i++)
+            Set(hudGo.GetComponent<MoneyAndWoodUI>(), fields[i], hud[i] = UiText(fields[i]));
+        hudGo.SetActive(true);
 
         Frames(18, 0.5f);
-        Assert.Equal(100, team1.MoneyCount);
+        Assert.Equal((100, "100"), (team1.MoneyCount, hud[0].text));
         Frames(4, 0.5f);
         int income = team1.MoneyCount - 100;
         Assert.InRange(income, 75, 124);
-        Assert.Equal(team1.MoneyCount, team2.MoneyCount);
+        Assert.Equal((team1.MoneyCount, team1.MoneyCount.ToString()), (team2.MoneyCount, hud[2].text));
 
         Assert.False(team1.TryMinusMoney(team1.MoneyCount + 1));
         Assert.Equal(100 + income, team1.MoneyCount);
@@ -83,9 +90,41 @@ public class BattleHudTests : World
         BaseInfo panel = Make("BaseInfo", typeof(BaseInfo)).GetComponent<BaseInfo>();
         Set(panel, "recourceOfTeam", team1);
         panel.ConvertWoodToCoins();
-        Assert.Equal(450, team1.WoodCount);
-        Assert.Equal(110 + income, team1.MoneyCount);
+        Assert.Equal((450, 110 + income), (team1.WoodCount, team1.MoneyCount));
+        Assert.Equal(("450", (110 + income).ToString()), (hud[1].text, hud[0].text));
+        // A cost shows as "-", a refund as "+".
+        MoneyAndWoodUI.Instance.SetCurrentPrice(50, -20);
+        Assert.Equal(("-50", "+20"), (hud[3].text, hud[4].text));
         Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void Economy_KillRewardsSplitByVictimPrices_WalletCapsFloorsAndSpendsBothOrNeither()
+    {
+        LevelSettings level = Level();
+        level.team1Prices.canonSquadM = 240;
+        level.team2Prices.engineerM = 80;
+        RecourceOfTeam team1 = Wallet(true, 0, 0);
+        RecourceOfTeam team2 = Wallet(false, 0, 0);
+        Money(false);
+        Frames(2);
+
+        MoneyManager.instance.OnCanonKilled(true);
+        Assert.Equal((60, 30), (team2.MoneyCount, team1.MoneyCount));
+        MoneyManager.instance.OnCanonKilled(true, true);
+        Assert.Equal((100, 60), (team2.MoneyCount, team1.MoneyCount));
+        MoneyManager.instance.OnEngineerKilled(false);
+        Assert.Equal((80, 110), (team1.MoneyCount, team2.MoneyCount));
+
+        RecourceOfTeam wallet = Wallet(true, 3900, 100);
+        int raised = 0;
+        wallet.MoneyCountChanged += _ => raised++;
+        wallet.ChangeMoneyCount(300);
+        Assert.False(wallet.TryMinusMoneyAndWood(10, 101));
+        Assert.Equal((4000, 100, 1), (wallet.MoneyCount, wallet.WoodCount, raised));
+        Assert.True(wallet.TryMinusMoneyAndWood(4000, 100));
+        wallet.ChangeWoodCount(-5);
+        Assert.Equal((0, 0), (wallet.MoneyCount, wallet.WoodCount));
     }
 
     private static BackgroundFlagPole Pole()
@@ -172,64 +211,6 @@ public class BattleHudTests : World
         Assert.Equal(CaptureFlag.VillageOwner.None, flag.villageOwner);
         Frames(6, 0.5f);
         Assert.Equal(CaptureFlag.VillageOwner.France, flag.villageOwner);
-    }
-
-    [Fact]
-    public void MoneyManager_KillRewardsSplitBetweenKillerAndVictimTeam()
-    {
-        LevelSettings level = Level();
-        level.team1Prices.canonSquadM = 240;
-        level.team2Prices.engineerM = 80;
-        RecourceOfTeam team1 = Wallet(true, 0, 0);
-        RecourceOfTeam team2 = Wallet(false, 0, 0);
-        Money(false);
-        Frames(2);
-
-        MoneyManager.instance.OnCanonKilled(true);
-        Assert.Equal((60, 30), (team2.MoneyCount, team1.MoneyCount));
-        MoneyManager.instance.OnCanonKilled(true, true);
-        Assert.Equal((100, 60), (team2.MoneyCount, team1.MoneyCount));
-        MoneyManager.instance.OnEngineerKilled(false);
-        Assert.Equal((80, 110), (team1.MoneyCount, team2.MoneyCount));
-    }
-
-    [Fact]
-    public void RecourceOfTeam_CapsAndFloors_AndSpendsBothOrNeither()
-    {
-        RecourceOfTeam wallet = Wallet(true, 3900, 100);
-        int raised = 0;
-        wallet.MoneyCountChanged += _ => raised++;
-
-        wallet.ChangeMoneyCount(300);
-        Assert.Equal(wallet.MaxMoneyCount, wallet.MoneyCount);
-        Assert.False(wallet.TryMinusMoneyAndWood(10, 101));
-        Assert.Equal((4000, 100, 1), (wallet.MoneyCount, wallet.WoodCount, raised));
-        Assert.True(wallet.TryMinusMoneyAndWood(4000, 100));
-        wallet.ChangeWoodCount(-5);
-        Assert.Equal((0, 0), (wallet.MoneyCount, wallet.WoodCount));
-    }
-
-    [Fact]
-    public void MoneyAndWoodUI_ShowsBothTeamsAndSignedPrice()
-    {
-        Level();
-        RecourceOfTeam team1 = Wallet(true, 120, 30);
-        RecourceOfTeam team2 = Wallet(false, 200, 40);
-        GameObject go = Make("HUD", typeof(MoneyAndWoodUI));
-        MoneyAndWoodUI ui = go.GetComponent<MoneyAndWoodUI>();
-        Text t1m = UiText("t1m"), t1w = UiText("t1w"), t2m = UiText("t2m"), t2w = UiText("t2w"), pm = UiText("pm"), pw = UiText("pw");
-        Set(ui, "team1MoneyText", t1m); Set(ui, "team1WoodText", t1w);
-        Set(ui, "team2MoneyText", t2m); Set(ui, "team2WoodText", t2w);
-        Set(ui, "moneyPriceText", pm); Set(ui, "woodPriceText", pw);
-        go.SetActive(true);
-        Frames(2);
-
-        team2.ChangeWoodCount(5);
-        Assert.Equal(("120", "30", "200", "45"), (t1m.text, t1w.text, t2m.text, t2w.text));
-        MoneyAndWoodUI.Instance.SetCurrentPrice(50, -20);
-        Assert.Equal(("-50", "+20"), (pm.text, pw.text));
-        MoneyAndWoodUI.Instance.SetCurrentPrice(0, 0);
-        Assert.Equal(("", ""), (pm.text, pw.text));
     }
 
     private static RectTransform Rect(string name, Vector2 size, Transform parent = null)

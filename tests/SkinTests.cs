@@ -32,6 +32,7 @@ public class SkinTests : World
             onGeneral[i] = new SkinPartGroupOnGeneral();
             Set(onGeneral[i], "allParts", slots[i]);
             Set(onGeneral[i], "defaultPart", slots[i][0]);
+            Set(onGeneral[i], "canTakeOff", true);
         }
         var group = ScriptableObject.CreateInstance<SkinPartGroup>();
         Set(group, "allParts", onGeneral);
@@ -45,21 +46,28 @@ public class SkinTests : World
         return go.GetComponent<T>();
     }
 
-    [Fact]
-    public void PartAndColourChosenForATeamAreSavedAndReadBack()
+    readonly Color red = Color.red, blue = new Color(0, 0, 1);
+    SkinPartGroup french, russian;
+    SpriteAnimator[] parts;
+    Button redButton, blueButton;
+    GameObject colors;
+    SkinGroupSelector selector;
+    SkinPartSelector partSelector;
+
+    /// <summary>The skin tent: the general's two-layer preview, the slot and colour pickers; slot 1 of the French general has a plain part and a red/blue one and can be taken off.</summary>
+    void Build()
     {
         GameObject cam = Make("Camera", typeof(Camera));
         cam.tag = "MainCamera";
 
-        Color red = Color.red, blue = Color.blue;
-        SkinPartGroup french = Group(new[] { new[] { Part(Color.white) }, new[] { Part(Color.white), Part(red, blue) } });
-        SkinPartGroup russian = Group(new[] { new[] { Part(Color.white) }, new[] { Part(Color.white) } });
+        french = Group(new[] { new[] { Part(Color.white) }, new[] { Part(Color.white), Part(red, blue) } });
+        russian = Group(new[] { new[] { Part(Color.white) }, new[] { Part(Color.white) } });
         LevelData.Instance.SetSkinData(true, SkinGroupSelector.LoadSkinData(true, french));
         LevelData.Instance.SetSkinData(false, SkinGroupSelector.LoadSkinData(false, russian));
         LevelData.Instance.LastUsedSkinIsTeam1 = true;
 
         GameObject general = Make("General", typeof(GeneralSkin));
-        var parts = new SpriteAnimator[2];
+        parts = new SpriteAnimator[2];
         for (int i = 0; i < 2; i++)
         {
             GameObject layer = Make("Layer" + i, typeof(SpriteRenderer), typeof(SpriteAnimator));
@@ -69,8 +77,9 @@ public class SkinTests : World
         }
         Set(general.GetComponent<GeneralSkin>(), "parts", parts);
 
-        GameObject colors = Make("Colors", typeof(SkinColorSelector));
-        Button redButton = UI<Button>("Red", colors.transform), blueButton = UI<Button>("Blue", colors.transform);
+        colors = Make("Colors", typeof(SkinColorSelector));
+        redButton = UI<Button>("Red", colors.transform);
+        blueButton = UI<Button>("Blue", colors.transform);
         Set(colors.GetComponent<SkinColorSelector>(), "colorButtons", new[] { redButton, blueButton });
 
         Type partInfoType = typeof(SkinPartSelector).GetNestedType("PartInfo", System.Reflection.BindingFlags.NonPublic);
@@ -80,13 +89,14 @@ public class SkinTests : World
             object info = Activator.CreateInstance(partInfoType);
             Set(info, "toHalfVisible", new SpriteRenderer[0]);
             partInfoType.GetField("defaultName").SetValue(info, "Slot" + i);
+            partInfoType.GetField("localizationKey").SetValue(info, "");
             partsInfo.SetValue(info, i);
         }
 
         GameObject selectorGo = Make("Selector", typeof(SkinGroupSelector));
         GameObject partSelectorGo = Make("PartSelector", typeof(SkinPartSelector));
-        SkinGroupSelector selector = selectorGo.GetComponent<SkinGroupSelector>();
-        SkinPartSelector partSelector = partSelectorGo.GetComponent<SkinPartSelector>();
+        selector = selectorGo.GetComponent<SkinGroupSelector>();
+        partSelector = partSelectorGo.GetComponent<SkinPartSelector>();
         Set(partSelector, "skinGroupSelector", selector);
         Set(partSelector, "skinColorSelector", colors.GetComponent<SkinColorSelector>());
         Set(partSelector, "colorSelector", new GameObject("ColorPanel"));
@@ -113,6 +123,12 @@ public class SkinTests : World
         foreach (GameObject go in new[] { cam, general, colors, selectorGo, partSelectorGo, boot })
             go.SetActive(true);
         Frames(1);
+    }
+
+    [Fact]
+    public void PartAndColourChosenForATeamAreSavedAndReadBack()
+    {
+        Build();
 
         // Slot 1 of the French general: the next part, then its blue swatch.
         selector.OpenSkinPartSelector(1);
@@ -128,6 +144,24 @@ public class SkinTests : World
         Assert.Equal(new Vector2Int(1, blue.ColorToInt()), saved[1]);
         Assert.Equal(new Vector2Int(0, Color.white.ColorToInt()), SkinGroupSelector.LoadSkinData(false, russian)[1]);
         Assert.True(SkinGroupSelector.LoadLastUsedSkinTeam());
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void PartsWrapBothWaysKeepAColourOnlyWhereOfferedAndATakenOffSlotIsSavedEmpty()
+    {
+        Build();
+        selector.OpenSkinPartSelector(1);
+        partSelector.PreviousSkin(); // from part 0 back to the last part: white is not offered there
+        Assert.Equal(red, parts[1].GetComponent<SpriteRenderer>().color);
+        blueButton.onClick.Invoke();
+        partSelector.NextSkin(); // past the end to part 0, which has no blue
+        Assert.Equal(Color.white, parts[1].GetComponent<SpriteRenderer>().color);
+
+        partSelector.RemoveSkin();
+        Assert.False(parts[1].gameObject.activeSelf);
+        selector.ReturnToMenu(true);
+        Assert.Equal(new Vector2Int(-1, Color.white.ColorToInt()), SkinGroupSelector.LoadSkinData(true, french)[1]);
         Assert.Empty(Errors);
     }
 }

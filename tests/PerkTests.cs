@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using MainMenu;
 using Perks;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
 /// J03 perks chosen before a level, J04 perks applied in a level for a team, then the rules they rest on.
-/// Draft until PerkScriptable compiles (its perks need AllSquadsController, ExplosiveManager, Pool,
-/// SquadEngineer, Trap, SoldiersBase) and PerkChooser (AudioManager, LocalizationManager).
+/// The menu sits beside the boot object of the first scene (ChangeLevel, AudioManager) as the main menu holds it.
 /// </summary>
 public class PerkTests : World
 {
@@ -126,19 +124,6 @@ public class PerkTests : World
 
     // ---------- J03: the perk menu before a level ----------
 
-    private static AudioManager Audio()
-    {
-        GameObject go = Make("Audio", typeof(AudioSource), typeof(AudioManager));
-        AudioManager audio = go.GetComponent<AudioManager>();
-        audio.enabled = false;
-        Set(audio, "manager", ScriptableObject.CreateInstance<AudioManagerSO>());
-        Set(audio, "objectForAudioSources", new GameObject("Sources"));
-        Set(audio, "soundsMixer", (AudioMixer)Activator.CreateInstance(typeof(AudioMixer), true));
-        Set(audio, "musicsMixer", (AudioMixer)Activator.CreateInstance(typeof(AudioMixer), true));
-        go.SetActive(true);
-        return audio;
-    }
-
     private static GameObject Ui(string name, Transform parent, params Type[] components)
     {
         var list = new List<Type>(components) { typeof(RectTransform) };
@@ -171,10 +156,7 @@ public class PerkTests : World
 
     private PerkChooser Chooser(PerkScriptable[] perks, int selectable = 3)
     {
-        Audio();
-        GameObject boot = Make("Boot", typeof(ChangeLevel), typeof(Image));
-        Set(boot.GetComponent<ChangeLevel>(), "fadeImage", boot.GetComponent<Image>());
-        boot.SetActive(true);
+        Program.Boot();
         GameObject menu = Make("Perk Menu", typeof(RectTransform), typeof(PerkChooser));
         Transform t = menu.transform;
         PerkChooser chooser = menu.GetComponent<PerkChooser>();

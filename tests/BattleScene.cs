@@ -1,0 +1,404 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+
+/// <summary>
+/// A small battle level as its scene would hold it, wired the way Unity's loader sets [SerializeField] fields.
+///   var battle = BattleScene.Build(levelBuildIndex);  // all inactive: adjust fields, prefabs, ChangeLevel perks before Start()
+///   battle.Start(); Frames(3);     or   BattleScene.Booted()  (build, start, three frames)
+///   battle.Tap(worldPoint) taps the field through the camera (touch down, one frame, up, one frame).
+///   BattleScene.Prefab(name, types) / Seal(prefab): in-memory prefab templates (asset-like, never in the world).
+/// </summary>
+public class BattleScene
+{
+    public GameObject Root, Camera, CanvasObject, Boot;
+    public LevelSettings Level;
+    public AllSquadsController Squads;
+    public CanvasManager Canvas;
+    public MoveCamera MoveCamera;
+    public GameManagerSO Units;
+    public EnviormentManagerSO Enviorment;
+    public LevelData Army;
+
+    public static BattleScene Booted()
+    {
+        BattleScene battle = Build();
+        battle.Start();
+        for (int i = 0; i < 3; i++)
+            Engine.Tick(1f / 60f);
+        return battle;
+    }
+
+    public static BattleScene Build(int levelBuildIndex = 3)
+    {
+        var b = new BattleScene();
+        if (Environment.GetEnvironmentVariable("BATTLE_DEBUG") is string log)
+            Application.logMessageReceived += (c, st, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception)
+                    System.IO.File.AppendAllText(log, "[" + Time.frameCount + "] " + c + "\n" + st + "\n");
+            };
+        PlayerPrefs.SetInt("ai", 0);
+        SceneManager_SetBuild(levelBuildIndex);
+
+        b.Army = Army_();
+        typeof(LevelData).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, b.Army);
+
+        // The persistent root: ChangeLevel (not woken: its own boot is not part of a level), audio, dialogs.
+        b.Boot = Inactive("Boot");
+        ChangeLevel.instance = b.Boot.AddComponent<ChangeLevel>();
+        GameObject audio = Child(b.Boot.transform, "Audio", typeof(AudioSource), typeof(AudioManager));
+        AudioManager audioManager = audio.GetComponent<AudioManager>();
+        Set(audioManager, "manager", Fill(ScriptableObject.CreateInstance<AudioManagerSO>()));
+        Set(audioManager, "voice", Fill(ScriptableObject.CreateInstance<VoiceManagerSO>()));
+        Set(audioManager, "objectForAudioSources", new GameObject("Sources"));
+        Set(audioManager, "soundsMixer", (AudioMixer)Activator.CreateInstance(typeof(AudioMixer), true));
+        Set(audioManager, "musicsMixer", (AudioMixer)Activator.CreateInstance(typeof(AudioMixer), true));
+        GameObject dialog = Inactive("Dialog", typeof(DialogSystem));
+        dialog.transform.SetParent(b.Boot.transform);
+        DialogSystem dialogs = dialog.GetComponent<DialogSystem>();
+        Set(dialogs, "skipButton", new GameObject("Skip"));
+        Set(dialogs, "mainText", new GameObject("Main").AddComponent<Text>());
+        Set(dialogs, "speaker", new GameObject("Speaker").AddComponent<Text>());
+        Set(dialogs, "head", new GameObject("Head").AddComponent<Image>());
+        Set(dialogs, "headRect", new GameObject("HeadRect").AddComponent<RectTransform>());
+        dialogs.Initialize();
+        Child(b.Boot.transform, "Dynamic Sounds", typeof(DynamicSoundUpdater));
+
+        // Scene data assets.
+        b.Units = Fill(ScriptableObject.CreateInstance<GameManagerSO>());
+        b.Enviorment = Fill(ScriptableObject.CreateInstance<EnviormentManagerSO>());
+        b.Units.StandartPrice.ultraPrices = new UltraPrice[0];
+        EnviormentPrefabs(b.Enviorment);
+
+        b.Root = Inactive("Level");
+        Transform root = b.Root.transform;
+        b.Level = b.Root.AddComponent<LevelSettings>();
+        Set(b.Level, "CameraEndPoses", new[] { 60f, 100f, 150f, 200f });
+        b.Level.sizeOfLevel = LevelSettings.LevelSize.Small;
+        b.Level.TeamManagerPrefab = Seal(Prefab("Team Manager", typeof(RecourceOfTeam)));
+        b.Level.WoodPrefab = Seal(Prefab("Wood", typeof(SpriteRenderer), typeof(MoveToCorner)));
+        GameManager gameManager = b.Root.AddComponent<GameManager>();
+        Set(gameManager, "manager", b.Units);
+        EnviormentManager enviorment = b.Root.AddComponent<EnviormentManager>();
+        Set(enviorment, "manager", b.Enviorment);
+
+        GameObject squads = Child(root, "All Squads", typeof(AllSquadsController), typeof(ExplosiveManager));
+        b.Squads = squads.GetComponent<AllSquadsController>();
+        b.Squads.DeadBodies = Seal(Prefab("Dead Bodies"));
+        Set(b.Squads, "ultraRangeVisualizer", Child(squads.transform, "Ultra Range", typeof(UltraRangeVisualizer)).GetComponent<UltraRangeVisualizer>());
+
+        Child(root, "Pool", typeof(Pool));
+        Child(root, "Shoots", typeof(ShootsManager));
+        Child(root, "Build Objects");
+        GameObject build1 = Child(root, "Building Team1", typeof(BuildingManager));
+        build1.tag = "Team1";
+        GameObject build2 = Child(root, "Building Team2", typeof(BuildingManager));
+        build2.tag = "Team2";
+
+        b.Camera = Child(root, "Main Camera", typeof(Camera), typeof(MoveCamera));
+        b.Camera.tag = "MainCamera";
+        b.Camera.GetComponent<Camera>().orthographicSize = 7f;
+        b.Camera.transform.position = new Vector3(0f, 0f, -10f);
+        b.MoveCamera = b.Camera.GetComponent<MoveCamera>();
+        Set(b.MoveCamera, "selectCurve", AnimationCurve.Linear(0, 0, 1, 1));
+        b.MoveCamera.SpeedCoefficient = new[] { 0.1f, 0.2f, 0.3f };
+        b.MoveCamera.NearNear = Child(root, "Near Hills").transform;
+        b.MoveCamera.NearFar = Child(root, "Far Hills").transform;
+        b.MoveCamera.FarHills = Child(root, "Farthest Hills").transform;
+        Child(b.Camera.transform, "Start Field", typeof(BoxCollider2D));
+
+        b.CanvasObject = BuildCanvas(root);
+        Wire(Child(b.CanvasObject.transform, "Money And Wood", typeof(MoneyAndWoodUI)).GetComponent<MoneyAndWoodUI>());
+        Wire(Child(b.CanvasObject.transform, "Squad Info", typeof(RectTransform), typeof(SquadInformationUI)).GetComponent<SquadInformationUI>());
+        Child(root, "Back Canons", typeof(CreateBackCanons));
+        b.Canvas = b.CanvasObject.GetComponent<CanvasManager>();
+        return b;
+    }
+
+    /// <summary>Wakes the scene as Unity does after loading it.</summary>
+    public void Start()
+    {
+        Boot.SetActive(true);
+        Root.SetActive(true);
+    }
+
+    /// <summary>A tap on the field at a world point: touch down for one frame, then up.</summary>
+    public void Tap(Vector2 world)
+    {
+        Vector2 screen = Camera.GetComponent<Camera>().WorldToScreenPoint(world);
+        Input.SetTouches(new Touch { position = screen, phase = TouchPhase.Began });
+        Engine.Tick(1f / 60f);
+        Input.SetTouches(new Touch { position = screen, phase = TouchPhase.Ended });
+        Engine.Tick(1f / 60f);
+    }
+
+    // ---- the army the level data gives both teams ----
+
+    private static LevelData Army_()
+    {
+        LevelData data = ScriptableObject.CreateInstance<LevelData>();
+        foreach (string team in new[] { "team1Army", "team2Army" })
+        {
+            object army = typeof(LevelData).GetField(team, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(data);
+            var squads = new GeneralSquadInfo[Enum.GetValues(typeof(InfantrySquadType)).Length];
+            for (int i = 0; i < squads.Length; i++)
+            {
+                GeneralSquadInfo info = Fill(ScriptableObject.CreateInstance<GeneralSquadInfo>());
+                info.SquadType = (InfantrySquadType)i;
+                Set(info, "maxSoldiersTotalCount", 40);
+                Set(info, "maxSquadSize", 10);
+                Set(info, "maxHealh", 1);
+                Set(info, "runSpeedRange", new Vector2(2f, 2.5f));
+                Set(info, "rushSpeedRange", new Vector2(3f, 3.5f));
+                Set(info, "maxShootRangeDistance", 12f);
+                Set(info, "maxEndurance", 10f);
+                Set(info, "enduranceToStartRush", 5f);
+                Set(info, "chanceToShoot", 100f);
+                Set(info, "minChanceBayonet", 30);
+                Set(info, "bayonetSkill", 50);
+                Set(info, "chanceToKillOnCharge", 50);
+                Set(info, "waitBeforeShoot", new Vector2(0.2f, 0.5f));
+                Set(info, "waitBeforeStartReload", new Vector2(0.2f, 0.5f));
+                Set(info, "reloadTimeWithoutOfficer", new Vector2(3f, 4f));
+                Set(info, "reloadTimeWithOfficer", new Vector2(2f, 3f));
+                Set(info, "timeBetweenShots", new Vector2(0.1f, 0.3f));
+                squads[i] = info;
+            }
+            Set(army, "squads", squads);
+            Set(army, "usedSquadsCount", 4);
+            Set(army, "engineer", Fill(ScriptableObject.CreateInstance<GeneralEngineerInfo>()));
+            Set(army, "fieldCanon", Fill(ScriptableObject.CreateInstance<GeneralFieldCanonInfo>()));
+            Set(army, "farCanon", Fill(ScriptableObject.CreateInstance<GeneralFarCanonInfo>()));
+        }
+        var canons = new List<GeneralFieldCanonInfo>();
+        foreach (FieldCanonType type in Enum.GetValues(typeof(FieldCanonType)))
+        {
+            GeneralFieldCanonInfo canon = Fill(ScriptableObject.CreateInstance<GeneralFieldCanonInfo>());
+            Set(canon, "canonType", type);
+            Set(canon, "moveSpeed", 1.5f);
+            Set(canon, "shootDistanceRange", new Vector2(10f, 30f));
+            canons.Add(canon);
+        }
+        GeneralFieldCanonInfoGroup group = Fill(ScriptableObject.CreateInstance<GeneralFieldCanonInfoGroup>());
+        Set(group, "allFieldCanonInfo", canons.ToArray());
+        Set(group, "aviableTopColors", new[] { Color.white });
+        Set(data, "allFieldCanonInfoGroup", group);
+        return data;
+    }
+
+    // ---- prefabs: the scenery/effect templates the managers pool (unit/squad templates: not yet) ----
+
+    private static void EnviormentPrefabs(EnviormentManagerSO env)
+    {
+        GameObject basePrefab = Art("Base", 10, typeof(BoxCollider2D), typeof(SoldiersBase));
+        Set(basePrefab.GetComponent<SoldiersBase>(), "FlagTransform", basePrefab.transform.GetChild(0).GetChild(0));
+        Set(basePrefab.GetComponent<SoldiersBase>(), "manager", Fill(ScriptableObject.CreateInstance<FlagManagerSO>()));
+        env.BasePrefab = Seal(basePrefab);
+        env.BaseBackgroundFrench = env.BaseBackgroundRussian = new[] { Seal(Art("Base Back", 7, typeof(BaseDestroying))) };
+        env.CanonPrefab = Seal(Art("Back Canon", typeof(Canon)));
+        env.CoinPickUpPrefab = Seal(Art("Coins", typeof(PoolItems.CoinsPickUp)));
+        env.WoodPickUpPrefab = Seal(Art("Wood", typeof(PoolItems.WoodPickUp)));
+        env.ExplosiveBarrelPrefab = Seal(Art("Barrel", typeof(PoolItems.ExplosiveBarrel)));
+        env.ultraAttacks = new GameObject[0];
+        env.FlagToMovePrefab = Seal(Art("Flag To Move", typeof(FlagToMoveSoldiers)));
+        env.FlagToMoveAllPrefab = Seal(Art("Flag To Move All", typeof(FlagToMoveSoldiers)));
+        env.FallingArtilleryPrefab = Seal(Art("Falling Artillery", typeof(FallingArtillery)));
+        env.GrenadePrefab = Seal(Art("Grenade", typeof(GrenadeFly)));
+        env.fireDamagePrefab = Seal(Art("Fire Damage", typeof(FireDamage))).GetComponent<FireDamage>();
+    }
+
+    /// <summary>A blank art prefab: a renderer, animators and child sprite parts (each with three pieces when more than six), plus the given components.</summary>
+    public static GameObject Art(string name, params Type[] components) => Art(name, 6, components);
+
+    public static GameObject Art(string name, int parts, params Type[] components)
+    {
+        GameObject art = Prefab(name, typeof(SpriteRenderer), typeof(Animator), typeof(SpriteAnimator));
+        for (int i = 0; i < parts; i++)
+        {
+            GameObject part = Child(art.transform, name + " part " + i, typeof(SpriteRenderer), typeof(Animator));
+            for (int j = 0; j < (parts > 6 ? 3 : 0); j++)
+                Child(part.transform, "piece " + j, typeof(SpriteRenderer), typeof(Animator));
+        }
+        foreach (Type t in components)
+            Fill(art.AddComponent(t));
+        return art;
+    }
+
+    // ---- the battle HUD: CanvasManager reads its controls by child position ----
+
+    private static GameObject BuildCanvas(Transform parent)
+    {
+        GameObject canvas = Child(parent, "Canvas", typeof(RectTransform), typeof(CanvasScaler), typeof(CanvasManager));
+        Ui(canvas.transform, "Click Zone");
+        Ui(canvas.transform, "Base Info Button");
+        Ui(canvas.transform, "Soldiers", 13, 6, 5, 5);
+        Ui(canvas.transform, "Building", 11, 6, 5);
+        GameObject select = Ui(canvas.transform, "Menu Select", 5, 5);
+        select.AddComponent<ButtonMenuSelect>();
+        CanvasManager manager = canvas.GetComponent<CanvasManager>();
+        manager.FlagsButtons = Ui(canvas.transform, "Flags", 6);
+        manager.UltaButtons = Ui(canvas.transform, "Ultras", 7, 4, 5);
+        manager.TeamButton = Ui(canvas.transform, "Team", 2).GetComponent<Button>();
+        manager.openChatButton = Ui(canvas.transform, "Chat").GetComponent<Button>();
+        manager.NotEnoughRec = Ui(canvas.transform, "Not Enough");
+        manager.MainMenu = Ui(canvas.transform, "Level End");
+        manager.ExitZone = Ui(canvas.transform, "Exit Zone");
+        manager.BaseInfo = Ui(canvas.transform, "Base Info");
+        Set(manager, "waitingForPlayer", Ui(canvas.transform, "Waiting"));
+        GameObject village = Ui(canvas.transform, "Village Owner", 1);
+        manager.VillageOwnerAnimator = village.AddComponent<Animator>();
+        return canvas;
+    }
+
+    /// <summary>A UI node (image, text, button, slider) with children: widths[0] children each with widths[1..].</summary>
+    private static GameObject Ui(Transform parent, string name, params int[] widths)
+    {
+        GameObject node = Child(parent, name, typeof(RectTransform), typeof(Image), typeof(Text), typeof(Button), typeof(Slider));
+        node.GetComponent<Button>().targetGraphic = node.GetComponent<Image>();
+        if (widths.Length > 0)
+            for (int i = 0; i < widths[0]; i++)
+                Ui(node.transform, name + " " + i, widths[1..]);
+        return node;
+    }
+
+    /// <summary>Each unset UI control or object field of a HUD component gets its own child control.</summary>
+    public static T Wire<T>(T component) where T : Component
+    {
+        for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(component) is object value && !value.Equals(null))
+                    continue;
+                if (f.FieldType == typeof(GameObject))
+                    f.SetValue(component, Ui(component.transform, f.Name));
+                else if (typeof(Component).IsAssignableFrom(f.FieldType))
+                {
+                    GameObject node = Ui(component.transform, f.Name);
+                    f.SetValue(component, node.GetComponent(f.FieldType) ?? node.AddComponent(f.FieldType));
+                }
+            }
+        return component;
+    }
+
+    // ---- building blocks ----
+
+    public static GameObject Inactive(string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        foreach (Type t in components)
+            go.AddComponent(t);
+        return go;
+    }
+
+    public static GameObject Child(Transform parent, string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        foreach (Type t in components)
+            go.AddComponent(t);
+        return go;
+    }
+
+    /// <summary>A prefab template under construction: inactive, so nothing on it wakes.</summary>
+    public static GameObject Prefab(string name, params Type[] components) => Inactive(name, components);
+
+    private static readonly FieldInfo isAsset = typeof(GameObject).GetField("isAsset", BindingFlags.Instance | BindingFlags.NonPublic);
+
+    /// <summary>Makes the template an asset as a loaded prefab is: active, yet never in the world.</summary>
+    public static GameObject Seal(GameObject prefab)
+    {
+        foreach (Transform t in prefab.GetComponentsInChildren<Transform>(true))
+            isAsset.SetValue(t.gameObject, true);
+        prefab.SetActive(true);
+        return prefab;
+    }
+
+    private static readonly Dictionary<Type, object> art = new Dictionary<Type, object>();
+
+    /// <summary>
+    /// Blank art for a data asset: every unset sprite, clip, controller, material, curve, nested data asset
+    /// and array of those gets a placeholder (arrays hold four, enough for every team/state index the code uses).
+    /// </summary>
+    public static T Fill<T>(T asset, int depth = 0) where T : class
+    {
+        for (Type t = asset.GetType(); t != null && t != typeof(ScriptableObject) && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsInitOnly || f.GetValue(asset) is object value && !(value is Array a && !a.GetType().GetElementType().IsValueType && System.Linq.Enumerable.All(System.Linq.Enumerable.Cast<object>(a), e => e == null)))
+                    continue;
+                Type ft = f.FieldType;
+                if (asset is Component && (ft == typeof(GameObject) || ft == typeof(GameObject[])))
+                    continue;
+                if (asset is Component owner && typeof(Component).IsAssignableFrom(ft) && ft.Namespace == "UnityEngine" && Object_.IsSerialized(f))
+                {
+                    GameObject part = Child(owner.transform, f.Name);
+                    f.SetValue(asset, ft == typeof(Transform) ? part.transform : part.AddComponent(ft));
+                    continue;
+                }
+                if (ft.IsArray && Placeholder(ft.GetElementType(), depth) is object item)
+                {
+                    Array array = Array.CreateInstance(ft.GetElementType(), 6);
+                    for (int i = 0; i < 6; i++)
+                        array.SetValue(i == 0 ? item : Placeholder(ft.GetElementType(), depth), i);
+                    f.SetValue(asset, array);
+                }
+                else if (Placeholder(ft, depth) is object single)
+                    f.SetValue(asset, single);
+            }
+        return asset;
+    }
+
+    private static class Object_
+    {
+        public static bool IsSerialized(FieldInfo f) => !f.IsStatic && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+    }
+
+    private static object Placeholder(Type type, int depth)
+    {
+        if (type == typeof(Sprite))
+            return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        if (type == typeof(AudioClip))
+            return AudioClip.Create("clip", 100, 1, 44100, false);
+        if (type == typeof(RuntimeAnimatorController))
+            return new RuntimeAnimatorController();
+        if (type == typeof(Material))
+            return new Material((Shader)null);
+        if (type == typeof(AnimationCurve))
+            return AnimationCurve.Linear(0, 0, 1, 1);
+        if (type == typeof(GameObject))
+            return Seal(Art("Art"));
+        if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && depth < 3)
+            return Fill(ScriptableObject.CreateInstance(type), depth + 1);
+        return null;
+    }
+
+    private static void SceneManager_SetBuild(int index)
+    {
+        var names = new List<string> { "StartLogo", "MainMenu", "Intro" };
+        while (names.Count <= index)
+            names.Add("Battle " + names.Count);
+        UnityEngine.SceneManagement.SceneManager.SetBuildScenes(names.ToArray());
+        UnityEngine.SceneManagement.SceneManager.LoadScene(index);
+        Engine.Tick(0f);
+    }
+
+    public static void Set(object target, string field, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+}
