@@ -193,4 +193,54 @@ public class ScriptedLevelTests : World
         Assert.Equal(("2", 1), (alive.text, byPlayer));
         Assert.True(target.GetComponent<Animator>().GetBool("Dead"));
     }
+
+    [Fact]
+    public void DefenceMissionIsWonBySurvivingItsTimer()
+    {
+        BattleScene battle = BattleScene.Build();
+        DefenceLevel defence = BattleScene.Child(battle.Root.transform, "Defence", typeof(DefenceLevel)).GetComponent<DefenceLevel>();
+        Set(defence, "timeBeforeInvasion", 1f);
+        Set(defence, "invasionDuration", 2f);
+        Set(defence, "lastDialogWaitTime", 0.5f);
+        int started = 0;
+        defence.OnInvasionStart.AddListener(() => started++);
+        battle.Start();
+        Frames(3);
+        // The camera stops 20 short of the level end (60), and the enemy base is hidden.
+        Assert.Equal(40f, battle.MoveCamera.CameraEndMoveRight);
+        Assert.False(SoldiersBase.team2.gameObject.activeSelf);
+
+        Frames(65);
+        Assert.Equal(1, started);
+        Assert.False(LevelSettings.instance.GameEnded);
+        Frames(60 * 4);
+        Assert.True(LevelSettings.instance.GameEnded);
+        Assert.True(LevelSettings.instance.Team1Win);
+    }
+
+    [Fact]
+    public void TrainingSendsTheFrenchSquadAfterTheRussianOfficerSpeaks()
+    {
+        BattleScene battle = BattleScene.Build();
+        Training_6a training = BattleScene.Child(battle.Root.transform, "Training", typeof(Training_6a)).GetComponent<Training_6a>();
+        Set(training, "timeBeforeStart", 1f);
+        Set(training, "timeForFrenchSquadSpawn", 1f);
+        Set(training, "russianOfficerDialog", Line("Stand your ground"));
+        battle.Start();
+        Frames(3);
+        int squads = FindObjects();
+
+        Frames(60);
+        Assert.True(DialogSystem.instance.InDialog);
+        Assert.Equal(squads, FindObjects());
+        for (int i = 0; i < 10 && DialogSystem.instance.InDialog; i++)
+        {
+            DialogSystem.instance.OnClick();
+            Frames(30);
+        }
+        Frames(70);
+        Assert.Equal(squads + 1, FindObjects());
+    }
+
+    private static int FindObjects() => UnityEngine.Object.FindObjectsOfType<SquadScript>().Length;
 }

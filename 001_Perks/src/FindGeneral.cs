@@ -11,7 +11,7 @@ public abstract class FindGeneral : MonoBehaviour
     private void OnTriggerEnter2D(Collider2D col)
     {
         // The General component must be on the collider's own object, as Ground expects too.
-        if (col.GetComponent<MainMenu.General>() != null)
+        if (!generalFound && col.GetComponent<MainMenu.General>() != null)
         {
             generalFound = true;
             OnGeneralEnter();

@@ -74,7 +74,7 @@ namespace Perks
                     case PerkType.DecreaseFieldCanonReloadTime:
                         return new DecreaseFieldCanonReloadTime(5);
                     case PerkType.DecreaseSmallFieldCanonReloadTime:
-                        return new DecreaseFarCanonReloadTime(3);
+                        return new DecreaseFieldCanonReloadTime(3);
                     case PerkType.IncreaseFieldCanonSpeed:
                         return new IncreaseFieldCanonSpeed();
                     case PerkType.EngineersHiding:
