@@ -74,6 +74,7 @@ public class BattleScene
         b.Enviorment = Fill(ScriptableObject.CreateInstance<EnviormentManagerSO>());
         b.Units.StandartPrice.ultraPrices = new UltraPrice[0];
         EnviormentPrefabs(b.Enviorment);
+        InfantryPrefabs(b.Units);
 
         b.Root = Inactive("Level");
         Transform root = b.Root.transform;
@@ -114,9 +115,17 @@ public class BattleScene
 
         b.CanvasObject = BuildCanvas(root);
         Wire(Child(b.CanvasObject.transform, "Money And Wood", typeof(MoneyAndWoodUI)).GetComponent<MoneyAndWoodUI>());
-        Wire(Child(b.CanvasObject.transform, "Squad Info", typeof(RectTransform), typeof(SquadInformationUI)).GetComponent<SquadInformationUI>());
+        SquadInfoIcons(Wire(Child(b.CanvasObject.transform, "Squad Info", typeof(RectTransform), typeof(SquadInformationUI)).GetComponent<SquadInformationUI>()));
         Child(root, "Back Canons", typeof(CreateBackCanons));
         b.Canvas = b.CanvasObject.GetComponent<CanvasManager>();
+        // The hire buttons call ButtonAction as the scene's listeners do; the level's button set.
+        ButtonAction buttons = b.CanvasObject.AddComponent<ButtonAction>();
+        Transform hire = b.CanvasObject.transform.Find("Soldiers");
+        hire.GetChild(0).GetComponent<Button>().onClick.AddListener(buttons.OnPvtAdd);
+        hire.GetChild(1).GetComponent<Button>().onClick.AddListener(buttons.OnSniperAdd);
+        hire.GetChild(2).GetComponent<Button>().onClick.AddListener(buttons.OnGrenadierAdd);
+        hire.GetChild(3).GetComponent<Button>().onClick.AddListener(buttons.OnShotgunAdd);
+        b.Root.AddComponent<AviableSoldiers>();
         return b;
     }
 
@@ -127,14 +136,17 @@ public class BattleScene
         Root.SetActive(true);
     }
 
-    /// <summary>A tap on the field at a world point: touch down for one frame, then up.</summary>
+    /// <summary>A tap on the field at a world point: touch down, held still for a frame (as a finger's tap is), then up.</summary>
     public void Tap(Vector2 world)
     {
         Vector2 screen = Camera.GetComponent<Camera>().WorldToScreenPoint(world);
         Input.SetTouches(new Touch { position = screen, phase = TouchPhase.Began });
         Engine.Tick(1f / 60f);
+        Input.SetTouches(new Touch { position = screen, phase = TouchPhase.Stationary });
+        Engine.Tick(1f / 60f);
         Input.SetTouches(new Touch { position = screen, phase = TouchPhase.Ended });
         Engine.Tick(1f / 60f);
+        Input.SetTouches();
     }
 
     // ---- the army the level data gives both teams ----
@@ -167,6 +179,8 @@ public class BattleScene
                 Set(info, "reloadTimeWithoutOfficer", new Vector2(3f, 4f));
                 Set(info, "reloadTimeWithOfficer", new Vector2(2f, 3f));
                 Set(info, "timeBetweenShots", new Vector2(0.1f, 0.3f));
+                Set(info.AllInfo, "priceMoney", 50);
+                Set(info.AllInfo, "priceWood", 10);
                 squads[i] = info;
             }
             Set(army, "squads", squads);
@@ -212,12 +226,56 @@ public class BattleScene
         env.fireDamagePrefab = Seal(Art("Fire Damage", typeof(FireDamage))).GetComponent<FireDamage>();
     }
 
-    /// <summary>A blank art prefab: a renderer, animators and child sprite parts (each with three pieces when more than six), plus the given components.</summary>
+    // ---- infantry: soldier and squad templates as GameManagerSO and Pool hand them out ----
+
+    private static void InfantryPrefabs(GameManagerSO units)
+    {
+        units.PvtPrefab = units.SniperPrefab = units.GrenadierPrefab = Soldier("Pvt", typeof(PvtSoldier));
+        units.ShotgunnerPrefab = Soldier("Shotgunner", typeof(Shotgunner));
+        units.OfficerPrefab = Soldier("Officer", typeof(Officer));
+        units.FlagManPrefab = Soldier("Flag Man", typeof(FlagMan));
+        units.FleitManPrefab = Soldier("Fleit Man", typeof(FleitMan));
+        units.PvtSquadPrefab = Squad("Line Squad", typeof(SquadScript), InfantrySquadType.LineInfantry);
+        units.SniperSquadPrefab = Squad("Sniper Squad", typeof(SquadScript), InfantrySquadType.Snipers);
+        units.GrenadierSquadPrefab = Squad("Grenadier Squad", typeof(SquadScript), InfantrySquadType.Grenadiers);
+        units.ShotgunSquadPrefab = Squad("Shotgun Squad", typeof(SquadScript), InfantrySquadType.Shotgun);
+        GameObject engineers = Prefab("Engineers", typeof(SquadEngineer)); // no engineers hired: the hub counts them
+        Set(engineers.GetComponent<SquadEngineer>(), "engineers", new List<Engineer>());
+        Child(engineers.transform, "Wood Finder", typeof(FindRecources));
+        units.EngineerSquadPrefab = Seal(engineers);
+    }
+
+    /// <summary>A squad soldier template: sprite, animators, body, a hit collider child, its own bayonet check and a cover zone child.</summary>
+    public static GameObject Soldier(string name, Type soldierType)
+    {
+        GameObject soldier = Prefab(name, typeof(SpriteRenderer), typeof(Animator), typeof(SpriteAnimator), typeof(Rigidbody2D));
+        Child(soldier.transform, "Cover Zone", typeof(BoxCollider2D), typeof(CoverManagerRifleman));
+        Collider2D hit = Child(soldier.transform, "Hit", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+        Set(soldier.AddComponent(soldierType), "hitCollider", hit);
+        Fill(soldier.GetComponent(soldierType));
+        soldier.AddComponent<BayonetFightSquad>();
+        return Seal(soldier);
+    }
+
+    /// <summary>A squad template: the squad script, its range-of-shoot zone as first child and a click marker.</summary>
+    public static GameObject Squad(string name, Type squadType, InfantrySquadType spawnType)
+    {
+        GameObject squad = Prefab(name);
+        Child(squad.transform, "Range Of Shoot", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(SquadRangeOfShootScript));
+        GameObject marker = Child(squad.transform, "Click Position", typeof(SpriteRenderer));
+        SquadScript script = (SquadScript)Fill(squad.AddComponent(squadType));
+        script.squadSpawnType = spawnType;
+        script.SquadClickPosition = marker;
+        return Seal(squad);
+    }
+
+    /// <summary>A blank art prefab: a renderer, animators (the sprite one with blank clips) and child sprite parts (each with three pieces when more than six), plus the given components.</summary>
     public static GameObject Art(string name, params Type[] components) => Art(name, 6, components);
 
     public static GameObject Art(string name, int parts, params Type[] components)
     {
         GameObject art = Prefab(name, typeof(SpriteRenderer), typeof(Animator), typeof(SpriteAnimator));
+        Set(art.GetComponent<SpriteAnimator>(), "controller", SoldierClips());
         for (int i = 0; i < parts; i++)
         {
             GameObject part = Child(art.transform, name + " part " + i, typeof(SpriteRenderer), typeof(Animator));
@@ -264,6 +322,31 @@ public class BattleScene
             for (int i = 0; i < widths[0]; i++)
                 Ui(node.transform, name + " " + i, widths[1..]);
         return node;
+    }
+
+    /// <summary>The selected-squad panel's icon per squad type and its row of icons for a mixed selection.</summary>
+    private static void SquadInfoIcons(SquadInformationUI info)
+    {
+        Type iconType = typeof(SquadInformationUI).GetNestedType("IconInfo", BindingFlags.NonPublic);
+        Type rowType = typeof(SquadInformationUI).GetNestedType("MultipleSquadIconInfo", BindingFlags.NonPublic);
+        Array icons = Array.CreateInstance(iconType, Enum.GetValues(typeof(SquadInfo.SquadType)).Length - 1);
+        for (int i = 0; i < icons.Length; i++)
+        {
+            object icon = Activator.CreateInstance(iconType, true);
+            Set(icon, "type", (SquadInfo.SquadType)i);
+            Set(icon, "sprite", Placeholder(typeof(Sprite), 0));
+            icons.SetValue(icon, i);
+        }
+        Array row = Array.CreateInstance(rowType, icons.Length);
+        for (int i = 0; i < row.Length; i++)
+        {
+            object item = Activator.CreateInstance(rowType, true);
+            Set(item, "icon", Ui(info.transform, "Icon " + i).GetComponent<Image>());
+            Set(item, "countText", Ui(info.transform, "Count " + i).GetComponent<Text>());
+            row.SetValue(item, i);
+        }
+        Set(info, "multipleIconsInfo", icons);
+        Set(info, "multipleIcons", row);
     }
 
     /// <summary>Each unset UI control or object field of a HUD component gets its own child control.</summary>
@@ -369,6 +452,8 @@ public class BattleScene
             return new RuntimeAnimatorController();
         if (type == typeof(Material))
             return new Material((Shader)null);
+        if (type == typeof(SpriteAnimatorController))
+            return SoldierClips();
         if (type == typeof(AnimationCurve))
             return AnimationCurve.Linear(0, 0, 1, 1);
         if (type == typeof(GameObject))
@@ -376,6 +461,23 @@ public class BattleScene
         if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && depth < 3)
             return Fill(ScriptableObject.CreateInstance(type), depth + 1);
         return null;
+    }
+
+    private static readonly string[] soldierClips = { "Idle", "Idle_Stand", "Idle_Sit", "Run", "Rush", "Aim_Stand", "Aim_Sit",
+        "Aim_Start", "Aim_Start_NonLine", "Aim_End", "Aim_End_NonLine", "Shoot_Sit", "Shoot_Stand", "Reload_Stand_Start", "Reload_Stand_End",
+        "Reload_Sit_Start", "Reload_Sit_End", "From_Run_To_Rush", "Throw_Wait", "Throw_Grenade",
+        "Dead_0", "Dead_1", "Dead_2", "Dead_3", "Bayonet_0", "Bayonet_1", "Bayonet_2", "Shoot", "Hit" };
+
+    /// <summary>A sprite animator controller with every clip a soldier plays, one blank frame each; the held poses (first seven) loop.</summary>
+    public static SpriteAnimatorController SoldierClips()
+    {
+        SpriteAnimatorController controller = ScriptableObject.CreateInstance<SpriteAnimatorController>();
+        Sprite frame = (Sprite)Placeholder(typeof(Sprite), 0);
+        var clips = new SpriteAnimation[soldierClips.Length];
+        for (int i = 0; i < clips.Length; i++)
+            clips[i] = new SpriteAnimation(soldierClips[i], new[] { frame }, SpriteAnimation.FrameRateType.Constant, 0.1f, null, false, null, i < 7, false, null);
+        Set(controller, "animations", clips);
+        return controller;
     }
 
     private static void SceneManager_SetBuild(int index)

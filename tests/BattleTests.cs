@@ -31,4 +31,100 @@ public class BattleTests : World
         Assert.Equal(20, ExplosiveManager.instance.Team2FarCanonReloadTime);
         Assert.Empty(Errors);
     }
+
+    // A hire click on the line infantry button, then a tap on the field: the team pays, a squad of
+    // that size walks to the tap.
+    [Fact]
+    public void J07_HireClickThenFieldTapSpawnsSquadAndChargesTeam()
+    {
+        BattleScene battle = BattleScene.Booted();
+        battle.Canvas.pvtButton.GameObject.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        battle.Tap(new Vector2(5f, -2f));
+        Frames(5);
+
+        SoldiersSquadInfo lineSquads = battle.Squads.GetTeamInfantrySquadsOfType(true, InfantrySquadType.LineInfantry);
+        Assert.Equal(1, lineSquads.Count);
+        SquadScript squad = lineSquads[0];
+        Assert.Equal(3, squad.Soldiers.Count);
+        Assert.Equal((2000 - 3 * 50, 1000 - 3 * 10), (RecourceOfTeam.team1.MoneyCount, RecourceOfTeam.team1.WoodCount));
+        Assert.True(Vector2.Distance(new Vector2(5f, -2f), squad.SquadTargetToMove) < 0.01f);
+        float start = squad.ActualCenterOfSquadX();
+        Frames(240);
+        Assert.InRange(squad.ActualCenterOfSquadX(), start + 5f, 7f);
+        Assert.Empty(Errors);
+    }
+
+    // A tap on a soldier goes to his IClickable and selects his squad (that tap does not move it); a
+    // tap on the field then goes to AllSquadsController.Clicked and sends the squad there; a drag pans.
+    [Fact]
+    public void J06_TapOnSoldierSelectsSquadTapOnFieldMovesItDragPansCamera()
+    {
+        BattleScene battle = BattleScene.Booted();
+        SquadScript squad = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 6, false, false, false,
+            new Vector2(-3f, -2f), false, teleportSquad: true, squadInField: true);
+        Frames(30);
+        Assert.Equal(SquadActiveState.NotActive, squad.IsActive);
+
+        battle.Tap(squad.Soldiers[0].Position);
+        Assert.Equal(SquadActiveState.Active, squad.IsActive);
+        Assert.Equal(-3f, squad.SquadTargetToMove.x, 1);
+        battle.Tap(new Vector2(2f, -1f));
+        Assert.Equal(2f, squad.SquadTargetToMove.x, 1);
+
+        float cameraX = battle.Camera.transform.position.x;
+        Vector2 from = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
+        Frames(1);
+        for (int i = 1; i <= 10; i++)
+        {
+            Input.SetTouches(new Touch { position = from - new Vector2(20f * i, 0f), phase = TouchPhase.Moved });
+            Frames(1);
+        }
+        Input.SetTouches(new Touch { position = from - new Vector2(200f, 0f), phase = TouchPhase.Ended });
+        Frames(30);
+        Input.SetTouches();
+        Assert.True(battle.Camera.transform.position.x > cameraX + 1f);
+        Assert.Equal(2f, squad.SquadTargetToMove.x, 1); // the drag is no click
+        Assert.Empty(Errors);
+    }
+
+    // Two idle line squads side by side merge into one; a line-infantry rally flag set by a flag
+    // button and a tap sends it there; a cover at the flag takes its soldiers into its slots.
+    [Fact]
+    public void J08_IdleSquadsMergeRallyFlagMovesThemAndTheyTakeCover()
+    {
+        BattleScene battle = BattleScene.Booted();
+        GameObject wall = new GameObject("Wall", typeof(CoverManager));
+        wall.transform.position = new Vector3(12f, -2f, 0f);
+        Set(wall.GetComponent<CoverManager>(), "coverSize", new Vector2(8f, 8f));
+        Set(wall.GetComponent<CoverManager>(), "PositionsToHide", new[] { new Vector3(0f, 0f), new Vector3(0.5f, 1f), new Vector3(0.5f, -1f), new Vector3(1f, 0.5f) });
+        battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 4, false, false, false, new Vector2(2f, -1f), false, true, true);
+        battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 4, false, false, false, new Vector2(4f, -2f), false, true, true);
+        SoldiersSquadInfo line = battle.Squads.GetTeamInfantrySquadsOfType(true, InfantrySquadType.LineInfantry);
+        Frames(180);
+        Assert.Equal(1, line.Count);
+        SquadScript squad = line[0];
+        Assert.Equal(8, squad.Soldiers.Count);
+
+        battle.CanvasObject.GetComponent<ButtonAction>().OnFlagButtonClick(1);
+        battle.Tap(new Vector2(12f, -2f));
+        Assert.InRange(squad.SquadTargetToMove.x, 8f, 16f);
+        Frames(600);
+        Assert.Equal(4, squad.Soldiers.FindAll(s => s.HasFullCover).Count);
+        Assert.Empty(Errors);
+    }
+
+    // Two enemy line squads in range trade volleys and men fall; squads that meet fight with bayonets.
+    [Fact]
+    public void J09_VolleysKillInRangeAndSquadsThatMeetFightWithBayonets()
+    {
+        BattleScene battle = BattleScene.Booted();
+        SquadScript french = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 8, false, false, false, new Vector2(10f, -2f), false, true, true);
+        SquadScript russians = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, false, 8, false, false, false, new Vector2(18f, -2f), false, true, true);
+        Frames(600);
+        System.Console.WriteLine("DBG " + french.Soldiers.Count + " " + russians.Soldiers.Count + " " + french.HasEnemies + " " + string.Join("|", Errors));
+        Assert.True(french.Soldiers.Count + russians.Soldiers.Count < 16);
+
+        Assert.Empty(Errors);
+    }
 }

@@ -56,4 +56,51 @@ public class LevelLookTests : World
         }
         Assert.True(wraps >= 6);
     }
+    [Fact]
+    public void J23_HillsLineTheLevelInTwoLayersAndATreeFadesWhileAnEngineerStandsBehindIt()
+    {
+        BattleScene battle = BattleScene.Build();
+        EngineersTests.EngineerPrefabs(battle.Units);
+        battle.Level.backgroundCreateType = BackGrondCreateType.Dinamic;
+        HillsSO hillsSO = BattleScene.Fill(ScriptableObject.CreateInstance<HillsSO>());
+        hillsSO.HillPrefab = BattleScene.Seal(BattleScene.Prefab("Hill", typeof(SpriteRenderer)));
+        GameObject hills = BattleScene.Child(battle.Root.transform, "Hills", typeof(BackGroundHills));
+        BattleScene.Child(hills.transform, "Near");
+        BattleScene.Child(hills.transform, "Far");
+        BackGroundHills look = hills.GetComponent<BackGroundHills>();
+        Set(look, "manager", hillsSO);
+        Set(look, "MinSortinOrder", -100);
+        Set(look, "MaxSortingOrder", -200);
+        Set(look, "MinDistBetwX", 4f);
+        Set(look, "MaxDistBetwX", 8f);
+        Set(look, "MinColor", 0.5f);
+        Set(look, "MaxColor", 0.9f);
+        battle.Start();
+        Frames(3);
+
+        // Hills from the start to the level's end (80), the lower-drawn half on the far layer the camera pans slower.
+        Transform near = hills.transform.GetChild(0), far = hills.transform.GetChild(1);
+        Assert.Same(near, battle.MoveCamera.NearNear);
+        SpriteRenderer[] all = hills.GetComponentsInChildren<SpriteRenderer>();
+        Assert.InRange(all.Length, 80 / 8, 80 / 4 + 1);
+        Assert.All(all, h => Assert.InRange(h.transform.position.x, -1f, 81f)); // the layers pan a little with the camera
+        Assert.All(far.GetComponentsInChildren<SpriteRenderer>(), h => Assert.True(h.sortingOrder < -150));
+        Assert.All(near.GetComponentsInChildren<SpriteRenderer>(), h => Assert.True(h.sortingOrder >= -150));
+        Assert.True(near.childCount > 0 && far.childCount > 0);
+
+        // A tree whose crown covers an engineer turns see-through over a second, and back once he has gone.
+        battle.Squads.CreateEngineers(true, 1);
+        for (int k = 0; k < 10; k++) { Frames(30); System.Console.WriteLine("POS " + SquadEngineer.team1.Engineers[0].transform.position); }
+        Engineer engineer = SquadEngineer.team1.Engineers[0];
+        GameObject tree = BattleScene.Inactive("Tree", typeof(SpriteRenderer), typeof(TreeFadeCover));
+        tree.transform.position = (Vector2)engineer.transform.position - new Vector2(0f, 2.1f);
+        tree.SetActive(true);
+        Frames(90);
+        System.Console.WriteLine("ENG " + engineer.transform.position + " " + engineer.transform.localPosition + " " + engineer.transform.parent.position + " " + Get<bool>(tree.GetComponent<TreeFadeCover>(), "hasSoldierBehind") + " " + TreeFadeManager.instance + " " + string.Join(",", Errors));
+        Assert.Equal(0.6f, tree.GetComponent<SpriteRenderer>().color.a, 3);
+        engineer.transform.position += new Vector3(0f, 5f);
+        Frames(90);
+        Assert.Equal(1f, tree.GetComponent<SpriteRenderer>().color.a, 3);
+        Assert.Empty(Errors);
+    }
 }

@@ -2,23 +2,21 @@ using Mirror;
 using UnityEngine;
 using Xunit;
 
-// J40: multiplayer sync of squads and synced objects, through SquadMultplayerInfo, the level's MultiplayerObjectManager,
-// pooled traps and MultiplayerPlayer in host mode in one process.
+// J40: multiplayer sync of squads, synced objects and engineers, through SquadMultplayerInfo, the level's
+// MultiplayerObjectManager, pooled traps, MultiplayerPlayer in host mode in one process, and MultiplayerEngineerSynchronizer.
 public class MultiplayerSyncTests : World
 {
     /// <summary>The trap prefab as the level's environment data holds it: sprite, animator, trap, kill zone child.</summary>
     public static void TrapPrefabs(EnviormentManagerSO env)
     {
         GameObject trap = BattleScene.Prefab("Trap", typeof(SpriteRenderer), typeof(Animator), typeof(Trap));
-        BoxCollider2D zone = BattleScene.Child(trap.transform, "Kill Zone", typeof(BoxCollider2D), typeof(TrapKillZone)).GetComponent<BoxCollider2D>();
-        zone.isTrigger = true;
-        zone.size = new Vector2(1f, 0.6f);
+        BattleScene.Child(trap.transform, "Kill Zone", typeof(BoxCollider2D), typeof(TrapKillZone)).GetComponent<BoxCollider2D>().isTrigger = true;
         env.TrapPrefab = BattleScene.Seal(trap);
         env.DestroyedTrap = BattleScene.Seal(BattleScene.Prefab("Destroyed Trap", typeof(SpriteRenderer)));
     }
 
     [Fact]
-    public void ASquadsIdentityTravelsInAUshortAndARemoteTrapChangeReachesTheSameTrap()
+    public void ASquadsIdentityTravelsInAUshortAndRemoteTrapAndEngineerChangesReachTheSameObjects()
     {
         SquadMultplayerInfo squad = new SquadMultplayerInfo(false, SquadInfo.SquadType.Canon, 200);
         SquadMultplayerInfo back = SquadMultplayerInfo.Decompress(squad.Compessed);
@@ -26,6 +24,7 @@ public class MultiplayerSyncTests : World
 
         BattleScene battle = BattleScene.Build();
         TrapPrefabs(battle.Enviorment);
+        EngineersTests.EngineerPrefabs(battle.Units);
         battle.Start();
         Frames(3);
         Pool.instance.CreateTrap(new Vector3(-2f, 0f), "Team2");
@@ -49,5 +48,23 @@ public class MultiplayerSyncTests : World
         Assert.Null(traps.GetObjectByIdOfType(far.MultiplayerId));
         Assert.False(far.gameObject.activeSelf);
         Assert.True(near.gameObject.activeSelf);
+
+        // The other player's engineer, carrying 3 logs, set off for a tree 5 away: the same engineer here takes the
+        // load and that tree, and walks at the speed that brings it there together with the remote one.
+        GameObject treeObject = BattleScene.Inactive("Tree", typeof(SpriteRenderer), typeof(Recource), typeof(TreeDestroy));
+        treeObject.transform.position = new Vector3(-8f, 0f);
+        treeObject.SetActive(true);
+        battle.Squads.CreateEngineers(true, 1);
+        Frames(2);
+        Engineer engineer = SquadEngineer.team1.Engineers[0];
+        ushort treeId = treeObject.GetComponent<RecourceDestroy>().MultiplayerId;
+        var engineers = new MultiplayerEngineerSynchronizer(SquadEngineer.team1, SquadEngineer.team2);
+        engineers.UpdateEngineerRecource(BitCompressor.CompressRecourceInBagAndTeam(3, false), engineer.MultiplayerId, treeId, 5f);
+        Assert.Equal(0, engineer.RecourceInBag);
+        engineers.UpdateEngineerRecource(BitCompressor.CompressRecourceInBagAndTeam(3, true), engineer.MultiplayerId, treeId, 5f);
+        Assert.Equal(3, engineer.RecourceInBag);
+        Assert.True(engineer.MyAnimator.GetBool("Wood"));
+        Assert.InRange(engineer.TargetToMove.x, -9f, -7f);
+        Assert.Equal(2f * Vector2.Distance(engineer.Position, engineer.TargetToMove) / 5f, Get<float>(engineer, "speed"), 3);
     }
 }

@@ -5,8 +5,8 @@ namespace UnityEngine
     {
         private float? aspectValue;
 
-        public bool orthographic { get; set; } = true;
-        public float orthographicSize { get; set; } = 5f;
+        [field: SerializeField] public bool orthographic { get; set; } = true;
+        [field: SerializeField] public float orthographicSize { get; set; } = 5f;
 
         public float aspect
         {

@@ -12,10 +12,10 @@ namespace UnityEngine
 
     public partial class Rigidbody2D : Component
     {
-        public RigidbodyType2D bodyType { get; set; }
+        [field: SerializeField] public RigidbodyType2D bodyType { get; set; }
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        public bool simulated { get; set; } = true;
-        public float gravityScale { get; set; } = 1f;
+        [field: SerializeField] public bool simulated { get; set; } = true;
+        [field: SerializeField] public float gravityScale { get; set; } = 1f;
         public Vector2 velocity { get; set; }
 
         public Vector2 position
@@ -29,8 +29,8 @@ namespace UnityEngine
 
     public partial class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
+        [field: SerializeField] public bool isTrigger { get; set; }
+        [field: SerializeField] public Vector2 offset { get; set; }
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
@@ -63,7 +63,7 @@ namespace UnityEngine
 
     public partial class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = new Vector2(1f, 1f);
+        [field: SerializeField] public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
         internal override Shape WorldShape()
         {
@@ -74,7 +74,7 @@ namespace UnityEngine
 
     public partial class CircleCollider2D : Collider2D
     {
-        public float radius { get; set; } = 0.5f;
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
 
         internal override Shape WorldShape()
         {
@@ -85,7 +85,7 @@ namespace UnityEngine
 
     public partial class PolygonCollider2D : Collider2D
     {
-        public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
+        [field: SerializeField] public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
 
         internal override Shape WorldShape()
         {
@@ -98,7 +98,7 @@ namespace UnityEngine
 
     public partial class EdgeCollider2D : Collider2D
     {
-        public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
+        [field: SerializeField] public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
 
         internal override Shape WorldShape()
         {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J13: explosion kill zones hurt what stands inside them and nothing outside.</summary>
-// WAITS: Killable (issue 4) and MoveCamera's file coming into the build.
 public class KillZoneTests : World
 {
     // A team's standing flag as a level holds it: pole with renderer, animated cloth, one hit part
@@ -36,7 +35,7 @@ public class KillZoneTests : World
     }
 
     [Fact]
-    public void AnExplosionHurtsTheEnemyInsideItsZoneAndNotTheOneOutside()
+    public void J13_AnExplosionHurtsTheEnemyInsideItsZoneAndNotTheOneOutside()
     {
         KillZone zone = Zone();
         SurroundedFlag inside = Flag(1f), outside = Flag(6f);

@@ -1,0 +1,289 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// J15 engineers gather wood and build; J16 traps and spike fields kill entering enemies and wear out.
+public class EngineersTests : World
+{
+    /// <summary>
+    /// The engineer squad prefab the level's unit data holds: the squad with its wood finder child, and its
+    /// engineer (sprite, animator, body; a bayonet zone, a hit box and the delivery trigger as children).
+    /// </summary>
+    public static void EngineerPrefabs(GameManagerSO units, int maxRecourceInBag = 5, bool delivers = true)
+    {
+        GameObject engineer = BattleScene.Prefab("Engineer", typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(Engineer));
+        engineer.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0f));
+        BattleScene.Child(engineer.transform, "Bayonet", typeof(BayonetFight));
+        BattleScene.Child(engineer.transform, "Hit", typeof(BoxCollider2D));
+        if (delivers)
+            BattleScene.Child(engineer.transform, "Deliver", typeof(BoxCollider2D), typeof(DeliverRecource)).GetComponent<BoxCollider2D>().isTrigger = true;
+        BattleScene.Seal(engineer);
+
+        GameObject squad = BattleScene.Prefab("Engineers", typeof(SquadEngineer));
+        BattleScene.Set(squad.GetComponent<SquadEngineer>(), "EngineerPrefab", engineer);
+        BattleScene.Set(squad.GetComponent<SquadEngineer>(), "engineers", new List<Engineer>());
+        BattleScene.Set(squad.GetComponent<SquadEngineer>(), "maxRecourceInBag", maxRecourceInBag);
+        BattleScene.Child(squad.transform, "Wood Finder", typeof(FindRecources));
+        units.EngineerSquadPrefab = BattleScene.Seal(squad);
+    }
+
+    /// <summary>The team 1 zone around its base (x -20..-12): engineers entering it unload their wood.</summary>
+    private static void TeamZone(BattleScene battle)
+    {
+        GameObject zone = BattleScene.Child(battle.Root.transform, "Team Zone", typeof(BoxCollider2D));
+        zone.tag = "TeamZone";
+        zone.transform.position = new Vector3(-16f, -2f);
+        zone.GetComponent<BoxCollider2D>().size = new Vector2(8f, 12f);
+        zone.GetComponent<BoxCollider2D>().isTrigger = true;
+    }
+
+    /// <summary>The sandbag wall prefabs of the environment data: the group, its unbuilt ghosts and the built bags.</summary>
+    private static void SandbagPrefabs(EnviormentManagerSO env)
+    {
+        env.SandbagsGroup = BattleScene.Seal(BattleScene.Prefab("Sandbags", typeof(SandbagsGroup)));
+        env.UncreatedSandbagsFront = BattleScene.Seal(BattleScene.Prefab("Front Ghost", typeof(SpriteRenderer)));
+        GameObject side = BattleScene.Prefab("Side Ghost");
+        BattleScene.Child(side.transform, "Top", typeof(SpriteRenderer));
+        BattleScene.Child(side.transform, "Bottom", typeof(SpriteRenderer));
+        env.UncreatedSandbagsSide = BattleScene.Seal(side);
+        env.SandbagsFront = BattleScene.Seal(BattleScene.Prefab("Front Bag", typeof(SpriteRenderer)));
+        env.SandbagsSide = BattleScene.Seal(BattleScene.Prefab("Side Bag", typeof(SpriteRenderer)));
+    }
+
+    private static Recource Tree(Vector3 position, int wood)
+    {
+        GameObject tree = BattleScene.Inactive("Tree", typeof(SpriteRenderer), typeof(Recource), typeof(TreeDestroy));
+        tree.transform.position = position;
+        tree.GetComponent<Recource>().RandomRecCount = new Vector2Int(wood, wood + 1);
+        tree.SetActive(true);
+        return tree.GetComponent<Recource>();
+    }
+
+    [Fact]
+    public void EngineersBuildAQueuedSandbagWallAndBringWoodFromATreeToBase()
+    {
+        BattleScene battle = BattleScene.Build();
+        EngineerPrefabs(battle.Units);
+        SandbagPrefabs(battle.Enviorment);
+        TeamZone(battle);
+        battle.Start();
+        Frames(3);
+        Recource tree = Tree(new Vector3(-9f, 0f), 30);
+        int wood = battle.Level.GetTeamManager(true).WoodCount;
+
+        // A sandbag wall queued as BuildingManager places one; closing the building menu sends engineers to it.
+        BuildingManager build = BuildingManager.team1;
+        GameObject wall = Object.Instantiate(battle.Enviorment.SandbagsGroup, build.transform);
+        wall.GetComponent<SandbagsGroup>().SetProperties(1, new Vector3(-10f, -2f), 0);
+        build.AddObjectToBuild(wall.GetComponent<IBuildable>());
+        battle.Squads.CreateEngineers(true, 2);
+        Frames(1);
+        SquadEngineer.team1.BuildCovers();
+
+        // One of the two builds the wall bag by bag, then goes for wood: cuts the tree, carries it to base.
+        for (int i = 0; i < 45 && battle.Level.GetTeamManager(true).WoodCount == wood; i++)
+            Frames(20, 0.05f);
+        Assert.True(wall == null);
+        Assert.Empty(build.objectsToBuild);
+        Assert.Equal(2, CountChildren(build.transform, "Front Bag(Clone)"));
+        Assert.Equal(2, CountChildren(build.transform, "Side Bag(Clone)"));
+        // A bag of at most 5 fills by 1, 2, 3 cut per second: 6 logs reach the team.
+        Assert.Equal(wood + 6, battle.Level.GetTeamManager(true).WoodCount);
+        Assert.Empty(Errors);
+    }
+
+    private static int CountChildren(Transform parent, string name)
+    {
+        int count = 0;
+        foreach (Transform child in parent)
+            count += child.name == name ? 1 : 0;
+        return count;
+    }
+
+    /// <summary>A spike field prefab: three spikes, the kill zone as fourth child; extra spikes and the finder of team 1's traps.</summary>
+    private static void SpikePrefabs(EnviormentManagerSO env, int kills)
+    {
+        GameObject spikes = BattleScene.Prefab("Spikes", typeof(PolygonCollider2D), typeof(Spikes));
+        for (int i = 0; i < 3; i++)
+            BattleScene.Child(spikes.transform, "Spike", typeof(SpriteRenderer));
+        BattleScene.Child(spikes.transform, "Kill Zone", typeof(BoxCollider2D), typeof(SpikesKillZone)).GetComponent<BoxCollider2D>().isTrigger = true;
+        BattleScene.Set(spikes.GetComponent<Spikes>(), "healt", kills);
+        env.Spikes = BattleScene.Seal(spikes);
+        env.SpikePrefab = BattleScene.Seal(BattleScene.Prefab("Spike", typeof(SpriteRenderer)));
+        env.Team2TrapsFinder = BattleScene.Seal(BattleScene.Prefab("Traps Finder", typeof(AI.TrapsFinderTeam2)));
+    }
+
+    [Fact]
+    public void EnemiesWalkingIntoATrapAndASpikeFieldDieUntilBothWearOut()
+    {
+        BattleScene battle = BattleScene.Build();
+        EngineerPrefabs(battle.Units, delivers: false);
+        MultiplayerSyncTests.TrapPrefabs(battle.Enviorment);
+        SpikePrefabs(battle.Enviorment, 2);
+        BattleScene.Child(battle.Root.transform, "Money", typeof(MoneyManager));
+        battle.Start();
+        Frames(3);
+        Pool.instance.TrapsStartHpTeam1 = 2;
+        Pool.instance.CreateTrap(new Vector3(50f, 0f), "Team1");
+        Trap trap = Pool.instance.aliveTeam1Traps[0];
+        GameObject trapZone = trap.transform.GetChild(0).gameObject;
+        Spikes spikes = Object.Instantiate(battle.Enviorment.Spikes, new Vector3(44f, 0f), Quaternion.identity).GetComponent<Spikes>();
+        spikes.tag = "Team1";
+        spikes.spikesCount = 5;
+        GameObject field = spikes.gameObject;
+        // The stand-in's Instantiate drops Collider2D.isTrigger (an auto-property): set on the copies as on the prefabs.
+        trapZone.GetComponent<BoxCollider2D>().isTrigger = true;
+        spikes.transform.GetChild(3).GetComponent<BoxCollider2D>().isTrigger = true;
+
+        // Eight enemy engineers (the most a team has) in file along y 0, 3 apart, walk left through the trap (x 50) and the spikes (x 44).
+        battle.Squads.CreateEngineers(false, 8);
+        Frames(1);
+        List<Engineer> enemies = new List<Engineer>(SquadEngineer.team2.Engineers);
+        for (int i = 0; i < enemies.Count; i++)
+        {
+            enemies[i].Position = new Vector2(52f + 3f * i, 0f);
+            enemies[i].GoToBase(new Vector2(30f, 0f));
+        }
+        List<float> deaths = new List<float>();
+        float killAnimation = 0f;
+        for (int frame = 0; frame < 460; frame++)
+        {
+            Frames(1, 0.05f);
+            foreach (Engineer enemy in enemies)
+                if (!enemy.IsAlive && !deaths.Contains(enemy.PositionX))
+                    deaths.Add(enemy.PositionX);
+            // The trap's kill animation runs 2.5 s; its end event re-arms the trap.
+            if (trap.gameObject.activeSelf && !trapZone.activeSelf && (killAnimation += 0.05f) >= 2.5f)
+            {
+                killAnimation = 0f;
+                trap.OnAnimationEnd();
+            }
+        }
+
+        // The trap killed the first and third (the second passed during the kill) and then broke; the spikes killed
+        // two of those entering them (65% each) and broke; the rest walk on.
+        Assert.Equal(new[] { 51f, 51f, 45f, 45f }, deaths.ConvertAll(x => (float)System.Math.Round(x)));
+        Assert.False(enemies[0].IsAlive || enemies[2].IsAlive);
+        Assert.True(enemies[7].IsAlive);
+        Assert.False(trap.gameObject.activeSelf);
+        Assert.Same(Pool.instance.transform, trap.transform.parent);
+        Assert.NotNull(BuildingManager.team1.transform.Find("Destroyed Trap(Clone)"));
+        Assert.Null(MultiplayerObjectManager.Instance.GetObjectsHandler<Trap>().GetObjectByIdOfType(trap.MultiplayerId));
+        Assert.True(spikes == null);
+        Assert.Null(field.GetComponentInChildren<SpikesKillZone>());
+        Assert.All(field.GetComponentsInChildren<SpriteRenderer>(), spike => Assert.Same(battle.Enviorment.DestroyedSpike, spike.sprite));
+        Assert.Empty(Errors);
+    }
+
+    // ---- rules J15/J16 rest on ----
+
+    [Fact]
+    public void BuildersAreTheSquadsShareOfEngineersCappedByTheFreeObjects()
+    {
+        BuildingManager build = Make("Building", typeof(BuildingManager)).GetComponent<BuildingManager>();
+        var walls = new List<SandbagsGroup>();
+        for (int i = 0; i < 5; i++)
+        {
+            walls.Add(Make("Wall", typeof(SandbagsGroup)).GetComponent<SandbagsGroup>());
+            build.AddObjectToBuild(walls[i]);
+        }
+        build.AddObjectToBuild(null);
+        walls[0].SetBuilding(true);
+        Assert.Same(walls[1], build.GetFreeRecource());
+        build.RemoveObject(1);
+        Assert.Equal(3, Get<int>(walls[4], "indexInList"));
+        Assert.Equal(3, build.FreeObjects());
+
+        SquadEngineer squad = Make("Engineers", typeof(SquadEngineer)).GetComponent<SquadEngineer>();
+        squad.build = build;
+        squad.Finder = Make("Finder", typeof(FindRecources)).GetComponent<FindRecources>();
+        var engineers = new List<Engineer>();
+        Set(squad, "engineers", engineers);
+        int Need(int count, int used, bool wood)
+        {
+            engineers.Clear();
+            for (int i = 0; i < count; i++)
+            {
+                engineers.Add(Make("Engineer", typeof(Engineer)).GetComponent<Engineer>());
+                engineers[i].Used = i < used;
+            }
+            squad.Finder.recources = wood ? new List<Recource> { Make("Tree", typeof(Recource)).GetComponent<Recource>() } : new List<Recource>();
+            squad.CalculateNeedEngineers();
+            return squad.needEngineers;
+        }
+        // 30% of more than five, half of up to five, all when there is no wood; less those building; at most the free objects.
+        Assert.Equal(new[] { 2, 3, 2, 0, 3, 0, 0 }, new[] { Need(8, 0, true), Need(10, 0, true), Need(5, 0, true), Need(1, 0, true), Need(5, 0, false), Need(5, 3, true), Need(0, 0, false) });
+        foreach (SandbagsGroup wall in walls)
+            wall.SetBuilding(true);
+        Assert.Equal(0, Need(5, 0, false));
+        Assert.Null(build.GetFreeRecource());
+    }
+
+    [Fact]
+    public void ATreeGivesWoodTillItFallsAndFollowsTheOtherPlayersCuts()
+    {
+        BattleScene.Build().Start();
+        Frames(3);
+        Recource tree = Tree(new Vector3(150f, 0f), 100), copy = Tree(new Vector3(160f, 0f), 100);
+        Frames(1);
+        TreeDestroy look = tree.GetComponent<TreeDestroy>();
+
+        Assert.True(tree.MinusRecource(20));
+        Assert.Equal(0, look.CurrentState);
+        Assert.True(tree.MinusRecource(45));
+        Assert.Equal(2, look.CurrentState);
+        // Asking for more than is left gets nothing, yet the tree falls; after that it gives no more.
+        Assert.False(tree.MinusRecource(36));
+        Assert.Equal(4, look.CurrentState);
+        Assert.False(tree.MinusRecource(1));
+        Frames(40, 0.05f);
+        Assert.Null(tree.GetComponent<Recource>());
+
+        // A state from the other player moves the copy on; an older one is ignored; the last fells it.
+        RecourceDestroy copyLook = copy.GetComponent<RecourceDestroy>();
+        copyLook.UpdateStateFromMultiplayer(3);
+        copyLook.UpdateStateFromMultiplayer(1);
+        Assert.Equal(3, copyLook.CurrentState);
+        Assert.True(copy.MinusRecource(19));
+        Assert.Equal(4, copyLook.CurrentState);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void TrapsWatchForTheOtherTeamAndExplosionsSetThemOffOrBreakThem()
+    {
+        BattleScene battle = BattleScene.Build();
+        MultiplayerSyncTests.TrapPrefabs(battle.Enviorment);
+        battle.Start();
+        Frames(3);
+        Pool.instance.CreateTrap(new Vector3(10f, 0f), "Team1");
+        Pool.instance.CreateTrap(new Vector3(20f, 0f), "Team2");
+        Pool.instance.CreateTrap(new Vector3(30f, 0f), "Team1");
+        Frames(1);
+        Trap friend = Pool.instance.aliveTeam1Traps[0], enemy = Pool.instance.aliveTeam2Traps[0], other = Pool.instance.aliveTeam1Traps[^1];
+        // The kill zone's layer makes it meet only the other team's soldiers.
+        Assert.Equal(LayerMask.NameToLayer("FindTeam2AndSoldier"), friend.transform.GetChild(0).gameObject.layer);
+        Assert.Equal(LayerMask.NameToLayer("FindTeam1AndSoldier"), enemy.transform.GetChild(0).gameObject.layer);
+
+        // Without the perk an explosion breaks a trap.
+        enemy.Eliminate(Vector2.zero, true);
+        Assert.False(enemy.gameObject.activeSelf);
+        Assert.Null(MultiplayerObjectManager.Instance.GetObjectsHandler<Trap>().GetObjectByIdOfType(enemy.MultiplayerId));
+
+        // With it, the explosion springs the trap a moment later and it re-arms while hp is left.
+        Pool.instance.ExplosionActivatesTrap = true;
+        friend.SetNewStartHp(2);
+        friend.Eliminate(Vector2.zero, false);
+        Assert.True(friend.transform.GetChild(0).gameObject.activeSelf);
+        Frames(25, 0.05f);
+        Assert.False(friend.transform.GetChild(0).gameObject.activeSelf);
+        Assert.Equal(1, Get<int>(friend, "hp"));
+        friend.OnAnimationEnd();
+        Assert.True(friend.gameObject.activeSelf && friend.transform.GetChild(0).gameObject.activeSelf);
+
+        // A new start hp refills only an unused trap.
+        Pool.instance.TrapsStartHpTeam1 = 4;
+        Assert.Equal((1, 4), (Get<int>(friend, "hp"), Get<int>(other, "hp")));
+        Assert.Empty(Errors);
+    }
+}
