@@ -169,7 +169,7 @@ public class CanonsTests : World
 
         Assert.True(canon == null && battle.Squads.GetTeamCanonSquads(true).Count == 0);
         EmptyCanon empty = Assert.Single(battle.Squads.emptyCanons);
-        Assert.Equal((new Vector2(5f, -1f), true, 1), (empty.Position, empty.HasAmmo, battle.Squads.GetTeamCanonSquads(true).CurrentCanonsAndEmptyCount));
+        Assert.Equal((new Vector2(5f, -1f), true, 1), (empty.Position, empty.HasAmmo, Get<int>(battle.Squads.GetTeamCanonSquads(true), "emptyCanonsCount")));
         Assert.Empty(Errors);
     }
 

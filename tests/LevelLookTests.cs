@@ -2,7 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J23: the level look. Clouds drift at their speed and, on the slow check, wrap to the other side of the view.
+// J23 (issue 13): the level look. Hills line the level in two layers, trees fade over units behind them; clouds drift
+// at their speed and, on the slow check, wrap to the other side of the view.
 public class LevelLookTests : World
 {
     [Fact]
@@ -90,13 +91,12 @@ public class LevelLookTests : World
 
         // A tree whose crown covers an engineer turns see-through over a second, and back once he has gone.
         battle.Squads.CreateEngineers(true, 1);
-        for (int k = 0; k < 10; k++) { Frames(30); System.Console.WriteLine("POS " + SquadEngineer.team1.Engineers[0].transform.position); }
+        Frames(240); // he walks out of the base and waits
         Engineer engineer = SquadEngineer.team1.Engineers[0];
         GameObject tree = BattleScene.Inactive("Tree", typeof(SpriteRenderer), typeof(TreeFadeCover));
         tree.transform.position = (Vector2)engineer.transform.position - new Vector2(0f, 2.1f);
         tree.SetActive(true);
         Frames(90);
-        System.Console.WriteLine("ENG " + engineer.transform.position + " " + engineer.transform.localPosition + " " + engineer.transform.parent.position + " " + Get<bool>(tree.GetComponent<TreeFadeCover>(), "hasSoldierBehind") + " " + TreeFadeManager.instance + " " + string.Join(",", Errors));
         Assert.Equal(0.6f, tree.GetComponent<SpriteRenderer>().color.a, 3);
         engineer.transform.position += new Vector3(0f, 5f);
         Frames(90);

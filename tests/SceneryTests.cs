@@ -45,7 +45,7 @@ public class SceneryTests : World
     }
 
     [Fact]
-    public void J22_ACannonBlastInAFarmyardBreaksCoverKillsACowAndTheRestOfTheHerdFlees()
+    public void J22_ACannonBlastInAFarmyardBreaksCoverKillsTheCowsItHitsAndScaresTheRestOffTheField()
     {
         BattleScene battle = BattleScene.Booted();
         BlastsBreakScenery();

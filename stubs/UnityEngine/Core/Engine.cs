@@ -84,6 +84,7 @@ namespace UnityEngine
             SceneContent.Clear();
             fixedAccumulator = 0f;
             Time.Reset();
+            Random.InitState(0);
             Input.Reset();
             PlayerPrefs.DeleteAll();
             SceneManager.Reset();
@@ -136,12 +137,13 @@ namespace UnityEngine
 
         internal static object Invoke(Component target, string name, params object[] args)
         {
-            MethodInfo m = args.Length == 0 ? Method(target.GetType(), name) : MethodWithArgs(target.GetType(), name, args);
+            // As in Unity, a message with an argument also reaches a method declared without it (OnTriggerEnter2D()).
+            MethodInfo m = args.Length == 0 ? Method(target.GetType(), name) : MethodWithArgs(target.GetType(), name, args) ?? Method(target.GetType(), name);
             if (m == null)
                 return null;
             try
             {
-                object result = m.Invoke(target, args);
+                object result = m.Invoke(target, m.GetParameters().Length == 0 ? null : args);
                 if (result is IEnumerator routine && target is MonoBehaviour mb && mb.gameObject.activeInHierarchy)
                     StartCoroutine(mb, routine);
                 return result;
