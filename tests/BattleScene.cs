@@ -10,8 +10,11 @@ using UnityEngine.UI;
 /// A small battle level as its scene would hold it, wired the way Unity's loader sets [SerializeField] fields.
 ///   var battle = BattleScene.Build(levelBuildIndex);  // all inactive: adjust fields, prefabs, ChangeLevel perks before Start()
 ///   battle.Start(); Frames(3);     or   BattleScene.Booted()  (build, start, three frames)
-///   battle.Tap(worldPoint) taps the field through the camera (touch down, one frame, up, one frame).
+///   battle.Tap(worldPoint) taps the field through the camera (touch down, held a frame, up; three frames).
 ///   BattleScene.Prefab(name, types) / Seal(prefab): in-memory prefab templates (asset-like, never in the world).
+///   Infantry is in place (squads, privates, officer, flag-bearer, fifer; an engineer squad with no engineers): hire or
+///   battle.Squads.InstantiateSquad(...). Soldier(name, type) / Squad(name, type, spawnType) / SoldierClips() build more.
+///   Other prefabs: set battle.Units / battle.Enviorment fields between Build() and Start().
 /// </summary>
 public class BattleScene
 {
@@ -210,6 +213,7 @@ public class BattleScene
     private static void EnviormentPrefabs(EnviormentManagerSO env)
     {
         GameObject basePrefab = Art("Base", 10, typeof(BoxCollider2D), typeof(SoldiersBase));
+        basePrefab.transform.GetChild(1).gameObject.AddComponent<BasePart>();
         Set(basePrefab.GetComponent<SoldiersBase>(), "FlagTransform", basePrefab.transform.GetChild(0).GetChild(0));
         Set(basePrefab.GetComponent<SoldiersBase>(), "manager", Fill(ScriptableObject.CreateInstance<FlagManagerSO>()));
         env.BasePrefab = Seal(basePrefab);
@@ -304,6 +308,7 @@ public class BattleScene
         manager.TeamButton = Ui(canvas.transform, "Team", 2).GetComponent<Button>();
         manager.openChatButton = Ui(canvas.transform, "Chat").GetComponent<Button>();
         manager.NotEnoughRec = Ui(canvas.transform, "Not Enough");
+        manager.NotEnoughRec.AddComponent<Animator>();
         manager.MainMenu = Ui(canvas.transform, "Level End");
         manager.ExitZone = Ui(canvas.transform, "Exit Zone");
         manager.BaseInfo = Ui(canvas.transform, "Base Info");

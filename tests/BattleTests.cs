@@ -3,7 +3,7 @@ using Perks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J05-J09, J18, J20 and a whole short battle (J28 part), on the battle scene of BattleScene.</summary>
+/// <summary>J05-J09 and J18 on the battle scene of BattleScene, and the hire and merge rules they rest on (J20 and a whole short battle: not yet).</summary>
 public class BattleTests : World
 {
     [Fact]
@@ -114,17 +114,83 @@ public class BattleTests : World
         Assert.Empty(Errors);
     }
 
-    // Two enemy line squads in range trade volleys and men fall; squads that meet fight with bayonets.
+    // Two enemy line squads in range (one led by officer, flag-bearer and fifer) trade volleys and men
+    // fall; squads that meet fight with bayonets.
     [Fact]
     public void J09_VolleysKillInRangeAndSquadsThatMeetFightWithBayonets()
     {
         BattleScene battle = BattleScene.Booted();
-        SquadScript french = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 8, false, false, false, new Vector2(10f, -2f), false, true, true);
+        SquadScript french = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 8, true, true, true, new Vector2(10f, -2f), false, true, true);
         SquadScript russians = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, false, 8, false, false, false, new Vector2(18f, -2f), false, true, true);
-        Frames(600);
-        System.Console.WriteLine("DBG " + french.Soldiers.Count + " " + russians.Soldiers.Count + " " + french.HasEnemies + " " + string.Join("|", Errors));
-        Assert.True(french.Soldiers.Count + russians.Soldiers.Count < 16);
+        Assert.True(french.officer.IsAlive && french.flagman.IsAlive && french.fleitman.IsAlive);
+        Frames(300);
+        Assert.InRange(french.Soldiers.Count + russians.Soldiers.Count, 1, 13);
 
+        SquadScript guards = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 6, false, false, false, new Vector2(50f, -2f), false, true, true);
+        SquadScript raiders = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, false, 6, false, false, false, new Vector2(50.5f, -2f), false, true, true);
+        bool bayonets = false;
+        for (int i = 0; i < 240; i++, Frames(1))
+            bayonets |= guards.Soldiers.Exists(s => s.BayonetFighting) && raiders.Soldiers.Exists(s => s.BayonetFighting);
+        Assert.True(bayonets);
+        Assert.True(guards.Soldiers.Count + raiders.Soldiers.Count < 12);
+        Assert.Empty(Errors);
+    }
+
+    // A team base: hits lower hp (a base part passes a shot on as one point; shots the client may not
+    // kill with do nothing), a quarter lost shows the first ruin stage, 0 hp ends the match for the
+    // other team, which no later hit changes.
+    [Fact]
+    public void J18_BaseTakesHitsShowsRuinStagesAndFallingEndsTheMatch()
+    {
+        BattleScene battle = BattleScene.Build();
+        GameObject back = battle.Enviorment.BaseBackgroundRussian[0];
+        Set(back.GetComponent<BaseDestroying>(), "BaseParts", new[] { new DestroyableBasePart { obj = back.transform.GetChild(0).gameObject } });
+        battle.Start();
+        Frames(3);
+        SoldiersBase enemy = SoldiersBase.team2;
+        SpriteRenderer tent = enemy.BaseDestoy.transform.GetChild(0).GetComponent<SpriteRenderer>();
+        Sprite whole = tent.sprite;
+        bool? team1Won = null;
+        LevelSettings.instance.LevelEnded += team1 => team1Won = team1;
+
+        enemy.Shooted(false);
+        enemy.transform.GetChild(1).GetComponent<BasePart>().Shooted(true);
+        Assert.Equal(99f, enemy.HP);
+        enemy.Exploded(45, true);          // 0.2 per damage point: 9
+        Assert.Equal((90f, true), (enemy.HP, enemy.NeedFix));
+        Assert.Same(whole, tent.sprite);
+        enemy.Hited(20);
+        Assert.NotSame(whole, tent.sprite);
+
+        enemy.Hited(1000);
+        Assert.Equal((0f, true, true), (enemy.HP, LevelSettings.instance.GameEnded, team1Won.Value));
+        enemy.Hited(5);
+        SoldiersBase.team1.Hited(500);
+        Assert.Equal((0f, 100f, true), (enemy.HP, SoldiersBase.team1.HP, LevelSettings.instance.Team1Win));
+        Frames(3);
+        Assert.Empty(Errors);
+    }
+
+    // Hire: a press the team cannot pay for even one soldier is refused with the shortage shown, and
+    // the next field tap spawns nothing and charges nothing. Merge: only idle squads of one type join;
+    // a squad of another type and the selected squad stay apart.
+    [Fact]
+    public void HireRefusedWhenMoneyShortAndOnlyIdleSquadsOfOneTypeMerge()
+    {
+        BattleScene battle = BattleScene.Booted();
+        RecourceOfTeam.team1.TryMinusMoney(1960);
+        battle.Canvas.pvtButton.GameObject.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(battle.Canvas.NotEnoughRec.activeSelf);
+        battle.Tap(new Vector2(5f, -2f));
+        Assert.Equal((0, 40), (battle.Squads.GetTeamInfantrySquadsOfType(true, InfantrySquadType.LineInfantry).Count, RecourceOfTeam.team1.MoneyCount));
+
+        SquadScript selected = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 4, false, false, false, new Vector2(2f, -1f), true, true, true);
+        battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 4, false, false, false, new Vector2(3f, -2f), false, true, true);
+        battle.Squads.InstantiateSquad(InfantrySquadType.Shotgun, true, 4, false, false, false, new Vector2(3f, -1f), false, true, true);
+        Frames(180);
+        Assert.Equal(SquadActiveState.Active, selected.IsActive);
+        Assert.Equal(2, battle.Squads.GetTeamInfantrySquadsOfType(true, InfantrySquadType.LineInfantry).Count);
+        Assert.Equal(1, battle.Squads.GetTeamInfantrySquadsOfType(true, InfantrySquadType.Shotgun).Count);
         Assert.Empty(Errors);
     }
 }

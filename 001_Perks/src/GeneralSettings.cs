@@ -59,8 +59,10 @@ public abstract class GeneralSettings : Killable
         get => targetToMove;
         set
         {
+            // Only a new target restarts the count: a fighter re-stopped on his own spot keeps it.
+            if (targetToMove != value)
+                timeSinceTargetToMoveChanged = 0f;
             targetToMove = value;
-            timeSinceTargetToMoveChanged = 0f;
         }
     }
 
