@@ -17,7 +17,7 @@ namespace AI
     {
         public static AiManager team1;
         public static AiManager team2;
-        [SerializeField] private bool team1Ai = true;
+        [SerializeField] private bool team1Ai = false;
 
         /// <summary>
         /// Указывает, нуждается ли команда в захвате флага.

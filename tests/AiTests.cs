@@ -6,39 +6,53 @@ using Xunit;
 /// <summary>J19: the AI opponent (AiManager and its view of squads, cannons, civils and traps).</summary>
 public class AiTests : World
 {
-    // The battle scene as a level holds it: LevelSettings, AllSquadsController (which adds the team 2
-    // AiManager), both teams' RecourceOfTeam, Pool, ExplosiveManager, camera, HUD and TrapsFinderTeam2.
-    // WAITS: the battle-level issue ships this scene (AllSquadsController and its neighbours).
-    private static GameObject Battle()
+    // The battle scene with the AI on: 100 money a man (the AI pays 0.8 of it), ten times the
+    // level's usual hiring rate, and no cannons (the scene has no cannon prefab).
+    private static BattleScene Battle()
     {
-        GameObject battle = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Battle"));
-        battle.SetActive(true);
+        BattleScene battle = BattleScene.Build();
+        PriceList prices = battle.Units.StandartPrice;
+        prices.pvtM = prices.sniperM = prices.grenadierM = prices.shotgunM = 100;
+        battle.Level.AiSpawnRate = 10f;
+        PlayerPrefs.SetInt("ai", 1);
+        battle.Start();
+        Frames(1);
+        AiManager.team2.CanCreateCanons = false;
         return battle;
     }
 
-    [Fact]
-    public void AiTeamFirstGuardsItsBaseThenHiresWithinItsMoneyAndRushesTheEnemy()
+    private static List<AiSquad> Hired(AiManager ai)
     {
-        Battle();
-        RecourceOfTeam wallet = RecourceOfTeam.team2;
-        int money = wallet.MoneyCount;
+        var all = new List<AiSquad>();
+        foreach (string list in new[] { "pvtSquads", "sniperSquads", "grenadierSquads", "shotgunSquads" })
+            all.AddRange(Get<List<AiSquad>>(ai, list));
+        return all;
+    }
+
+    // Money for one squad: with no infantry yet the AI hires its defence snipers (18 men, 1440) and
+    // sends them toward team 1; nothing else is affordable. Enemies over twice their number (three
+    // squads count as 30) met near the base send them back to it, and the AI turns to hiring snipers.
+    [Fact]
+    public void J19_AiHiresWithinItsMoneyRushesTheEnemyAndFallsBackFromAThreat()
+    {
+        BattleScene battle = Battle();
+        RecourceOfTeam.team2.SetMoneyCount(1500);
         float basePosition = LevelSettings.instance.CameraEndPose;
+        Frames(6 * 30, 1f / 30f);
 
-        Frames(60 * 60, 1f / 30f); // two minutes of play: several hiring cycles
+        AiSquad squad = Assert.Single(Hired(AiManager.team2));
+        Assert.Equal(InfantrySquadType.Snipers, squad.SquadScript.squadSpawnType);
+        Assert.Equal(60, RecourceOfTeam.team2.MoneyCount);
+        Assert.InRange(squad.TargetToMove.x, -5f, 30f);
+        Assert.InRange(squad.CurrentPositionX, 0f, LevelSettings.instance.Team2StartPos - 8f); // on its way from the spawn
 
-        var pvt = Get<List<AiSquad>>(AiManager.team2, "pvtSquads");
-        var all = new List<AiSquad>(pvt);
-        foreach (string list in new[] { "sniperSquads", "grenadierSquads", "shotgunSquads" })
-            all.AddRange(Get<List<AiSquad>>(AiManager.team2, list));
-        Assert.True(all.Count >= 2);
-        Assert.InRange(wallet.MoneyCount, 0, money - 1);
-
-        // With nothing in the field the AI answers by posting a squad at its own base; later squads,
-        // not needed there, are sent toward team 1.
-        AiSquad guard = all.Find(s => s.DefendBase);
-        Assert.NotNull(guard);
-        Assert.InRange(guard.TargetToMove.x, basePosition - 5f, basePosition + 5f);
-        Assert.Contains(all, s => !s.DefendBase && s.TargetToMove.x < basePosition - 8f);
+        float x = squad.CurrentPositionX;
+        for (int i = 0; i < 3; i++)
+            battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 2, false, false, false,
+                new Vector2(x - 6f - 2f * i, 2f - 3f * i), false, true, true);
+        Frames(2 * 30, 1f / 30f);
+        Assert.InRange(squad.TargetToMove.x, basePosition - 5f, basePosition + 5f);
+        Assert.True(Get<bool>(AiManager.team2, "needSnipers"));
         Assert.Empty(Errors);
     }
 

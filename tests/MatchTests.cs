@@ -1,0 +1,113 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J20 civilians of a capture-flag level, and a whole short battle to the winner screen.</summary>
+public class MatchTests : World
+{
+    /// <summary>
+    /// The civils prefabs of the unit data: the squad (destination marker first, its crowd sound), a group of
+    /// four (body; hit box first, close-combat trigger second) and the plain sprite man each of the four is.
+    /// </summary>
+    private static void CivilPrefabs(GameManagerSO units)
+    {
+        GameObject squad = BattleScene.Prefab("Civils", typeof(SquadCivils));
+        BattleScene.Child(squad.transform, "Destination", typeof(SpriteRenderer));
+        BattleScene.Child(squad.transform, "Crowd", typeof(AudioSource));
+        units.CivilsSquadPrefab = BattleScene.Seal(squad);
+
+        GameObject group = BattleScene.Prefab("Civilian", typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(Civilian));
+        BattleScene.Child(group.transform, "Hit", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+        GameObject fight = BattleScene.Child(group.transform, "Bayonet", typeof(CircleCollider2D), typeof(CivilBayonetFight));
+        fight.GetComponent<CircleCollider2D>().isTrigger = true;
+        fight.GetComponent<CircleCollider2D>().radius = 0.3f;
+        Set(group.GetComponent<Civilian>(), "MinChanceBayonet", 60f);
+        units.CivilsPrefab = BattleScene.Seal(group);
+
+        GameObject man = BattleScene.Prefab("Civil Guy", typeof(SpriteRenderer), typeof(SpriteAnimator));
+        units.SimpleSpriteSoldier = BattleScene.Seal(man);
+        SpriteAnimatorController clips = ScriptableObject.CreateInstance<SpriteAnimatorController>();
+        Sprite frame = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0f));
+        Set(clips, "animations", System.Array.ConvertAll(new[] { "Idle", "Run", "Attack", "Dead" }, name =>
+            new SpriteAnimation(name, new[] { frame }, SpriteAnimation.FrameRateType.Constant, 0.1f, null, false, null, name != "Dead", false, null)));
+        foreach (SoldierSpritesInfo info in new[] { units.CivilFranceFlagInfo, units.CivilRussianFlagInfo }.Concat(units.civilsInfo))
+            Set(info, "spriteAnimatorController", clips);
+    }
+
+    // A capture flag in the level brings both teams' civils squads; a field spawner hands team 1 two groups
+    // of four, who walk to it. Sent at an enemy squad, they fight it hand to hand; an explosion among them
+    // scares the squad off toward its own rear.
+    [Fact]
+    public void J20_CivilsOfAFlagLevelSpawnFightAndFleeFromAnExplosion()
+    {
+        BattleScene battle = BattleScene.Build();
+        CivilPrefabs(battle.Units);
+        BattleScene.Child(battle.Root.transform, "Village Flag", typeof(CaptureFlag)).transform.position = new Vector3(30f, 0f);
+        GameObject spawner = BattleScene.Child(battle.Root.transform, "Civils Here", typeof(CreateCivilsInField));
+        spawner.transform.position = new Vector3(-12f, -2f);
+        Set(spawner.GetComponent<CreateCivilsInField>(), "inTeam1", true);
+        Set(spawner.GetComponent<CreateCivilsInField>(), "count", 2);
+        battle.Start();
+        Frames(3);
+
+        SquadCivils civils = battle.Squads.Team1CivilSquad;
+        Assert.NotNull(battle.Squads.Team2CivilSquad);
+        Assert.Equal(2, civils.civilians.Count);
+        Assert.True(spawner == null);
+        Frames(90, 1f / 30f);
+        Assert.InRange(civils.PositionX, -14f, -10f);
+
+        SquadScript raiders = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, false, 3, false, false, false,
+            new Vector2(-4f, -2f), false, true, true);
+        civils.SetTargetToMove(raiders.ActualCenterOfSquad());
+        bool fought = false;
+        for (int i = 0; i < 180 && !fought; i++, Frames(1))
+            fought = civils.civilians.Exists(c => c.BayonetFighting);
+        Assert.True(fought);
+
+        Civilian hit = civils.civilians[0];
+        hit.Exploded(1, true);
+        Assert.InRange(hit.CivilsCount, 0, 2);
+        Assert.Equal(-30f, civils.TargetToMove.x);
+        Assert.Empty(Errors);
+    }
+    // A whole short battle: team 2's base is down to 3 hp, its part has a hit box; a team-1 line squad
+    // in range of it fires until the base falls, the camera goes over to it and the winner screen comes.
+    [Fact]
+    public void ShortBattleOneBaseFallsAndTheWinnerScreenComes()
+    {
+        BattleScene battle = BattleScene.Build();
+        Set(battle.Level, "team2BaseStartHp", 3f);
+        BattleScene.Child(battle.Root.transform, "Money", typeof(MoneyManager));
+        GameObject screen = BattleScene.Prefab("Winner Screen", typeof(LevelWinnerBackground));
+        LevelWinnerBackground winner = BattleScene.Fill(screen.GetComponent<LevelWinnerBackground>());
+        Set(winner, "flag", BattleScene.Child(screen.transform, "Flag", typeof(SpriteRenderer), typeof(Animator)).transform);
+        Set(winner, "flagpole", BattleScene.Child(screen.transform, "Flagpole").transform);
+        foreach (string text in new[] { "winLoseText", "battleTimeText" })
+            Set(winner, text, new TransformPositionChanger { transform = BattleScene.Child(screen.transform, text, typeof(RectTransform), typeof(Text)).transform });
+        battle.Enviorment.WinnerScreenLevel = BattleScene.Seal(screen);
+        battle.Start();
+        Frames(3);
+
+        SoldiersBase enemy = SoldiersBase.team2;
+        GameObject part = enemy.transform.GetChild(1).gameObject;
+        part.tag = "Team2";
+        BoxCollider2D hitBox = BattleScene.Child(part.transform, "Hit", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+        (hitBox.size, hitBox.isTrigger) = (new Vector2(2f, 6f), true);
+        SquadScript squad = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 8, false, false, false,
+            new Vector2(65f, -2f), false, true, true);
+        for (int i = 0; i < 600 && enemy.HP > 0; i++)
+            Frames(1);
+        Assert.Equal((0f, true, true), (enemy.HP, LevelSettings.instance.GameEnded, LevelSettings.instance.Team1Win));
+
+        LevelWinnerBackground shown = null;
+        for (int i = 0; i < 600 && shown == null; i++, Frames(1))
+            shown = Object.FindObjectOfType<LevelWinnerBackground>();
+        Frames(120);
+        Assert.True(shown.gameObject.activeInHierarchy);
+        Assert.Equal("Победа, генерал!", Get<TransformPositionChanger>(shown, "winLoseText").transform.GetComponent<Text>().text);
+        Assert.False(battle.MoveCamera.enabled);
+        Assert.Empty(Errors);
+    }
+}
