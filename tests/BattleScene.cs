@@ -39,21 +39,17 @@ public class BattleScene
     public static BattleScene Build(int levelBuildIndex = 3)
     {
         var b = new BattleScene();
-        if (Environment.GetEnvironmentVariable("BATTLE_DEBUG") is string log)
-            Application.logMessageReceived += (c, st, type) =>
-            {
-                if (type == LogType.Error || type == LogType.Exception)
-                    System.IO.File.AppendAllText(log, "[" + Time.frameCount + "] " + c + "\n" + st + "\n");
-            };
         PlayerPrefs.SetInt("ai", 0);
         SceneManager_SetBuild(levelBuildIndex);
 
         b.Army = Army_();
         typeof(LevelData).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, b.Army);
 
-        // The persistent root: ChangeLevel (not woken: its own boot is not part of a level), audio, dialogs.
+        // The persistent root: ChangeLevel with its fade, audio, dialogs. The instances are set here for set-up
+        // before Start(), which hands them back to the root's own Awake, as when the game boots.
         b.Boot = Inactive("Boot");
         ChangeLevel.instance = b.Boot.AddComponent<ChangeLevel>();
+        Set(ChangeLevel.instance, "fadeImage", Child(b.Boot.transform, "Fade", typeof(Image)).GetComponent<Image>());
         GameObject audio = Child(b.Boot.transform, "Audio", typeof(AudioSource), typeof(AudioManager));
         AudioManager audioManager = audio.GetComponent<AudioManager>();
         Set(audioManager, "manager", Fill(ScriptableObject.CreateInstance<AudioManagerSO>()));
@@ -70,6 +66,7 @@ public class BattleScene
         Set(dialogs, "head", new GameObject("Head").AddComponent<Image>());
         Set(dialogs, "headRect", new GameObject("HeadRect").AddComponent<RectTransform>());
         dialogs.Initialize();
+        Set(ChangeLevel.instance, "dialogSystem", dialogs);
         Child(b.Boot.transform, "Dynamic Sounds", typeof(DynamicSoundUpdater));
 
         // Scene data assets.
@@ -135,6 +132,7 @@ public class BattleScene
     /// <summary>Wakes the scene as Unity does after loading it.</summary>
     public void Start()
     {
+        (ChangeLevel.instance, DialogSystem.instance) = (null, null);
         Boot.SetActive(true);
         Root.SetActive(true);
     }
@@ -495,17 +493,5 @@ public class BattleScene
         Engine.Tick(0f);
     }
 
-    public static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    public static void Set(object target, string field, object value) => World.Set(target, field, value);
 }

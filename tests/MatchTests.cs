@@ -72,6 +72,7 @@ public class MatchTests : World
         Assert.Equal(-30f, civils.TargetToMove.x);
         Assert.Empty(Errors);
     }
+
     // A whole short battle: team 2's base is down to 3 hp, its part has a hit box; a team-1 line squad
     // in range of it fires until the base falls, the camera goes over to it and the winner screen comes.
     [Fact]
@@ -95,7 +96,7 @@ public class MatchTests : World
         part.tag = "Team2";
         BoxCollider2D hitBox = BattleScene.Child(part.transform, "Hit", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
         (hitBox.size, hitBox.isTrigger) = (new Vector2(2f, 6f), true);
-        SquadScript squad = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 8, false, false, false,
+        battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 8, false, false, false,
             new Vector2(65f, -2f), false, true, true);
         for (int i = 0; i < 600 && enemy.HP > 0; i++)
             Frames(1);
@@ -104,7 +105,7 @@ public class MatchTests : World
         LevelWinnerBackground shown = null;
         for (int i = 0; i < 600 && shown == null; i++, Frames(1))
             shown = Object.FindObjectOfType<LevelWinnerBackground>();
-        Frames(120);
+        Frames(60);
         Assert.True(shown.gameObject.activeInHierarchy);
         Assert.Equal("Победа, генерал!", Get<TransformPositionChanger>(shown, "winLoseText").transform.GetComponent<Text>().text);
         Assert.False(battle.MoveCamera.enabled);
