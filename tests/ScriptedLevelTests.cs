@@ -216,6 +216,7 @@ public class ScriptedLevelTests : World
         Frames(60 * 4);
         Assert.True(LevelSettings.instance.GameEnded);
         Assert.True(LevelSettings.instance.Team1Win);
+        Assert.Empty(Errors);
     }
 
     [Fact]
@@ -240,6 +241,7 @@ public class ScriptedLevelTests : World
         }
         Frames(70);
         Assert.Equal(squads + 1, FindObjects());
+        Assert.Empty(Errors);
     }
 
     private static int FindObjects() => UnityEngine.Object.FindObjectsOfType<SquadScript>().Length;
