@@ -3,7 +3,7 @@ using AI;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J19: the AI opponent (AiManager and its view of squads, cannons, civils and traps).</summary>
+/// <summary>the AI opponent (AiManager and its view of squads, cannons, civils and traps).</summary>
 public class AiTests : World
 {
     // The battle scene with the AI on: 100 money a man (the AI pays 0.8 of it), ten times the
@@ -33,7 +33,7 @@ public class AiTests : World
     // sends them toward team 1; nothing else is affordable. Enemies over twice their number (three
     // squads count as 30) met near the base send them back to it, and the AI turns to hiring snipers.
     [Fact]
-    public void J19_AiHiresWithinItsMoneyRushesTheEnemyAndFallsBackFromAThreat()
+    public void AiHiresWithinItsMoneyRushesTheEnemyAndFallsBackFromAThreat()
     {
         BattleScene battle = Battle();
         RecourceOfTeam.team2.SetMoneyCount(1500);

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J37: the army picker before a battle (units chosen per group within slot limits, the focused unit described) and the map picker.</summary>
+/// <summary>the army picker before a battle (units chosen per group within slot limits, the focused unit described) and the map picker.</summary>
 public class ArmyPickerTests : World
 {
     static SpriteAnimatorController Idle()

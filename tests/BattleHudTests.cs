@@ -4,9 +4,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J17 money and the HUD counters, J21 capture flag, J25 dialogs/questions/objectives, J27 pause menu and settings, each
-/// followed by the rules it rests on; J07 (hiring from the HUD) is tested with the battle scene. The level itself
-/// (LevelSettings boot, J05) is not run: a level-settings holder is set as the instance, and team wallets are placed
+/// Money and the HUD counters, the capture flag, dialogs/questions/objectives, the pause menu and settings, each
+/// followed by the rules it rests on; hiring from the HUD is tested with the battle scene. The level itself
+/// (LevelSettings boot) is not run: a level-settings holder is set as the instance, and team wallets are placed
 /// as LevelSettings would have made them.
 /// </summary>
 public class BattleHudTests : World
@@ -63,7 +63,7 @@ public class BattleHudTests : World
     private static Text UiText(string name) => new GameObject(name).AddComponent<Text>();
 
     [Fact]
-    public void J17_IncomeEveryTenSeconds_SpendingAndWoodToCoins_ShownOnTheHud()
+    public void IncomeEveryTenSeconds_SpendingAndWoodToCoins_ShownOnTheHud()
     {
         Audio();
         Level();
@@ -162,7 +162,7 @@ public class BattleHudTests : World
     }
 
     [Fact]
-    public void J21_ATeamAloneAtTheFlagTakesIt_AndIsPaidOncePerThirtySeconds()
+    public void ATeamAloneAtTheFlagTakesIt_AndIsPaidOncePerThirtySeconds()
     {
         Audio();
         Level(pvtM: 40, civilW: 4);
@@ -272,7 +272,7 @@ public class BattleHudTests : World
     }
 
     [Fact]
-    public void J25_DialogTypesAndAdvancesOnClick_QuestionAnswer_ObjectiveSetAndDone()
+    public void DialogTypesAndAdvancesOnClick_QuestionAnswer_ObjectiveSetAndDone()
     {
         Audio();
         DialogSystem dialogs = Dialogs(out Text main);
@@ -317,7 +317,7 @@ public class BattleHudTests : World
         Assert.Equal((1, 1, false, 1f), (picked, questions.LastAnsweIndex, questions.InQuestion, Time.timeScale));
         Assert.False(answers[2].activeSelf);
 
-        // The banner listens to the squads controller and the canvas; their own boot is not part of J25.
+        // The banner listens to the squads controller and the canvas; their own boot is not part of this test.
         AllSquadsController.instance = Make("Squads").AddComponent<AllSquadsController>();
         CanvasManager.instance = Make("Canvas").AddComponent<CanvasManager>();
         GameObject banner = Make("Objective", typeof(RectTransform), typeof(Objective));
@@ -393,7 +393,7 @@ public class BattleHudTests : World
     }
 
     [Fact]
-    public void J27_PauseFreezesTimeAndSettingsAreSavedAndReadBack()
+    public void PauseFreezesTimeAndSettingsAreSavedAndReadBack()
     {
         Audio();
         Level();

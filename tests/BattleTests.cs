@@ -3,11 +3,11 @@ using Perks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J05-J09 and J18 on the battle scene of BattleScene, and the hire and merge rules they rest on (J20 and a whole short battle: not yet).</summary>
+/// <summary>Level boot, taps, hiring, selection, infantry combat and base damage on the battle scene of BattleScene, and the hire and merge rules they rest on.</summary>
 public class BattleTests : World
 {
     [Fact]
-    public void J05_LevelBootsBoundsSeedTeamResourcesAndBasesThenPerksTwoFramesLater()
+    public void LevelBootsBoundsSeedTeamResourcesAndBasesThenPerksTwoFramesLater()
     {
         BattleScene battle = BattleScene.Build(levelBuildIndex: 3);
         PerkScriptable perk = ScriptableObject.CreateInstance<PerkScriptable>();
@@ -35,7 +35,7 @@ public class BattleTests : World
     // A hire click on the line infantry button, then a tap on the field: the team pays, a squad of
     // that size walks to the tap.
     [Fact]
-    public void J07_HireClickThenFieldTapSpawnsSquadAndChargesTeam()
+    public void HireClickThenFieldTapSpawnsSquadAndChargesTeam()
     {
         BattleScene battle = BattleScene.Booted();
         battle.Canvas.pvtButton.GameObject.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -57,7 +57,7 @@ public class BattleTests : World
     // A tap on a soldier goes to his IClickable and selects his squad (that tap does not move it); a
     // tap on the field then goes to AllSquadsController.Clicked and sends the squad there; a drag pans.
     [Fact]
-    public void J06_TapOnSoldierSelectsSquadTapOnFieldMovesItDragPansCamera()
+    public void TapOnSoldierSelectsSquadTapOnFieldMovesItDragPansCamera()
     {
         BattleScene battle = BattleScene.Booted();
         SquadScript squad = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 6, false, false, false,
@@ -91,7 +91,7 @@ public class BattleTests : World
     // Two idle line squads side by side merge into one; a line-infantry rally flag set by a flag
     // button and a tap sends it there; a cover at the flag takes its soldiers into its slots.
     [Fact]
-    public void J08_IdleSquadsMergeRallyFlagMovesThemAndTheyTakeCover()
+    public void IdleSquadsMergeRallyFlagMovesThemAndTheyTakeCover()
     {
         BattleScene battle = BattleScene.Booted();
         GameObject wall = new GameObject("Wall", typeof(CoverManager));
@@ -117,7 +117,7 @@ public class BattleTests : World
     // Two enemy line squads in range (one led by officer, flag-bearer and fifer) trade volleys and men
     // fall; squads that meet fight with bayonets.
     [Fact]
-    public void J09_VolleysKillInRangeAndSquadsThatMeetFightWithBayonets()
+    public void VolleysKillInRangeAndSquadsThatMeetFightWithBayonets()
     {
         BattleScene battle = BattleScene.Booted();
         SquadScript french = battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 8, true, true, true, new Vector2(10f, -2f), false, true, true);
@@ -140,7 +140,7 @@ public class BattleTests : World
     // kill with do nothing), a quarter lost shows the first ruin stage, 0 hp ends the match for the
     // other team, which no later hit changes.
     [Fact]
-    public void J18_BaseTakesHitsShowsRuinStagesAndFallingEndsTheMatch()
+    public void BaseTakesHitsShowsRuinStagesAndFallingEndsTheMatch()
     {
         BattleScene battle = BattleScene.Build();
         GameObject back = battle.Enviorment.BaseBackgroundRussian[0];

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J10 field cannons and J11 the rear-artillery barrage, and the rules they rest on.</summary>
+/// <summary>Field cannons and the rear-artillery barrage, and the rules they rest on.</summary>
 public class CanonsTests : World
 {
     /// <summary>
@@ -108,7 +108,7 @@ public class CanonsTests : World
     }
 
     [Fact]
-    public void J10_ACrewedFieldGunAimsFiresDestroysTheEnemyGunWhereTheShellLandsThenReloads()
+    public void ACrewedFieldGunAimsFiresDestroysTheEnemyGunWhereTheShellLandsThenReloads()
     {
         BattleScene battle = Battle();
         SurroundedFlag flag = KillZoneTests.Flag(20f);
@@ -131,7 +131,7 @@ public class CanonsTests : World
     }
 
     [Fact]
-    public void J11_RearBarragePaysOnTheClickExplodesFirstOnThePointThenReloads()
+    public void RearBarragePaysOnTheClickExplodesFirstOnThePointThenReloads()
     {
         CanonsTests.Battle();
         AllSquadsController squads = AllSquadsController.instance;

@@ -4,7 +4,7 @@ using Perks;
 using UnityEngine;
 using Xunit;
 
-// J02: the campaign map in the main menu, and the flow from the map to a level and back through
+// the campaign map in the main menu, and the flow from the map to a level and back through
 // ChangeLevel's levels and perks.
 public class ChangeLevelLevelsTests : StartWorld
 {
@@ -45,7 +45,7 @@ public class ChangeLevelLevelsTests : StartWorld
     }
 
     [Fact]
-    public void J02_MapTentOpensTheMapWithLevelsUpToProgressAndATappedStoryLevelLoads()
+    public void MapTentOpensTheMapWithLevelsUpToProgressAndATappedStoryLevelLoads()
     {
         ChangeLevel changeLevel = Boot("Intro", "MainMenu", "Battle 2");
         PlayerPrefs.SetInt(ChangeLevel.DemoSavePlayerPrefs, 0);

@@ -2,7 +2,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J14: decals are baked into the ground textures on the bake thread and shown until then.</summary>
+/// <summary>decals are baked into the ground textures on the bake thread and shown until then.</summary>
 public class DecalBakingTests : World
 {
     private DecalTexturesGroup group;

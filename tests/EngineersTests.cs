@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// J15 engineers gather wood and build; J16 traps and spike fields kill entering enemies and wear out.
+// Engineers gather wood and build; traps and spike fields kill entering enemies and wear out.
 public class EngineersTests : World
 {
     /// <summary>
@@ -175,7 +175,7 @@ public class EngineersTests : World
         Assert.Empty(Errors);
     }
 
-    // ---- rules J15/J16 rest on ----
+    // ---- rules the engineers and traps rest on ----
 
     [Fact]
     public void BuildersAreTheSquadsShareOfEngineersCappedByTheFreeObjects()

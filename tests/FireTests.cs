@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
 
-/// <summary>J13/J22 rule: scenery burns only with the fire sizes it allows, each of them in turn.</summary>
+/// <summary>scenery burns only with the fire sizes it allows, each of them in turn.</summary>
 public class FireTests : World
 {
     [Fact]

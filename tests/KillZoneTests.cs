@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J13: explosion kill zones hurt what stands inside them and nothing outside.</summary>
+/// <summary>explosion kill zones hurt what stands inside them and nothing outside.</summary>
 public class KillZoneTests : World
 {
     // A team's standing flag as a level holds it: pole with renderer, animated cloth, one hit part
@@ -35,7 +35,7 @@ public class KillZoneTests : World
     }
 
     [Fact]
-    public void J13_AnExplosionHurtsTheEnemyInsideItsZoneAndNotTheOneOutside()
+    public void AnExplosionHurtsTheEnemyInsideItsZoneAndNotTheOneOutside()
     {
         KillZone zone = Zone();
         SurroundedFlag inside = Flag(1f), outside = Flag(6f);

@@ -4,7 +4,7 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-// J24 (the audio of the boot object per scene) and J28 (a won level's end: winner screen, casualty hill,
+// The audio of the boot object per scene, and a won level's end (winner screen, casualty hill,
 // cemetery, next level), on levels holding only what these read.
 public class LevelAudioAndEndTests : StartWorld
 {
@@ -18,7 +18,7 @@ public class LevelAudioAndEndTests : StartWorld
     }
 
     [Fact]
-    public void J24_VolumesFromSettingsAmbienceAndMusicPerSceneVoicesPlacedAndPanned()
+    public void VolumesFromSettingsAmbienceAndMusicPerSceneVoicesPlacedAndPanned()
     {
         PlayerPrefs.SetFloat("music", -5f);
         PlayerPrefs.SetFloat("sound", -3f);
@@ -67,7 +67,7 @@ public class LevelAudioAndEndTests : StartWorld
     }
 
     [Fact]
-    public void J28_WinnerScreenCasualtyHillThenTheChosenCemeteryAndTheNextLevelIsSaved()
+    public void WinnerScreenCasualtyHillThenTheChosenCemeteryAndTheNextLevelIsSaved()
     {
         Text winLose = null;
         Transform camera = null, screenTransform = null;

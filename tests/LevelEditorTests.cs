@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J36: the level editor places a tree, a fence and a squad where tapped and records them; the save slots are listed.</summary>
+/// <summary>the level editor places a tree, a fence and a squad where tapped and records them; the save slots are listed.</summary>
 public class LevelEditorTests : World
 {
     static GameObject Prefab(string name, params System.Type[] components)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J23 (issue 13): the level look. Hills line the level in two layers, trees fade over units behind them; clouds drift
+// the level look. Hills line the level in two layers, trees fade over units behind them; clouds drift
 // at their speed and, on the slow check, wrap to the other side of the view.
 public class LevelLookTests : World
 {
@@ -58,7 +58,7 @@ public class LevelLookTests : World
         Assert.True(wraps >= 6);
     }
     [Fact]
-    public void J23_HillsLineTheLevelInTwoLayersAndATreeFadesWhileAnEngineerStandsBehindIt()
+    public void HillsLineTheLevelInTwoLayersAndATreeFadesWhileAnEngineerStandsBehindIt()
     {
         BattleScene battle = BattleScene.Build();
         EngineersTests.EngineerPrefabs(battle.Units);

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J26: localized phrase lookup with fallback to the default language, and the language switch.
+// localized phrase lookup with fallback to the default language, and the language switch.
 public class LocalizationTests : World
 {
     [Fact]

@@ -2,7 +2,7 @@ using MainMenu;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J01: taps in the main-menu camp walk the general, take him into a tent and out again; the fifth tap on OpenAllGame sets DevMode.</summary>
+/// <summary>taps in the main-menu camp walk the general, take him into a tent and out again; the fifth tap on OpenAllGame sets DevMode.</summary>
 public class MainMenuCampTests : World
 {
     Camera camera;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J20 civilians of a capture-flag level, and a whole short battle to the winner screen.</summary>
+/// <summary>Civilians of a capture-flag level, and a whole short battle to the winner screen.</summary>
 public class MatchTests : World
 {
     /// <summary>
@@ -39,7 +39,7 @@ public class MatchTests : World
     // of four, who walk to it. Sent at an enemy squad, they fight it hand to hand; an explosion among them
     // scares the squad off toward its own rear.
     [Fact]
-    public void J20_CivilsOfAFlagLevelSpawnFightAndFleeFromAnExplosion()
+    public void CivilsOfAFlagLevelSpawnFightAndFleeFromAnExplosion()
     {
         BattleScene battle = BattleScene.Build();
         CivilPrefabs(battle.Units);

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J39: multiplayer chat and the local server list, through the room manager, room players, ChatUI, its phrases
+// multiplayer chat and the local server list, through the room manager, room players, ChatUI, its phrases
 // and pop-ups, and LocalServersList, in host mode in one process.
 // Draft until ChatUI, PhrasesChatUI, MessageChatPopUp, LocalServersList compile (they wait on AudioManager,
 // MoveCamera and LevelSettings).

@@ -4,7 +4,7 @@ using Mirror.Discovery;
 using UnityEngine;
 using Xunit;
 
-// Rules the multiplayer jobs J39/J40 rest on: bit packing, ids of synced objects, state relay between players in
+// Rules the multiplayer chat and sync rest on: bit packing, ids of synced objects, state relay between players in
 // host mode, and server discovery on loopback.
 public class MultiplayerRulesTests : World
 {

@@ -2,7 +2,7 @@ using Mirror;
 using UnityEngine;
 using Xunit;
 
-// J40: multiplayer sync of squads, synced objects and engineers, through SquadMultplayerInfo, the level's
+// multiplayer sync of squads, synced objects and engineers, through SquadMultplayerInfo, the level's
 // MultiplayerObjectManager, pooled traps, MultiplayerPlayer in host mode in one process, and MultiplayerEngineerSynchronizer.
 public class MultiplayerSyncTests : World
 {

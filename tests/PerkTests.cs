@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J03 perks chosen before a level, J04 perks applied in a level for a team, then the rules they rest on.
+/// Perks chosen before a level, perks applied in a level for a team, then the rules they rest on.
 /// The menu sits beside the boot object of the first scene (ChangeLevel, AudioManager) as the main menu holds it.
 /// </summary>
 public class PerkTests : World
@@ -122,7 +122,7 @@ public class PerkTests : World
         Assert.False(strip.gameObject.activeSelf);
     }
 
-    // ---------- J03: the perk menu before a level ----------
+    // ---------- the perk menu before a level ----------
 
     private static GameObject Ui(string name, Transform parent, params Type[] components)
     {

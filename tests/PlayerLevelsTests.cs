@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J32 the engineer level played by taps (build a ghost, disarm a trap), J35 the cannon officer's salvo on a
+/// The engineer level played by taps (build a ghost, disarm a trap), the cannon officer's salvo on a
 /// Smolensk stage, then the rules of the engineer's deaths and of the volley squads.
 /// </summary>
 public class PlayerLevelsTests : World
@@ -19,7 +19,7 @@ public class PlayerLevelsTests : World
         return go.GetComponent<T>();
     }
 
-    // ---- J32: the engineer level ----
+    // ---- the engineer level ----
 
     /// <summary>The walking general as the engineer level holds him: the general with the player engineer beside him.</summary>
     private static PlayerEngineer Engineer(Vector2 position, Transform builds, Transform woods, Transform pickUps)
@@ -189,7 +189,7 @@ public class PlayerLevelsTests : World
         Assert.Empty(Errors);
     }
 
-    // ---- J35: the cannon officer's mission ----
+    // ---- the cannon officer's mission ----
 
     private static ShootableSquad Squad(string name, params float[] xs)
     {

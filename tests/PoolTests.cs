@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J14 rules: a pool hands returned items out again before it makes new ones.</summary>
+/// <summary>a pool hands returned items out again before it makes new ones.</summary>
 public class PoolTests : World
 {
     // A pooled item that only records what the pool does with it.

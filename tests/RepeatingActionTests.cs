@@ -1,6 +1,6 @@
 using Xunit;
 
-// J41: RepeatingAction timing as its IUpdate users drive it each frame.
+// RepeatingAction timing as its IUpdate users drive it each frame.
 public class RepeatingActionTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J22 (issue 6): scenery that breaks under blasts, feet and bullets, on the battle scene of BattleScene.</summary>
+/// <summary>scenery that breaks under blasts, feet and bullets, on the battle scene of BattleScene.</summary>
 public class SceneryTests : World
 {
     private static readonly int destroyableLayer = LayerMask.NameToLayer("DestroyableCover");
@@ -45,7 +45,7 @@ public class SceneryTests : World
     }
 
     [Fact]
-    public void J22_ACannonBlastInAFarmyardBreaksCoverKillsTheCowsItHitsAndScaresTheRestOffTheField()
+    public void ACannonBlastInAFarmyardBreaksCoverKillsTheCowsItHitsAndScaresTheRestOffTheField()
     {
         BattleScene battle = BattleScene.Booted();
         BlastsBreakScenery();

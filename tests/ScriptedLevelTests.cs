@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J31 story quests walked as the general, J33 the charge levels' soldier change, J34 the sniper
+/// Story quests walked as the general, the charge levels' soldier change, the sniper
 /// level's enemy counter, then the rules of the story-level trigger zones.
 /// </summary>
 public class ScriptedLevelTests : World

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J38: the general's skin chosen per team in the skin tent, saved to PlayerPrefs and read back.</summary>
+/// <summary>the general's skin chosen per team in the skin tent, saved to PlayerPrefs and read back.</summary>
 public class SkinTests : World
 {
     static SpriteAnimatorController Controller()

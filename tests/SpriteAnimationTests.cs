@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-// J41: the game's own frame animation (SpriteAnimator playing a SpriteAnimatorController) as its users drive it.
+// the game's own frame animation (SpriteAnimator playing a SpriteAnimatorController) as its users drive it.
 public class SpriteAnimationTests : World
 {
     private static Sprite[] Sprites(int count) =>

@@ -2,11 +2,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J12: team ultra abilities started at a point with a seed, on the battle scene of CanonsTests.Battle.</summary>
+/// <summary>team ultra abilities started at a point with a seed, on the battle scene of CanonsTests.Battle.</summary>
 public class UltrasTests : World
 {
     [Fact]
-    public void J12_MinesAndBarrelsLandAroundThePointAndDeminingWithTheSameSeedClearsEveryMine()
+    public void MinesAndBarrelsLandAroundThePointAndDeminingWithTheSameSeedClearsEveryMine()
     {
         BattleScene battle = CanonsTests.Battle();
         UltraBase mines = battle.Squads.GetTeamUltrasHandler(true).GetUltra(UltraType.Mines);
