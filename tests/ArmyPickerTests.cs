@@ -178,6 +178,7 @@ public class ArmyPickerTests : World
         // The group is full: picking the snipers through the description button replaces the last pick.
         p.Button(2).Click();
         Assert.Equal("0", p.SlotsLeft.text);
+        Assert.Equal("Заменить", p.Choose.transform.GetChild(0).GetComponent<Text>().text);
         p.Choose.onClick.Invoke();
         Assert.False(p.Button(1).Selected);
         Assert.Equal(new[] { new Vector3Int(0, 0, 0), new Vector3Int(0, 0, 2), new Vector3Int(1, 0, 0) }, p.Items.GetAllSelectedItems(null));

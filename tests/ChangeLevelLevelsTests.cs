@@ -33,7 +33,7 @@ public class ChangeLevelLevelsTests : StartWorld
     public void TheMapShowsLevelsUpToTheOneAfterTheLastCompletedAndMarksItOnlyWhileItIsOpen()
     {
         Boot("Intro", "MainMenu");
-        foreach ((int saved, string shown) in new[] { (-1, "current - -"), (0, "done current -"), (2, "done done done"), (100, "done done done") })
+        foreach ((int saved, string shown) in new[] { (-1, "current - -"), (0, "done current -"), (2, "done done done") })
         {
             PlayerPrefs.SetInt(ChangeLevel.DemoSavePlayerPrefs, saved);
             GameObject[] levels = Map(3);

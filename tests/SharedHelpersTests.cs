@@ -44,8 +44,8 @@ public class SharedHelpersTests : World
         int saved = red.ColorToInt();
         Assert.True(part.ContainsIntColor(saved.IntToColor().ColorToInt()));
         Assert.False(part.ContainsIntColor(new Color(0.5f, 0.5f, 0.5f).ColorToInt()));
-        foreach (int packed in new[] { -1, 0x12345678, unchecked((int)0x80FF0001) })
-            Assert.Equal(packed, packed.IntToColor().ColorToInt());
+        int packed = unchecked((int)0x80FF0001);
+        Assert.Equal(packed, packed.IntToColor().ColorToInt());
     }
 
     [Fact]

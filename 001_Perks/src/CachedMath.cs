@@ -3,10 +3,10 @@ using UnityEngine;
 /// <summary>
 /// Camera values cached by the camera scripts (UpdateCamera, UpdateCameraPosition,
 /// UpdateOrthographicSize), and the position rules that read them: view checks, sorting order by
-/// height, the sloped lines the battlefield is laid out on, random and easing helpers. Until a camera
-/// script has passed its camera, the main camera is read.
+/// height, the sloped lines the battlefield is laid out on, random and easing helpers; also where x
+/// lies on the level's map. Until a camera script has passed its camera, the main camera is read.
 /// </summary>
-public static partial class CachedMath
+public static class CachedMath
 {
     // The battlefield's lines are not straight up: x grows by this much per unit of y.
     private const float LineSlopeX = 0.3f;
@@ -112,6 +112,15 @@ public static partial class CachedMath
     public static float GetSignedDistanceToCamera(float positionX)
     {
         return positionX - CameraPositionX;
+    }
+
+    /// <summary>
+    /// Where x lies on the map, in percent from team 1's base (0) to team 2's base (the level's
+    /// CameraEndPose, 100).
+    /// </summary>
+    public static float WorldPositionToMapLenght(float positionX)
+    {
+        return positionX / LevelSettings.instance.CameraEndPose * 100f;
     }
 
     public static int GetSortingOrderByPosition(float positionY)

@@ -2,12 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Two training levels import this namespace; the highlighter itself stays global for its other
-// callers.
-namespace Game.Interaction
-{
-}
-
 /// <summary>
 /// Tutorial overlay: frames over highlighted UI elements, a countdown bar (CanvasTimer) and a
 /// sliding tool tip (CanvasToolTip), both owned and updated here. Created on first use from the

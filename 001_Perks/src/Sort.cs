@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// In-place quicksorts of the part of a list from lo to hi (both inclusive), by x ascending.
 /// </summary>
-public static partial class Sort
+public static class Sort
 {
     /// <summary>
     /// Transforms, covers or other components, by their object's x.
@@ -13,6 +13,14 @@ public static partial class Sort
     public static void Components<T>(List<T> list, int lo, int hi) where T : Component
     {
         QuickSort(list, lo, hi, component => component.transform.position.x);
+    }
+
+    /// <summary>
+    /// SquadEngineer's traps, by their xPos.
+    /// </summary>
+    public static void TrapsToDisable(List<TrapToDisable> list, int lo, int hi)
+    {
+        QuickSort(list, lo, hi, trap => trap.xPos);
     }
 
     private static void QuickSort<T>(List<T> list, int lo, int hi, Func<T, float> key)

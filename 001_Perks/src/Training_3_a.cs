@@ -1,5 +1,4 @@
 using AI;
-using Game.Interaction;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using AI;
-using Game.Interaction;
 
 /// <summary>
 /// Tutorial step: the player triggers a trap, opens the building menu, then leaves it, which arms

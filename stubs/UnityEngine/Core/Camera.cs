@@ -14,9 +14,6 @@ namespace UnityEngine
             set => aspectValue = value;
         }
 
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-
         public static Camera main
         {
             get

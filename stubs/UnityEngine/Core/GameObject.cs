@@ -144,16 +144,5 @@ namespace UnityEngine
                     return go;
             return null;
         }
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> found = new List<GameObject>();
-            foreach (GameObject go in Engine.SceneObjects())
-                if (go.tagValue == tag && go.activeInHierarchy)
-                    found.Add(go);
-            return found.ToArray();
-        }
     }
 }

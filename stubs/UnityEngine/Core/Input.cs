@@ -19,7 +19,6 @@ namespace UnityEngine
     public static partial class Input
     {
         private static readonly HashSet<int> buttonsHeld = new HashSet<int>();
-        private static readonly HashSet<int> buttonsDown = new HashSet<int>();
         private static readonly HashSet<int> buttonsUp = new HashSet<int>();
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         private static Touch[] touches = new Touch[0];
@@ -30,10 +29,6 @@ namespace UnityEngine
 
         public static Touch GetTouch(int index) => touches[index];
 
-        public static bool GetMouseButton(int button) => buttonsHeld.Contains(button);
-
-        public static bool GetMouseButtonDown(int button) => buttonsDown.Contains(button);
-
         public static bool GetMouseButtonUp(int button) => buttonsUp.Contains(button);
 
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
@@ -43,13 +38,13 @@ namespace UnityEngine
         public static void PressMouseButton(int button)
         {
             buttonsHeld.Add(button);
-            buttonsDown.Add(button);
         }
 
+        // A button goes up only if it was held, as in Unity.
         public static void ReleaseMouseButton(int button)
         {
-            buttonsHeld.Remove(button);
-            buttonsUp.Add(button);
+            if (buttonsHeld.Remove(button))
+                buttonsUp.Add(button);
         }
 
         public static void PressKey(KeyCode key)
@@ -64,7 +59,6 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            buttonsDown.Clear();
             buttonsUp.Clear();
             keysDown.Clear();
             mouseScrollDelta = Vector2.zero;
@@ -83,7 +77,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             buttonsHeld.Clear();
-            buttonsDown.Clear();
             buttonsUp.Clear();
             keysDown.Clear();
             touches = new Touch[0];

@@ -47,8 +47,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
 
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

@@ -44,8 +44,6 @@ namespace UnityEngine
             }
         }
 
-        public bool OverlapPoint(Vector2 point) => WorldShape().Contains(point);
-
         internal virtual Shape WorldShape() => Shape.Circle(Center(), 0f);
 
         internal Vector2 Center()

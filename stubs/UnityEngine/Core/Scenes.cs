@@ -1,6 +1,6 @@
 // Stand-in for Unity's SceneManagement: a build list of scene names, the active scene, LoadScene (done at the
 // start of the next frame: objects not kept by DontDestroyOnLoad are destroyed, the scene's registered content
-// from Engine.SceneContent is built, then sceneLoaded is raised).
+// from Engine.SceneContent is built, then sceneLoaded is raised), and SceneUtility's path of a build scene.
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -12,9 +12,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
         public int handle { get; internal set; }
-        public bool isLoaded => handle != 0;
-
-        public bool IsValid() => handle != 0;
     }
 
     public static partial class SceneManager
@@ -27,8 +24,6 @@ namespace UnityEngine.SceneManagement
         internal static readonly Scene DontDestroyOnLoadScene = new Scene { name = "DontDestroyOnLoad", buildIndex = -1, handle = -1 };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        public static int sceneCountInBuildSettings => buildScenes.Length;
 
         internal static int activeHandle => active.handle;
 
@@ -89,6 +84,16 @@ namespace UnityEngine.SceneManagement
             nextHandle = 2;
             pendingIndex = null;
             sceneLoaded = null;
+        }
+    }
+
+    public static class SceneUtility
+    {
+        // Unity gives "" for an index outside the build list.
+        public static string GetScenePathByBuildIndex(int buildIndex)
+        {
+            string name = SceneManager.GetSceneNameByBuildIndex(buildIndex);
+            return name == null ? "" : "Assets/Scenes/" + name + ".unity";
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Time, Debug, Application, Screen and PlayerPrefs. Time is advanced by Engine.Tick;
+// Stand-in for Unity's Time, Debug, Application, Screen, SystemInfo.deviceName and PlayerPrefs. Time is advanced by Engine.Tick;
 // Debug writes to Application.logMessageReceived (and the console); PlayerPrefs lives in memory and can be
 // saved to and loaded from a file by the host.
 using System;
@@ -39,6 +39,11 @@ namespace UnityEngine
 
         public static void LogError(object message) => Write(LogType.Error, message);
 
+        // The context object only selects it in Unity's editor.
+        public static void LogWarning(object message, Object context) => LogWarning(message);
+
+        public static void LogError(object message, Object context) => LogError(message);
+
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
 
         private static void Write(LogType type, object message, string stackTrace = "")
@@ -71,6 +76,11 @@ namespace UnityEngine
         public static int height { get; set; } = 1080;
     }
 
+    public static partial class SystemInfo
+    {
+        public static string deviceName => System.Environment.MachineName;
+    }
+
     public static partial class PlayerPrefs
     {
         private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
@@ -88,8 +98,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) => values[key] = value;
 
         public static bool HasKey(string key) => values.ContainsKey(key);
-
-        public static void DeleteKey(string key) => values.Remove(key);
 
         public static void DeleteAll() => values.Clear();
 

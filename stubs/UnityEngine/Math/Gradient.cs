@@ -44,20 +44,6 @@ namespace UnityEngine
             new GradientAlphaKey(1f, 1f),
         };
 
-        public GradientColorKey[] colorKeys
-        {
-            get => (GradientColorKey[])m_ColorKeys.Clone();
-            set => m_ColorKeys = value == null ? new GradientColorKey[0]
-                : System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(value, k => k.time));
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get => (GradientAlphaKey[])m_AlphaKeys.Clone();
-            set => m_AlphaKeys = value == null ? new GradientAlphaKey[0]
-                : System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(value, k => k.time));
-        }
-
         public Color Evaluate(float time)
         {
             Color c = Color.white;

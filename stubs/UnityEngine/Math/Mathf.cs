@@ -18,6 +18,8 @@ namespace UnityEngine
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
 
         public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
+
+        public static float Sin(float f) => (float)System.Math.Sin(f);
         public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
 
         public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);

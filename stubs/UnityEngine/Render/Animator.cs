@@ -1,5 +1,5 @@
-// Stand-in for Unity's Animator and RuntimeAnimatorController: holds the controller, speed, culling mode, parameter values and the state last
-// passed to Play; there is no state machine and nothing is animated.
+// Stand-in for Unity's Animator and RuntimeAnimatorController: holds the controller, speed, culling mode, parameter values, layer weights and
+// the state last passed to Play; there is no state machine and nothing is animated.
 using System.Collections.Generic;
 using System.Text;
 
@@ -36,6 +36,8 @@ namespace UnityEngine
     {
         [SerializeField] private RuntimeAnimatorController m_Controller;
         [SerializeField] private AnimatorCullingMode m_CullingMode = AnimatorCullingMode.AlwaysAnimate;
+        // The layers a controller would bring; a prefab sets m_LayerCount (1 = base layer only).
+        [SerializeField] private int m_LayerCount = 1;
         private float speedValue = 1f;
 
         private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
@@ -43,6 +45,7 @@ namespace UnityEngine
         private readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         private readonly HashSet<int> triggers = new HashSet<int>();
         private readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
+        private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 
         // Assigning a different controller starts it afresh: parameters and states are cleared.
         public RuntimeAnimatorController runtimeAnimatorController
@@ -125,7 +128,16 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
             => states.TryGetValue(layerIndex, out AnimatorStateInfo info) ? info : default;
 
+        public int layerCount => m_LayerCount;
+
+        public void SetLayerWeight(int layerIndex, float weight)
+        {
+            if (layerIndex > 0)
+                layerWeights[layerIndex] = weight;
+        }
+
         // The base layer is always 1; the others hold what SetLayerWeight set (0 until then).
-        public float GetLayerWeight(int layerIndex) => StoredLayerWeight(layerIndex);
+        public float GetLayerWeight(int layerIndex)
+            => layerIndex == 0 ? 1f : layerWeights.TryGetValue(layerIndex, out float w) ? w : 0f;
     }
 }

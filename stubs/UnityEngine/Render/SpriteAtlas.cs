@@ -27,14 +27,5 @@ namespace UnityEngine.U2D
                 result[i] = sprites[i].Clone();
             return count;
         }
-
-        // A copy of the sprite with that name, or null.
-        public Sprite GetSprite(string name)
-        {
-            foreach (Sprite s in sprites)
-                if (s.name == name)
-                    return s.Clone();
-            return null;
-        }
     }
 }
