@@ -8,14 +8,8 @@ namespace UnityEngine
 {
     public enum CapsuleDirection2D { Vertical, Horizontal }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-
     public partial class Rigidbody2D : Component
     {
-        [field: SerializeField] public RigidbodyType2D bodyType { get; set; }
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        [field: SerializeField] public bool simulated { get; set; } = true;
-        [field: SerializeField] public float gravityScale { get; set; } = 1f;
         public Vector2 velocity { get; set; }
 
         public Vector2 position
