@@ -1,15 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Mirror;
-using Mirror.Discovery;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// multiplayer chat and the local server list, through the room manager, room players, ChatUI, its phrases
+// Multiplayer chat and the local server list, through the room manager, room players, ChatUI, its phrases
 // and pop-ups, and LocalServersList, in host mode in one process.
-// Draft until ChatUI, PhrasesChatUI, MessageChatPopUp, LocalServersList compile (they wait on AudioManager,
-// MoveCamera and LevelSettings).
 public class MultiplayerChatTests : World
 {
     private static T Add<T>(GameObject go, string name = null) where T : Component
@@ -36,7 +34,7 @@ public class MultiplayerChatTests : World
     }
 
     [Fact]
-    public void MessagesReachTheChatWithTheSendersNamePopUpAndServersAreListed()
+    public void MessagesReachTheChatWithTheSendersNameAndPopUpWhoLeavesIsForgottenAndServersAreListed()
     {
         GameObject audioGo = Make("audio", typeof(AudioSource), typeof(AudioManager));
         Set(audioGo.GetComponent<AudioManager>(), "manager", ScriptableObject.CreateInstance<AudioManagerSO>());
@@ -95,9 +93,12 @@ public class MultiplayerChatTests : World
 
         room.StartHost();
         NWarsRoomPlayer host = (NWarsRoomPlayer)room.roomSlots[0];
-        NWarsRoomPlayer guest = room.ConnectRemoteClient().identity.GetComponent<NWarsRoomPlayer>();
-        host.CmdSetPlayerInfo("Anna", true);
-        guest.CmdSetPlayerInfo("Boris", false);
+        NetworkConnectionToClient guestConnection = room.ConnectRemoteClient();
+        NWarsRoomPlayer guest = guestConnection.identity.GetComponent<NWarsRoomPlayer>();
+        // Name and team are the room players' SyncVars, set in the room and synced to every copy.
+        Set(host, "playerName", "Anna");
+        Set(host, "inTeam1", true);
+        Set(guest, "playerName", "Boris");
 
         // The quick phrase fills the input; sending it shows it with the sender's name, and the closed chat pops it up.
         phraseButton.onClick.Invoke();
@@ -107,17 +108,19 @@ public class MultiplayerChatTests : World
         Assert.Equal(2, Get<System.Collections.IList>(popUps, "usedMessages").Count);
         Assert.Same(guest, NWarsRoomPlayer.GetPlayerByTeam(false));
 
-        // The host announces itself on loopback; the client's search lists it once in the first slot.
+        // The guest leaves: the chat no longer listens to him. The host's own player leaves: its chat is cleared.
+        guestConnection.Disconnect();
+        Assert.DoesNotContain(guest, Get<List<NWarsRoomPlayer>>(chat, "playersToListen"));
+        room.StopHost();
+        Assert.Equal("", messages.text);
+
+        // The host announces itself; the client's search lists it in the first slot, and a second search once only.
         discovery.AdvertiseServer();
         discovery.StartDiscovery();
-        for (int i = 0; i < 20 && !list.Items[0].activeSelf; i++)
-        {
-            Frames(1);
-            System.Threading.Thread.Sleep(5);
-        }
+        Frames(1);
         Assert.Equal(SystemInfo.deviceName, list.Items[0].transform.GetChild(0).GetComponent<Text>().text);
-        discovery.BroadcastDiscoveryRequest();
-        Frames(3);
+        discovery.StartDiscovery();
+        Frames(1);
         Assert.False(list.Items[1].activeSelf);
     }
 }

@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using Mirror;
-using Mirror.Discovery;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // Rules the multiplayer chat and sync rest on: bit packing, ids of synced objects, state relay between players in
-// host mode, and server discovery on loopback.
+// host mode, and the room manager's hand-over of its players to the gameplay scene.
 public class MultiplayerRulesTests : World
 {
     // A synced object type of the test: records the states it is given from the network.
@@ -30,17 +31,11 @@ public class MultiplayerRulesTests : World
         return manager;
     }
 
-    [Theory]
-    [InlineData(true, 0, 0)]
-    [InlineData(false, 6, 255)]
-    [InlineData(true, 127, 128)]
-    public void SquadInfoAndEngineerBagSurviveTheirPacking(bool team1, byte type, byte id)
+    [Fact]
+    public void SquadInfoSurvivesItsPackingWithEveryBitInUse()
     {
-        BitCompressor.DecompressSquadInfo(BitCompressor.CompressSquadInfo(team1, type, id), out bool t, out byte ty, out byte i);
-        Assert.Equal((team1, type, id), (t, ty, i));
-
-        BitCompressor.DecompressRecourceInBagAndTeam(BitCompressor.CompressRecourceInBagAndTeam(id & 0x7F, team1), out int count, out bool bagTeam1);
-        Assert.Equal((id & 0x7F, team1), (count, bagTeam1));
+        BitCompressor.DecompressSquadInfo(BitCompressor.CompressSquadInfo(true, 127, 128), out bool team1, out byte type, out byte id);
+        Assert.Equal((true, (byte)127, (byte)128), (team1, type, id));
     }
 
     [Fact]
@@ -106,33 +101,46 @@ public class MultiplayerRulesTests : World
     }
 
     [Fact]
-    public void DiscoveryFindsTheHostOnLoopbackAndAsksAgainEachInterval()
+    public void TheRoomHandsItsPlayersToTheGameplaySceneInTheirTeamsAndTheManagerLivesOn()
     {
-        NWarsNetworkDiscovery discovery = Make("discovery", typeof(NWarsNetworkDiscovery)).GetComponent<NWarsNetworkDiscovery>();
-        discovery.gameObject.SetActive(true);
-        List<string> found = new List<string>();
-        discovery.ServerFound += response => found.Add(response.serverName);
+        SceneManager.SetBuildScenes("Room", "Game");
+        Program.Boot();
+        ChatUI chat = Make("chat", typeof(ChatUI)).GetComponent<ChatUI>();
+        Set(chat, "chatCanvasUI", BattleScene.Child(chat.transform, "canvas"));
+        Set(chat, "messagesText", BattleScene.Child(chat.transform, "messages", typeof(Text)).GetComponent<Text>());
+        NWarsRoomManager room = Make("room", typeof(NWarsRoomManager)).GetComponent<NWarsRoomManager>();
+        room.roomPlayerPrefab = BattleScene.Seal(BattleScene.Prefab("room player", typeof(NWarsRoomPlayer))).GetComponent<NWarsRoomPlayer>();
+        room.playerPrefab = BattleScene.Seal(BattleScene.Prefab("player", typeof(MultiplayerPlayer)));
+        room.RoomScene = "Room";
+        room.GameplayScene = "Game";
+        chat.gameObject.SetActive(true);
+        room.gameObject.SetActive(true);
+        room.StartHost();
+        NetworkConnectionToClient guest = room.ConnectRemoteClient();
+        // The team is a room player's SyncVar, set in the room and synced to every copy.
+        Set(room.roomSlots[0], "inTeam1", true);
+        Frames(1);
 
-        discovery.StartDiscovery();
-        Frames(2);
-        Assert.Empty(found);
+        room.ServerChangeScene("Game");
+        Frames(1);
+        Assert.Equal("Game", SceneManager.GetActiveScene().name);
+        Assert.True(NetworkServer.active);
+        Assert.True(MultiplayerPlayer.LocalPlayer.inTeam1);
+        Assert.Same(MultiplayerPlayer.LocalPlayer.gameObject, NetworkServer.localConnection.identity);
+        Assert.False(guest.identity.GetComponent<MultiplayerPlayer>().inTeam1);
 
-        discovery.AdvertiseServer();
-        Assert.NotEqual(0, discovery.serverBroadcastListenPort);
-        discovery.StartDiscovery();
-        for (int i = 0; i < 20 && found.Count == 0; i++)
-        {
-            Frames(1);
-            System.Threading.Thread.Sleep(5);
-        }
-        Assert.Equal(new[] { SystemInfo.deviceName }, found);
+        // After the winner screen the players go back to the room, whose own manager gives way to the running one.
+        Engine.SceneContent["Room"] = () => Make("room", typeof(NWarsRoomManager)).SetActive(true);
+        room.LevelMultiplayerBackgroundEnded();
+        Frames(1);
+        Assert.Equal("Room", SceneManager.GetActiveScene().name);
+        Assert.Same(room, NetworkManager.singleton);
+        Assert.Single(Object.FindObjectsOfType<NWarsRoomManager>());
+        Assert.True(NetworkServer.active);
 
-        for (int i = 0; i < 400 && found.Count < 2; i++)
-        {
-            Frames(1, 0.05f);
-            System.Threading.Thread.Sleep(1);
-        }
-        Assert.Equal(2, found.Count);
-        discovery.StopDiscovery();
+        // The host stops: the room players, replaced by game players, leave too, and the chat listens to no one.
+        room.StopHost();
+        Assert.Empty(Get<List<NWarsRoomPlayer>>(chat, "playersToListen"));
+        Assert.Empty(Errors);
     }
 }

@@ -59,9 +59,10 @@ public class MultiplayerSyncTests : World
         Engineer engineer = SquadEngineer.team1.Engineers[0];
         ushort treeId = treeObject.GetComponent<RecourceDestroy>().MultiplayerId;
         var engineers = new MultiplayerEngineerSynchronizer(SquadEngineer.team1, SquadEngineer.team2);
-        engineers.UpdateEngineerRecource(BitCompressor.CompressRecourceInBagAndTeam(3, false), engineer.MultiplayerId, treeId, 5f);
+        // The bag byte: bit 7 team 1, the low bits the count.
+        engineers.UpdateEngineerRecource(3, engineer.MultiplayerId, treeId, 5f);
         Assert.Equal(0, engineer.RecourceInBag);
-        engineers.UpdateEngineerRecource(BitCompressor.CompressRecourceInBagAndTeam(3, true), engineer.MultiplayerId, treeId, 5f);
+        engineers.UpdateEngineerRecource(0x80 | 3, engineer.MultiplayerId, treeId, 5f);
         Assert.Equal(3, engineer.RecourceInBag);
         Assert.True(engineer.MyAnimator.GetBool("Wood"));
         Assert.InRange(engineer.TargetToMove.x, -9f, -7f);

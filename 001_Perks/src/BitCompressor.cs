@@ -1,6 +1,6 @@
 /// <summary>
-/// Packs squad and engineer info into a few bytes for network messages; each Decompress reverses its
-/// Compress.
+/// Packs squad info into a ushort for network messages and unpacks it; also unpacks the engineer bag
+/// byte of a network message.
 /// </summary>
 public static class BitCompressor
 {
@@ -28,16 +28,6 @@ public static class BitCompressor
         inTeam1 = (compressedInfo & TEAM_BIT) != 0;
         squadType = (byte)((compressedInfo >> TYPE_SHIFT) & TYPE_MASK);
         squadId = (byte)compressedInfo;
-    }
-
-    public static byte CompressRecourceInBagAndTeam(int recourceCount, bool isTeam1)
-    {
-        int result = recourceCount & BAG_COUNT_MASK;
-
-        if (isTeam1)
-            result |= BAG_TEAM_BIT;
-
-        return (byte)result;
     }
 
     public static void DecompressRecourceInBagAndTeam(byte compressed, out int recourceCount, out bool isTeam1)

@@ -160,6 +160,7 @@ public class ChatUI : MonoBehaviour
 
         //Поддержка
         player.PlayerLastMessageChanged += OnRoomPlayerMessageUpdated;
+        player.Disconneced += OnPlayerDisconnected;
 
         //Добавка
         playersToListen.Add(player);

@@ -76,20 +76,6 @@ public class NWarsRoomPlayer : NetworkRoomPlayer
     }
 
     [Command]
-    public void CmdSetPlayerInfo(string newName, bool team1)
-    {
-        playerName = newName;
-        inTeam1 = team1;
-    }
-
-    [Command]
-    public void CmdSetSkinItems(Vector2Int[] items)
-    {
-        skinItems.Clear();
-        skinItems.AddRange(items);
-    }
-
-    [Command]
     public void CmdSendChatMessage(string message)
     {
         RpcSetLastMessage(message);

@@ -1,4 +1,5 @@
-// Stand-in for Mirror's NetworkManager: the singleton, its mode, and host/client start and stop in one process.
+// Stand-in for Mirror's NetworkManager: the singleton kept across scene loads, its mode, and host/client start and
+// stop in one process.
 namespace Mirror
 {
     public enum NetworkManagerMode
@@ -15,11 +16,23 @@ namespace Mirror
 
         public NetworkManagerMode mode { get; private set; }
 
-        // Public virtual as in Mirror, so derived managers can override them.
+        public bool dontDestroyOnLoad = true;
+
+        // Public virtual as in Mirror, so derived managers can override them. As in Mirror, the first manager lives on
+        // across scene loads, and another one that a loaded scene brings removes itself.
         public virtual void Awake()
         {
-            if (singleton == null)
-                singleton = this;
+            if (dontDestroyOnLoad)
+            {
+                if (singleton != null && singleton != this)
+                {
+                    UnityEngine.Debug.LogWarning("Multiple NetworkManagers detected in the scene. The duplicate NetworkManager will be destroyed.");
+                    Destroy(gameObject);
+                    return;
+                }
+                DontDestroyOnLoad(gameObject);
+            }
+            singleton = this;
         }
 
         public virtual void OnDestroy()

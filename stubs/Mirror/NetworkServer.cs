@@ -1,5 +1,6 @@
 // Stand-in for Mirror's NetworkServer and NetworkConnectionToClient in host mode in one process: the host's own
-// connection and the connections of remote clients, the players added for them and their start/stop callbacks.
+// connection and the connections of remote clients, the players added for them, their start/stop callbacks, and a
+// remote client leaving.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,9 +13,19 @@ namespace Mirror
         /// <summary>The player object of this connection (Mirror keeps its NetworkIdentity here).</summary>
         public GameObject identity { get; internal set; }
 
+        /// <summary>Every player object this connection was given: a replaced room player stays its own, as in Mirror.</summary>
+        internal readonly List<GameObject> owned = new List<GameObject>();
+
         public NetworkConnectionToClient(int connectionId)
         {
             this.connectionId = connectionId;
+        }
+
+        /// <summary>The client leaves: its objects stop on the host and are destroyed.</summary>
+        public void Disconnect()
+        {
+            NetworkServer.connections.Remove(connectionId);
+            NetworkServer.StopOwned(this, true);
         }
     }
 
@@ -47,6 +58,7 @@ namespace Mirror
         public static bool AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
         {
             conn.identity = player;
+            conn.owned.Add(player);
             StartBehaviours(conn, player);
             return true;
         }
@@ -63,16 +75,26 @@ namespace Mirror
         public static void Shutdown()
         {
             foreach (NetworkConnectionToClient conn in connections.Values)
-            {
-                if (conn.identity == null)
-                    continue;
-                foreach (NetworkBehaviour behaviour in conn.identity.GetComponents<NetworkBehaviour>())
-                    behaviour.StopOnClient();
-            }
+                StopOwned(conn, false);
             connections.Clear();
             localConnection = null;
             active = false;
             nextConnectionId = 1;
+        }
+
+        internal static void StopOwned(NetworkConnectionToClient conn, bool destroy)
+        {
+            foreach (GameObject player in conn.owned)
+            {
+                if (player == null)
+                    continue;
+                foreach (NetworkBehaviour behaviour in player.GetComponents<NetworkBehaviour>())
+                    behaviour.StopOnClient();
+                if (destroy)
+                    Object.Destroy(player);
+            }
+            conn.owned.Clear();
+            conn.identity = null;
         }
 
         private static void StartBehaviours(NetworkConnectionToClient conn, GameObject player)
