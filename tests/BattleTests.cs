@@ -111,6 +111,18 @@ public class BattleTests : World
         Assert.InRange(squad.SquadTargetToMove.x, 8f, 16f);
         Frames(600);
         Assert.Equal(4, squad.Soldiers.FindAll(s => s.HasFullCover).Count);
+
+        // The soldier in the first slot holds its spot (the wall's centre); when he leaves cover, the slot is free
+        // and the next soldier to try takes it.
+        CoverManager cover = wall.GetComponent<CoverManager>();
+        CoverManagerSoldier[] slots = Get<CoverManagerSoldier[]>(cover, "soldiersInCover");
+        PvtSoldier first = squad.Soldiers.Find(s => s.ThisCoverManager == slots[0]);
+        Assert.True(first.HasFullCover && first.ThisCoverManager.CoverPosition == new Vector2(12f, -2f));
+        first.ResetCover();
+        Assert.Null(slots[0]);
+        PvtSoldier next = squad.Soldiers.Find(s => !s.HasFullCover && s != first && cover.SoldierPositionInCover(s.Position));
+        Assert.True(next.TryGoToCover(cover));
+        Assert.Same(next.ThisCoverManager, slots[0]);
         Assert.Empty(Errors);
     }
 

@@ -8,7 +8,7 @@ using Xunit;
 public class CanonsTests : World
 {
     /// <summary>
-    /// The battle scene with the prefabs field guns, the barrage and the ultras need: empty engineer squads; the field-gun
+    /// The battle scene with the prefabs field guns, the barrage and the ultras need: the field-gun
     /// squad (destination marker, range body with a left and a right trigger box); its gun (body with the bayonet
     /// trigger; gun with top, bottom, wheel and selection sprites and an ActiveZone hit box); the empty gun; every team ultra (the
     /// fire one with its fire zone; 6 shells each); traps with a hit box; a sprite on the gun crew; a one-frame clip
@@ -17,10 +17,6 @@ public class CanonsTests : World
     internal static BattleScene Battle()
     {
         BattleScene battle = BattleScene.Build();
-        GameObject engineers = BattleScene.Prefab("Engineers", typeof(SquadEngineer));
-        Set(engineers.GetComponent<SquadEngineer>(), "engineers", new List<Engineer>());
-        battle.Units.EngineerSquadPrefab = BattleScene.Seal(engineers);
-
         GameObject squad = BattleScene.Prefab("Canon Squad", typeof(CanonSquad));
         BattleScene.Child(squad.transform, "Destination", typeof(SpriteRenderer));
         GameObject range = BattleScene.Child(squad.transform, "Range", typeof(Rigidbody2D), typeof(CanonSquadRangeOfShoot));

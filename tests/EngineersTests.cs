@@ -14,7 +14,7 @@ public class EngineersTests : World
         GameObject engineer = BattleScene.Prefab("Engineer", typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(Engineer));
         engineer.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0f));
         BattleScene.Child(engineer.transform, "Bayonet", typeof(BayonetFight));
-        BattleScene.Child(engineer.transform, "Hit", typeof(BoxCollider2D));
+        BattleScene.Child(engineer.transform, "Hit", typeof(BoxCollider2D), typeof(CoverManagerSoldier));
         if (delivers)
             BattleScene.Child(engineer.transform, "Deliver", typeof(BoxCollider2D), typeof(DeliverRecource)).GetComponent<BoxCollider2D>().isTrigger = true;
         BattleScene.Seal(engineer);
@@ -60,7 +60,7 @@ public class EngineersTests : World
     }
 
     [Fact]
-    public void EngineersBuildAQueuedSandbagWallAndBringWoodFromATreeToBase()
+    public void IdleEngineersHiredFromTheHudBringWoodFromTheTreesThenBuildAQueuedSandbagWall()
     {
         BattleScene battle = BattleScene.Build();
         EngineerPrefabs(battle.Units);
@@ -68,27 +68,32 @@ public class EngineersTests : World
         TeamZone(battle);
         battle.Start();
         Frames(3);
-        Recource tree = Tree(new Vector3(-9f, 0f), 30);
+        Tree(new Vector3(-9f, 0f), 30);
+        Tree(new Vector3(-6f, -3f), 30);
+
+        // Two engineers hired from the HUD, no build queued: the squad sends them to the trees and they carry wood to base.
+        battle.CanvasObject.GetComponent<ButtonAction>().OnEngineerAdd();
+        battle.Tap(new Vector2(0f, -2f));
+        Assert.Equal(2, SquadEngineer.team1.EngineersCount);
         int wood = battle.Level.GetTeamManager(true).WoodCount;
+        for (int i = 0; i < 45 && battle.Level.GetTeamManager(true).WoodCount == wood; i++)
+            Frames(20, 0.05f);
+        // A bag of at most 5 fills by 1, 2, 3 cut per second: 6 logs reach the team.
+        Assert.Equal(wood + 6, battle.Level.GetTeamManager(true).WoodCount);
 
         // A sandbag wall queued as BuildingManager places one; closing the building menu sends engineers to it.
         BuildingManager build = BuildingManager.team1;
         GameObject wall = Object.Instantiate(battle.Enviorment.SandbagsGroup, build.transform);
         wall.GetComponent<SandbagsGroup>().SetProperties(1, new Vector3(-10f, -2f), 0);
         build.AddObjectToBuild(wall.GetComponent<IBuildable>());
-        battle.Squads.CreateEngineers(true, 2);
         Frames(1);
         SquadEngineer.team1.BuildCovers();
-
-        // One of the two builds the wall bag by bag, then goes for wood: cuts the tree, carries it to base.
-        for (int i = 0; i < 45 && battle.Level.GetTeamManager(true).WoodCount == wood; i++)
+        for (int i = 0; i < 45 && wall != null; i++)
             Frames(20, 0.05f);
         Assert.True(wall == null);
         Assert.Empty(build.objectsToBuild);
         Assert.Equal(2, CountChildren(build.transform, "Front Bag(Clone)"));
         Assert.Equal(2, CountChildren(build.transform, "Side Bag(Clone)"));
-        // A bag of at most 5 fills by 1, 2, 3 cut per second: 6 logs reach the team.
-        Assert.Equal(wood + 6, battle.Level.GetTeamManager(true).WoodCount);
         Assert.Empty(Errors);
     }
 
@@ -114,7 +119,7 @@ public class EngineersTests : World
     }
 
     [Fact]
-    public void EnemiesWalkingIntoATrapAndASpikeFieldDieUntilBothWearOut()
+    public void ATrapSparesItsTeamWhileEnemiesWalkingIntoItAndASpikeFieldDieUntilBothWearOut()
     {
         BattleScene battle = BattleScene.Build();
         EngineerPrefabs(battle.Units, delivers: false);
@@ -131,9 +136,16 @@ public class EngineersTests : World
         spikes.tag = "Team1";
         spikes.spikesCount = 5;
         GameObject field = spikes.gameObject;
-        // The stand-in's Instantiate drops Collider2D.isTrigger (an auto-property): set on the copies as on the prefabs.
-        trapZone.GetComponent<BoxCollider2D>().isTrigger = true;
-        spikes.transform.GetChild(3).GetComponent<BoxCollider2D>().isTrigger = true;
+
+        // A team 1 engineer walks through his team's trap unharmed: its zone meets only the other team's units.
+        battle.Squads.CreateEngineers(true, 1);
+        Frames(1);
+        Engineer friend = SquadEngineer.team1.Engineers[0];
+        friend.Position = new Vector2(47f, 0f);
+        friend.GoToBase(new Vector2(53f, 0f));
+        Frames(100, 0.05f);
+        Assert.True(friend.IsAlive && friend.PositionX > 52.9f);
+        Assert.True(trapZone.activeSelf);
 
         // Eight enemy engineers (the most a team has) in file along y 0, 3 apart, walk left through the trap (x 50) and the spikes (x 44).
         battle.Squads.CreateEngineers(false, 8);

@@ -978,11 +978,11 @@ public class AudioManager : MonoBehaviour
     {
         if (team1)
         {
-            team1Start.PlayOneShot(voice.f_StartOfficer[UnityEngine.Random.Range(0, voice.f_StartOfficer.Length)]);
+            team1Start.PlayOneShot(voice.f_Start[UnityEngine.Random.Range(0, voice.f_Start.Length)]);
         }
         else
         {
-            team2Start.PlayOneShot(voice.f_StartOfficer[UnityEngine.Random.Range(0, voice.f_StartOfficer.Length)]);
+            team2Start.PlayOneShot(voice.f_Start[UnityEngine.Random.Range(0, voice.f_Start.Length)]);
         }
     }
 

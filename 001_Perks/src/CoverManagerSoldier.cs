@@ -34,7 +34,7 @@ public class CoverManagerSoldier : MonoBehaviour
     {
         get
         {
-            if (cover != null && coverIndex > 0 && coverIndex < cover.CoverPositionCount)
+            if (cover != null && coverIndex >= 0 && coverIndex < cover.CoverPositionCount)
             {
                 return cover.GetWorldPositionToCover(coverIndex, teamIndex);
             }
@@ -71,7 +71,7 @@ public class CoverManagerSoldier : MonoBehaviour
 
     public void TryResetCover()
     {
-        if (cover != null && coverIndex > 0 && coverIndex < cover.CoverPositionCount)
+        if (cover != null && coverIndex >= 0 && coverIndex < cover.CoverPositionCount)
         {
             cover.RemoveSoldierFromCover(coverIndex);
             coverIndex = -1;

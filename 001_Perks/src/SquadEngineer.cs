@@ -116,9 +116,9 @@ public class SquadEngineer : MonoBehaviour
         while (true)
         {
             yield return CachedWaitTime.GetWaitTime(6);
-            // The periodic work runs only while this flag is false. Multiplayer levels clear it in
-            // Start.
-            if (!hasAuthorityToUpdateRecourceTarget)
+            // The periodic work runs only with authority over resource targets. Multiplayer levels
+            // clear it in Start.
+            if (hasAuthorityToUpdateRecourceTarget)
             {
                 if (build != null)
                 {

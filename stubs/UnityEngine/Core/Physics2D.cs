@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D physics: collider shapes (box, circle, polygon) in world space from their transforms,
-// Physics2D queries by layer, and OnTriggerEnter2D/OnTriggerExit2D computed each fixed step. No forces, no
-// collision response: Rigidbody2D only holds a position that the game moves.
+// Physics2D queries by layer, and OnTriggerEnter2D/OnTriggerExit2D computed each fixed step between layers that
+// meet in LayerMask's collision matrix. No forces, no collision response: Rigidbody2D only holds a position that
+// the game moves.
 using System;
 using System.Collections.Generic;
 
@@ -440,7 +441,7 @@ namespace UnityEngine
             return new Vector2(v.x * cos - v.y * sin, v.x * sin + v.y * cos);
         }
 
-        /// <summary>One fixed step: trigger pairs (one a trigger, one side with a Rigidbody2D) that begin or end touching.</summary>
+        /// <summary>One fixed step: trigger pairs (one a trigger, one side with a Rigidbody2D, on layers that meet) that begin or end touching.</summary>
         internal static void Step()
         {
             List<Collider2D> all = Colliders(AllLayers);
@@ -458,6 +459,8 @@ namespace UnityEngine
                     if (a.attachedRigidbody == null && b.attachedRigidbody == null)
                         continue;
                     if (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody)
+                        continue;
+                    if (!LayerMask.LayersMeet(a.gameObject.layer, b.gameObject.layer))
                         continue;
                     if (shapes[i].s.Overlaps(shapes[j].s))
                         now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));

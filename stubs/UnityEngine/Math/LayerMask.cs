@@ -23,6 +23,30 @@ namespace UnityEngine
             "Team2AZSoldier",       // 19
         };
 
+        // The layer collision matrix, which Unity keeps in the project's settings (not shipped): each Find layer,
+        // then the team layers it meets; it meets no other of the Find and team layers (12 to 19), so neither
+        // another Find layer nor the other team's units. Every other pair meets, as in Unity's default matrix.
+        private static readonly string[][] FindLayerMeets =
+        {
+            new[] { "FindTeam1", "Team1AZ" },
+            new[] { "FindTeam1AndSoldier", "Team1AZ", "Team1AZSoldier" },
+            new[] { "FindTeam2", "Team2AZ" },
+            new[] { "FindTeam2AndSoldier", "Team2AZ", "Team2AZSoldier" },
+        };
+
+        // Whether colliders on the two layers meet in trigger callbacks.
+        internal static bool LayersMeet(int a, int b) => FindLayerAllows(a, b) && FindLayerAllows(b, a);
+
+        private static bool FindLayerAllows(int find, int other)
+        {
+            if (other < NameToLayer("FindTeam1") || other > NameToLayer("Team2AZSoldier"))
+                return true;
+            foreach (string[] row in FindLayerMeets)
+                if (NameToLayer(row[0]) == find)
+                    return System.Array.IndexOf(row, LayerNames[other], 1) != -1;
+            return true;
+        }
+
         private int m_Mask;
 
         public int value { get => m_Mask; set => m_Mask = value; }
