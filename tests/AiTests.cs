@@ -6,8 +6,8 @@ using Xunit;
 /// <summary>the AI opponent (AiManager and its view of squads, cannons, civils and traps).</summary>
 public class AiTests : World
 {
-    // The battle scene with the AI on: 100 money a man (the AI pays 0.8 of it), ten times the
-    // level's usual hiring rate, and no cannons (the scene has no cannon prefab).
+    // The battle scene with the AI on: 100 money a man (the AI pays 0.8 of it) and ten times the
+    // level's usual hiring rate.
     private static BattleScene Battle()
     {
         BattleScene battle = BattleScene.Build();
@@ -17,7 +17,6 @@ public class AiTests : World
         PlayerPrefs.SetInt("ai", 1);
         battle.Start();
         Frames(1);
-        AiManager.team2.CanCreateCanons = false;
         return battle;
     }
 
@@ -32,8 +31,9 @@ public class AiTests : World
     // Money for one squad: with no infantry yet the AI hires its defence snipers (18 men, 1440) and
     // sends them toward team 1; nothing else is affordable. Enemies over twice their number (three
     // squads count as 30) met near the base send them back to it, and the AI turns to hiring snipers.
+    // Its 10 s step (team 1's traps) passes, and at its 20 s step it hires its first three engineers.
     [Fact]
-    public void AiHiresWithinItsMoneyRushesTheEnemyAndFallsBackFromAThreat()
+    public void AiHiresWithinItsMoneyRushesTheEnemyFallsBackFromAThreatAndHiresEngineers()
     {
         BattleScene battle = Battle();
         RecourceOfTeam.team2.SetMoneyCount(1500);
@@ -53,6 +53,9 @@ public class AiTests : World
         Frames(2 * 30, 1f / 30f);
         Assert.InRange(squad.TargetToMove.x, basePosition - 5f, basePosition + 5f);
         Assert.True(Get<bool>(AiManager.team2, "needSnipers"));
+        Assert.Equal(0, SquadEngineer.team2.EngineersCount);
+        Frames(13 * 30, 1f / 30f);
+        Assert.Equal(3, SquadEngineer.team2.EngineersCount);
         Assert.Empty(Errors);
     }
 

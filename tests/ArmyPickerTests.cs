@@ -8,14 +8,6 @@ using Xunit;
 /// <summary>the army picker before a battle (units chosen per group within slot limits, the focused unit described) and the map picker.</summary>
 public class ArmyPickerTests : World
 {
-    static SpriteAnimatorController Idle()
-    {
-        Sprite frame = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
-        var controller = ScriptableObject.CreateInstance<SpriteAnimatorController>();
-        Set(controller, "animations", new[] { new SpriteAnimation("Idle", new[] { frame }, SpriteAnimation.FrameRateType.Constant, 0.1f, null, false, null, true, false, null) });
-        return controller;
-    }
-
     /// <summary>A squad asset whose description is one plain line of text.</summary>
     static GeneralSquadInfo Squad(string text)
     {
@@ -27,7 +19,7 @@ public class ArmyPickerTests : World
         lines.SetValue(line, 0);
         var description = ScriptableObject.CreateInstance<DescriptionSO>();
         Set(description, "descriptionLines", lines);
-        Set(description, "spriteAnimatorController", Idle());
+        Set(description, "spriteAnimatorController", BattleScene.Clips(1, "Idle"));
         var squad = ScriptableObject.CreateInstance<GeneralSquadInfo>();
         Set(squad, "description", description);
         return squad;
@@ -87,7 +79,7 @@ public class ArmyPickerTests : World
         Set(preview, "generalPreview", Child<GeneralSkin>("General", preview.transform));
         SpriteAnimator soldier = Make("Soldier", typeof(SpriteRenderer), typeof(SpriteAnimator)).GetComponent<SpriteAnimator>();
         soldier.transform.SetParent(preview.transform);
-        soldier.Controller = Idle();
+        soldier.Controller = BattleScene.Clips(1, "Idle");
         Set(preview, "simpleSoldierPreview", soldier);
         Set(preview, "canonPreview", new GameObject("Canon"));
         Set(preview, "unityAnimatorPreview", Child<Animator>("Animator", preview.transform));

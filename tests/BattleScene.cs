@@ -3,18 +3,18 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 
 /// <summary>
 /// A small battle level as its scene would hold it, wired the way Unity's loader sets [SerializeField] fields.
-///   var battle = BattleScene.Build(levelBuildIndex);  // all inactive: adjust fields, prefabs, ChangeLevel perks before Start()
+///   var battle = BattleScene.Build(levelBuildIndex);  // the level inactive (the boot root awake): adjust fields, prefabs, ChangeLevel perks before Start()
 ///   battle.Start(); Frames(3);     or   BattleScene.Booted()  (build, start, three frames)
 ///   battle.Tap(worldPoint) taps the field through the camera (touch down, held a frame, up; three frames).
 ///   BattleScene.Prefab(name, types) / Seal(prefab): in-memory prefab templates (asset-like, never in the world).
-///   Infantry is in place (squads, privates, officer, flag-bearer, fifer; an engineer squad with no engineers): hire or
-///   battle.Squads.InstantiateSquad(...). Soldier(name, type) / Squad(name, type, spawnType) / SoldierClips() build more.
-///   Other prefabs: set battle.Units / battle.Enviorment fields between Build() and Start().
+///   In place: infantry (squads, privates, officer, flag-bearer, fifer), engineers, field guns, traps, spike fields, the
+///   team ultras and the level's prices: hire or battle.Squads.InstantiateSquad(...) / CreateEngineers / CreateCanonSquad.
+///   Soldier(name, type) / Squad(name, type, spawnType) / Clips(looping, names) build more.
+///   Other prefabs (civils, sandbags, winner screen): set battle.Units / battle.Enviorment fields between Build() and Start().
 /// </summary>
 public class BattleScene
 {
@@ -45,36 +45,17 @@ public class BattleScene
         b.Army = Army_();
         typeof(LevelData).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, b.Army);
 
-        // The persistent root: ChangeLevel with its fade, audio, dialogs. The instances are set here for set-up
-        // before Start(), which hands them back to the root's own Awake, as when the game boots.
-        b.Boot = Inactive("Boot");
-        ChangeLevel.instance = b.Boot.AddComponent<ChangeLevel>();
-        Set(ChangeLevel.instance, "fadeImage", Child(b.Boot.transform, "Fade", typeof(Image)).GetComponent<Image>());
-        GameObject audio = Child(b.Boot.transform, "Audio", typeof(AudioSource), typeof(AudioManager));
-        AudioManager audioManager = audio.GetComponent<AudioManager>();
-        Set(audioManager, "manager", Fill(ScriptableObject.CreateInstance<AudioManagerSO>()));
-        Set(audioManager, "voice", Fill(ScriptableObject.CreateInstance<VoiceManagerSO>()));
-        Set(audioManager, "objectForAudioSources", new GameObject("Sources"));
-        Set(audioManager, "soundsMixer", (AudioMixer)Activator.CreateInstance(typeof(AudioMixer), true));
-        Set(audioManager, "musicsMixer", (AudioMixer)Activator.CreateInstance(typeof(AudioMixer), true));
-        GameObject dialog = Inactive("Dialog", typeof(DialogSystem));
-        dialog.transform.SetParent(b.Boot.transform);
-        DialogSystem dialogs = dialog.GetComponent<DialogSystem>();
-        Set(dialogs, "skipButton", new GameObject("Skip"));
-        Set(dialogs, "mainText", new GameObject("Main").AddComponent<Text>());
-        Set(dialogs, "speaker", new GameObject("Speaker").AddComponent<Text>());
-        Set(dialogs, "head", new GameObject("Head").AddComponent<Image>());
-        Set(dialogs, "headRect", new GameObject("HeadRect").AddComponent<RectTransform>());
-        dialogs.Initialize();
-        Set(ChangeLevel.instance, "dialogSystem", dialogs);
-        Child(b.Boot.transform, "Dynamic Sounds", typeof(DynamicSoundUpdater));
+        // The persistent root the boot scene brings, awake from here on (the level is no logo scene, so it stays).
+        b.Boot = Program.Boot().gameObject;
 
         // Scene data assets.
         b.Units = Fill(ScriptableObject.CreateInstance<GameManagerSO>());
         b.Enviorment = Fill(ScriptableObject.CreateInstance<EnviormentManagerSO>());
-        b.Units.StandartPrice.ultraPrices = new UltraPrice[0];
+        Prices(b.Units.StandartPrice);
         EnviormentPrefabs(b.Enviorment);
         InfantryPrefabs(b.Units);
+        EngineerPrefabs(b.Units);
+        CanonPrefabs(b.Units, b.Enviorment);
 
         b.Root = Inactive("Level");
         Transform root = b.Root.transform;
@@ -91,7 +72,18 @@ public class BattleScene
         GameObject squads = Child(root, "All Squads", typeof(AllSquadsController), typeof(ExplosiveManager));
         b.Squads = squads.GetComponent<AllSquadsController>();
         b.Squads.DeadBodies = Seal(Prefab("Dead Bodies"));
-        Set(b.Squads, "ultraRangeVisualizer", Child(squads.transform, "Ultra Range", typeof(UltraRangeVisualizer)).GetComponent<UltraRangeVisualizer>());
+        Set(b.Squads, "ultraRangeVisualizer", Fill(Child(squads.transform, "Ultra Range", typeof(UltraRangeVisualizer)).GetComponent<UltraRangeVisualizer>()));
+        ExplosiveManager explosives = squads.GetComponent<ExplosiveManager>();
+        foreach (string zone in new[] { "explosion", "grenadeExplosion", "shrapnel", "stoneHit", "molotovExplosion" })
+        {
+            KillZone kill = World.Get<KillZone>(explosives, zone);
+            Set(kill, "team1KillLayerMask", (LayerMask)LayerMask.GetMask("Team1AZ"));
+            Set(kill, "team2KillLayerMask", (LayerMask)LayerMask.GetMask("Team2AZ"));
+        }
+        EffectClips(b.Enviorment);
+        EffectClips(explosives);
+        foreach (GameObject ultra in b.Enviorment.ultraAttacks)
+            EffectClips(ultra.GetComponent<UltraBase>());
 
         Child(root, "Pool", typeof(Pool));
         Child(root, "Shoots", typeof(ShootsManager));
@@ -111,7 +103,7 @@ public class BattleScene
         b.MoveCamera.NearNear = Child(root, "Near Hills").transform;
         b.MoveCamera.NearFar = Child(root, "Far Hills").transform;
         b.MoveCamera.FarHills = Child(root, "Farthest Hills").transform;
-        Child(b.Camera.transform, "Start Field", typeof(BoxCollider2D));
+        Child(b.Camera.transform, "Start Field", typeof(SpriteRenderer), typeof(BoxCollider2D));
 
         b.CanvasObject = BuildCanvas(root);
         Wire(Child(b.CanvasObject.transform, "Money And Wood", typeof(MoneyAndWoodUI)).GetComponent<MoneyAndWoodUI>());
@@ -130,12 +122,7 @@ public class BattleScene
     }
 
     /// <summary>Wakes the scene as Unity does after loading it.</summary>
-    public void Start()
-    {
-        (ChangeLevel.instance, DialogSystem.instance) = (null, null);
-        Boot.SetActive(true);
-        Root.SetActive(true);
-    }
+    public void Start() => Root.SetActive(true);
 
     /// <summary>A tap on the field at a world point: touch down, held still for a frame (as a finger's tap is), then up.</summary>
     public void Tap(Vector2 world)
@@ -206,7 +193,19 @@ public class BattleScene
         return data;
     }
 
-    // ---- prefabs: the scenery/effect templates the managers pool (unit/squad templates: not yet) ----
+    // ---- the standard price list the level's team prices fall back to: hires cost, and kills pay a share of the victim's price ----
+
+    private static void Prices(PriceList prices)
+    {
+        (prices.pvtM, prices.pvtW, prices.sniperM, prices.sniperW, prices.grenadierM, prices.grenadierW) = (30, 5, 40, 5, 45, 5);
+        (prices.shotgunM, prices.shotgunW, prices.officerM, prices.officerW, prices.flagmanM, prices.flagmanW) = (40, 5, 100, 20, 60, 10);
+        (prices.fleitmanM, prices.fleitmanW, prices.engineerM, prices.engineerW, prices.canonSquadM, prices.canonSquadW) = (60, 10, 80, 0, 240, 60);
+        (prices.canonArtillerySquadM, prices.canonArtillerySquadW, prices.canonFireM, prices.canonFireW, prices.civilM, prices.civilW) = (30, 5, 300, 0, 20, 4);
+        (prices.t2pvtM, prices.t2pvtW, prices.t2sniperM, prices.t2sniperW, prices.t2grenadierM, prices.t2grenadierW) = (30, 5, 40, 5, 45, 5);
+        prices.ultraPrices = new UltraPrice[0];
+    }
+
+    // ---- prefabs: the scenery/effect templates the managers pool ----
 
     private static void EnviormentPrefabs(EnviormentManagerSO env)
     {
@@ -226,6 +225,64 @@ public class BattleScene
         env.FallingArtilleryPrefab = Seal(Art("Falling Artillery", typeof(FallingArtillery)));
         env.GrenadePrefab = Seal(Art("Grenade", typeof(GrenadeFly)));
         env.fireDamagePrefab = Seal(Art("Fire Damage", typeof(FireDamage))).GetComponent<FireDamage>();
+        env.canvasElementHighlighter = Seal(Wire(Prefab("Element Highlighter", typeof(RectTransform), typeof(ElementHighlighter)).GetComponent<ElementHighlighter>()).gameObject);
+
+        // Traps (a hit box, the kill zone child) and spike fields (three spikes, the kill zone as fourth child); team 2's engineers' trap finder.
+        GameObject trap = Prefab("Trap", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(Trap));
+        Child(trap.transform, "Kill Zone", typeof(BoxCollider2D), typeof(TrapKillZone)).GetComponent<BoxCollider2D>().isTrigger = true;
+        env.TrapPrefab = Seal(trap);
+        env.DestroyedTrap = Seal(Prefab("Destroyed Trap", typeof(SpriteRenderer)));
+        GameObject spikes = Prefab("Spikes", typeof(PolygonCollider2D), typeof(Spikes));
+        for (int i = 0; i < 3; i++)
+            Child(spikes.transform, "Spike", typeof(SpriteRenderer));
+        Child(spikes.transform, "Kill Zone", typeof(BoxCollider2D), typeof(SpikesKillZone)).GetComponent<BoxCollider2D>().isTrigger = true;
+        env.Spikes = Seal(spikes);
+        env.SpikePrefab = Seal(Prefab("Spike", typeof(SpriteRenderer)));
+        env.Team2TrapsFinder = Seal(Prefab("Traps Finder", typeof(AI.TrapsFinderTeam2)));
+
+        // Every team ultra (the fire one with its fire zone), 6 shells each.
+        var ultras = new List<GameObject>();
+        foreach (Type type in new[] { typeof(MassiveArtilleryUltra), typeof(SmokeTerritoryUltra), typeof(CreateFireUltra),
+            typeof(CreateBarrelsUltra), typeof(CreateSpikesUltra), typeof(MineTerritoryUltra), typeof(UnmineTerritoryUltra) })
+        {
+            GameObject ultra = Art(type.Name, type);
+            Set(ultra.GetComponent<UltraBase>(), "artilleryCount", 6);
+            if (ultra.GetComponent<UnmineTerritoryUltra>() is UnmineTerritoryUltra unmine)
+            {
+                Set(unmine, "unmineHitRadius", 0.5f);
+                Set(unmine, "layerToHit", (LayerMask)(-1));
+            }
+            if (ultra.GetComponent<CreateFireUltra>() is CreateFireUltra fire)
+                Set(fire, "fire", Child(ultra.transform, "Fire Zone", typeof(FireDamage)).GetComponent<FireDamage>());
+            ultras.Add(Seal(ultra));
+        }
+        env.ultraAttacks = ultras.ToArray();
+    }
+
+    /// <summary>Every effect animation of the owner's data (nested data too) and effect prefabs: one "Hit" frame that plays once.</summary>
+    private static void EffectClips(object owner, int depth = 0)
+    {
+        for (Type t = owner.GetType(); t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (f.FieldType == typeof(SpriteAnimatorController))
+                    f.SetValue(owner, HitClip());
+                else if (f.FieldType == typeof(SpriteAnimatorController[]))
+                    f.SetValue(owner, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new int[6], _ => HitClip())));
+                else if (f.GetValue(owner) is object value)
+                    foreach (object item in value is Array array ? System.Linq.Enumerable.Cast<object>(array) : new[] { value })
+                        if (item is GameObject prefab)
+                            foreach (SpriteAnimator animator in prefab.GetComponentsInChildren<SpriteAnimator>(true))
+                                Set(animator, "controller", HitClip());
+                        else if (item is ScriptableObject data && depth < 2)
+                            EffectClips(data, depth + 1);
+    }
+
+    private static SpriteAnimatorController HitClip()
+    {
+        SpriteAnimatorController controller = ScriptableObject.CreateInstance<SpriteAnimatorController>();
+        Set(controller, "animations", new[] { new SpriteAnimation("Hit", new[] { (Sprite)Placeholder(typeof(Sprite), 0) }, SpriteAnimation.FrameRateType.Constant,
+            0.1f, AnimationCurve.Constant(0, 1, 1), false, new Gradient(), false, false, string.Empty) });
+        return controller;
     }
 
     // ---- infantry: soldier and squad templates as GameManagerSO and Pool hand them out ----
@@ -241,17 +298,66 @@ public class BattleScene
         units.SniperSquadPrefab = Squad("Sniper Squad", typeof(SquadScript), InfantrySquadType.Snipers);
         units.GrenadierSquadPrefab = Squad("Grenadier Squad", typeof(SquadScript), InfantrySquadType.Grenadiers);
         units.ShotgunSquadPrefab = Squad("Shotgun Squad", typeof(SquadScript), InfantrySquadType.Shotgun);
-        GameObject engineers = Prefab("Engineers", typeof(SquadEngineer)); // no engineers hired: the hub counts them
-        Set(engineers.GetComponent<SquadEngineer>(), "engineers", new List<Engineer>());
-        Child(engineers.transform, "Wood Finder", typeof(FindRecources));
-        units.EngineerSquadPrefab = Seal(engineers);
+    }
+
+    /// <summary>The engineer squad (bags of 5 logs) with its wood finder child, and its engineer (sprite, animator, body; a bayonet zone, a hit box and the delivery trigger as children).</summary>
+    private static void EngineerPrefabs(GameManagerSO units)
+    {
+        GameObject engineer = Prefab("Engineer", typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(Engineer));
+        engineer.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0f));
+        Child(engineer.transform, "Bayonet", typeof(BayonetFight));
+        Child(engineer.transform, "Hit", typeof(BoxCollider2D));
+        Child(engineer.transform, "Deliver", typeof(BoxCollider2D), typeof(DeliverRecource)).GetComponent<BoxCollider2D>().isTrigger = true;
+
+        GameObject squad = Prefab("Engineers", typeof(SquadEngineer));
+        Set(squad.GetComponent<SquadEngineer>(), "EngineerPrefab", Seal(engineer));
+        Set(squad.GetComponent<SquadEngineer>(), "engineers", new List<Engineer>());
+        Set(squad.GetComponent<SquadEngineer>(), "maxRecourceInBag", 5);
+        Child(squad.transform, "Wood Finder", typeof(FindRecources));
+        units.EngineerSquadPrefab = Seal(squad);
+    }
+
+    /// <summary>
+    /// The field-gun squad (destination marker; range body with its left and right trigger boxes on it); its gun (body with
+    /// the bayonet trigger; gun with top, bottom, wheel and selection sprites and an ActiveZone hit box); the empty gun; a
+    /// sprite on the gun crew.
+    /// </summary>
+    private static void CanonPrefabs(GameManagerSO units, EnviormentManagerSO env)
+    {
+        GameObject squad = Prefab("Canon Squad", typeof(CanonSquad));
+        Child(squad.transform, "Destination", typeof(SpriteRenderer));
+        GameObject range = Child(squad.transform, "Range", typeof(Rigidbody2D), typeof(CanonSquadRangeOfShoot));
+        foreach (string side in new[] { "leftRange", "rightRange" })
+        {
+            BoxCollider2D box = range.AddComponent<BoxCollider2D>();
+            (box.isTrigger, box.size) = (true, new Vector2(1f, 20f));
+            Set(range.GetComponent<CanonSquadRangeOfShoot>(), side, box);
+        }
+        units.CanonSquadPrefab = Seal(squad);
+
+        GameObject body = Prefab("Canon", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(CanonBayonetFight));
+        body.GetComponent<CircleCollider2D>().isTrigger = true;
+        body.GetComponent<CanonBayonetFight>().EnemysVeryNear = new List<Killable>();
+        GameObject gun = Child(body.transform, "Gun", typeof(Animator), typeof(CanonInSquad));
+        foreach (string part in new[] { "Top", "Bottom", "Wheel", "Selection" })
+            Child(gun.transform, part, typeof(SpriteRenderer));
+        GameObject hit = Child(gun.transform, "Hit", typeof(BoxCollider2D));
+        hit.tag = "ActiveZone";
+        Set(gun.GetComponent<CanonInSquad>(), "hitZone", hit.GetComponent<BoxCollider2D>());
+        env.SquadCanon = Seal(body);
+        GameObject empty = Prefab("Empty Canon", typeof(EmptyCanon));
+        GameObject look = Child(empty.transform, "Look");
+        foreach (string part in new[] { "Top", "Bottom", "Wheel" })
+            Child(look.transform, part, typeof(SpriteRenderer));
+        env.EmptyCanonPrefab = Seal(empty);
+        units.ArtillerySoldierPrefab.GetComponent<SpriteRenderer>().sprite = (Sprite)Placeholder(typeof(Sprite), 0);
     }
 
     /// <summary>A squad soldier template: sprite, animators, body, a hit collider child, its own bayonet check and a cover zone child.</summary>
     public static GameObject Soldier(string name, Type soldierType)
     {
         GameObject soldier = Prefab(name, typeof(SpriteRenderer), typeof(Animator), typeof(SpriteAnimator), typeof(Rigidbody2D));
-        Child(soldier.transform, "Cover Zone", typeof(BoxCollider2D), typeof(CoverManagerRifleman));
+        Child(soldier.transform, "Cover Zone", typeof(BoxCollider2D), typeof(CoverManagerRifleman)).tag = "ActiveZone";
         Collider2D hit = Child(soldier.transform, "Hit", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
         Set(soldier.AddComponent(soldierType), "hitCollider", hit);
         Fill(soldier.GetComponent(soldierType));
@@ -304,12 +410,17 @@ public class BattleScene
         manager.FlagsButtons = Ui(canvas.transform, "Flags", 6);
         manager.UltaButtons = Ui(canvas.transform, "Ultras", 7, 4, 5);
         manager.TeamButton = Ui(canvas.transform, "Team", 2).GetComponent<Button>();
+        // The canvas scales to 1920 x 1080; the team button sits at the top, 170 down to its lower edge (world y 4.8 at size 7).
+        canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1920f, 1080f);
+        RectTransform team = manager.TeamButton.GetComponent<RectTransform>();
+        (team.anchoredPosition, team.sizeDelta) = (new Vector2(-120f, -90f), new Vector2(160f, 160f));
         manager.openChatButton = Ui(canvas.transform, "Chat").GetComponent<Button>();
         manager.NotEnoughRec = Ui(canvas.transform, "Not Enough");
         manager.NotEnoughRec.AddComponent<Animator>();
         manager.MainMenu = Ui(canvas.transform, "Level End");
         manager.ExitZone = Ui(canvas.transform, "Exit Zone");
         manager.BaseInfo = Ui(canvas.transform, "Base Info");
+        Wire(manager.BaseInfo.AddComponent<BaseInfo>());
         Set(manager, "waitingForPlayer", Ui(canvas.transform, "Waiting"));
         GameObject village = Ui(canvas.transform, "Village Owner", 1);
         manager.VillageOwnerAnimator = village.AddComponent<Animator>();
@@ -352,13 +463,13 @@ public class BattleScene
         Set(info, "multipleIcons", row);
     }
 
-    /// <summary>Each unset UI control or object field of a HUD component gets its own child control.</summary>
+    /// <summary>Each unset serialized UI control or object field of a HUD component gets its own child control.</summary>
     public static T Wire<T>(T component) where T : Component
     {
         for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (f.GetValue(component) is object value && !value.Equals(null))
+                if (!Object_.IsSerialized(f) || f.GetValue(component) is object value && !value.Equals(null))
                     continue;
                 if (f.FieldType == typeof(GameObject))
                     f.SetValue(component, Ui(component.transform, f.Name));
@@ -409,7 +520,7 @@ public class BattleScene
 
     /// <summary>
     /// Blank art for a data asset: every unset sprite, clip, controller, material, curve, nested data asset
-    /// and array of those gets a placeholder (arrays hold four, enough for every team/state index the code uses).
+    /// and array of those gets a placeholder (arrays hold six, enough for every team/state index the code uses).
     /// </summary>
     public static T Fill<T>(T asset, int depth = 0) where T : class
     {
@@ -471,17 +582,20 @@ public class BattleScene
         "Reload_Sit_Start", "Reload_Sit_End", "From_Run_To_Rush", "Throw_Wait", "Throw_Grenade",
         "Dead_0", "Dead_1", "Dead_2", "Dead_3", "Bayonet_0", "Bayonet_1", "Bayonet_2", "Shoot", "Hit" };
 
-    /// <summary>A sprite animator controller with every clip a soldier plays, one blank frame each; the held poses (first seven) loop.</summary>
-    public static SpriteAnimatorController SoldierClips()
+    /// <summary>A sprite animator controller with the named clips, one blank frame each; the first `looping` of them loop.</summary>
+    public static SpriteAnimatorController Clips(int looping, params string[] names)
     {
         SpriteAnimatorController controller = ScriptableObject.CreateInstance<SpriteAnimatorController>();
         Sprite frame = (Sprite)Placeholder(typeof(Sprite), 0);
-        var clips = new SpriteAnimation[soldierClips.Length];
+        var clips = new SpriteAnimation[names.Length];
         for (int i = 0; i < clips.Length; i++)
-            clips[i] = new SpriteAnimation(soldierClips[i], new[] { frame }, SpriteAnimation.FrameRateType.Constant, 0.1f, null, false, null, i < 7, false, null);
+            clips[i] = new SpriteAnimation(names[i], new[] { frame }, SpriteAnimation.FrameRateType.Constant, 0.1f, null, false, null, i < looping, false, null);
         Set(controller, "animations", clips);
         return controller;
     }
+
+    /// <summary>Every clip a soldier plays; the held poses (first seven) loop.</summary>
+    private static SpriteAnimatorController SoldierClips() => Clips(7, soldierClips);
 
     private static void SceneManager_SetBuild(int index)
     {

@@ -5,28 +5,6 @@ using Xunit;
 // Engineers gather wood and build; traps and spike fields kill entering enemies and wear out.
 public class EngineersTests : World
 {
-    /// <summary>
-    /// The engineer squad prefab the level's unit data holds: the squad with its wood finder child, and its
-    /// engineer (sprite, animator, body; a bayonet zone, a hit box and the delivery trigger as children).
-    /// </summary>
-    public static void EngineerPrefabs(GameManagerSO units, int maxRecourceInBag = 5, bool delivers = true)
-    {
-        GameObject engineer = BattleScene.Prefab("Engineer", typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(Engineer));
-        engineer.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0f));
-        BattleScene.Child(engineer.transform, "Bayonet", typeof(BayonetFight));
-        BattleScene.Child(engineer.transform, "Hit", typeof(BoxCollider2D));
-        if (delivers)
-            BattleScene.Child(engineer.transform, "Deliver", typeof(BoxCollider2D), typeof(DeliverRecource)).GetComponent<BoxCollider2D>().isTrigger = true;
-        BattleScene.Seal(engineer);
-
-        GameObject squad = BattleScene.Prefab("Engineers", typeof(SquadEngineer));
-        BattleScene.Set(squad.GetComponent<SquadEngineer>(), "EngineerPrefab", engineer);
-        BattleScene.Set(squad.GetComponent<SquadEngineer>(), "engineers", new List<Engineer>());
-        BattleScene.Set(squad.GetComponent<SquadEngineer>(), "maxRecourceInBag", maxRecourceInBag);
-        BattleScene.Child(squad.transform, "Wood Finder", typeof(FindRecources));
-        units.EngineerSquadPrefab = BattleScene.Seal(squad);
-    }
-
     /// <summary>The team 1 zone around its base (x -20..-12): engineers entering it unload their wood.</summary>
     private static void TeamZone(BattleScene battle)
     {
@@ -63,7 +41,6 @@ public class EngineersTests : World
     public void EngineersBuildAQueuedSandbagWallAndBringWoodFromATreeToBase()
     {
         BattleScene battle = BattleScene.Build();
-        EngineerPrefabs(battle.Units);
         SandbagPrefabs(battle.Enviorment);
         TeamZone(battle);
         battle.Start();
@@ -100,27 +77,11 @@ public class EngineersTests : World
         return count;
     }
 
-    /// <summary>A spike field prefab: three spikes, the kill zone as fourth child; extra spikes and the finder of team 1's traps.</summary>
-    private static void SpikePrefabs(EnviormentManagerSO env, int kills)
-    {
-        GameObject spikes = BattleScene.Prefab("Spikes", typeof(PolygonCollider2D), typeof(Spikes));
-        for (int i = 0; i < 3; i++)
-            BattleScene.Child(spikes.transform, "Spike", typeof(SpriteRenderer));
-        BattleScene.Child(spikes.transform, "Kill Zone", typeof(BoxCollider2D), typeof(SpikesKillZone)).GetComponent<BoxCollider2D>().isTrigger = true;
-        BattleScene.Set(spikes.GetComponent<Spikes>(), "healt", kills);
-        env.Spikes = BattleScene.Seal(spikes);
-        env.SpikePrefab = BattleScene.Seal(BattleScene.Prefab("Spike", typeof(SpriteRenderer)));
-        env.Team2TrapsFinder = BattleScene.Seal(BattleScene.Prefab("Traps Finder", typeof(AI.TrapsFinderTeam2)));
-    }
-
     [Fact]
     public void EnemiesWalkingIntoATrapAndASpikeFieldDieUntilBothWearOut()
     {
         BattleScene battle = BattleScene.Build();
-        EngineerPrefabs(battle.Units, delivers: false);
-        MultiplayerSyncTests.TrapPrefabs(battle.Enviorment);
-        SpikePrefabs(battle.Enviorment, 2);
-        BattleScene.Child(battle.Root.transform, "Money", typeof(MoneyManager));
+        Set(battle.Enviorment.Spikes.GetComponent<Spikes>(), "healt", 2);
         battle.Start();
         Frames(3);
         Pool.instance.TrapsStartHpTeam1 = 2;
@@ -253,7 +214,6 @@ public class EngineersTests : World
     public void TrapsWatchForTheOtherTeamAndExplosionsSetThemOffOrBreakThem()
     {
         BattleScene battle = BattleScene.Build();
-        MultiplayerSyncTests.TrapPrefabs(battle.Enviorment);
         battle.Start();
         Frames(3);
         Pool.instance.CreateTrap(new Vector3(10f, 0f), "Team1");

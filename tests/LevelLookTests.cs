@@ -61,7 +61,6 @@ public class LevelLookTests : World
     public void HillsLineTheLevelInTwoLayersAndATreeFadesWhileAnEngineerStandsBehindIt()
     {
         BattleScene battle = BattleScene.Build();
-        EngineersTests.EngineerPrefabs(battle.Units);
         battle.Level.backgroundCreateType = BackGrondCreateType.Dinamic;
         HillsSO hillsSO = BattleScene.Fill(ScriptableObject.CreateInstance<HillsSO>());
         hillsSO.HillPrefab = BattleScene.Seal(BattleScene.Prefab("Hill", typeof(SpriteRenderer)));

@@ -27,10 +27,7 @@ public class MatchTests : World
 
         GameObject man = BattleScene.Prefab("Civil Guy", typeof(SpriteRenderer), typeof(SpriteAnimator));
         units.SimpleSpriteSoldier = BattleScene.Seal(man);
-        SpriteAnimatorController clips = ScriptableObject.CreateInstance<SpriteAnimatorController>();
-        Sprite frame = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0f));
-        Set(clips, "animations", System.Array.ConvertAll(new[] { "Idle", "Run", "Attack", "Dead" }, name =>
-            new SpriteAnimation(name, new[] { frame }, SpriteAnimation.FrameRateType.Constant, 0.1f, null, false, null, name != "Dead", false, null)));
+        SpriteAnimatorController clips = BattleScene.Clips(3, "Idle", "Run", "Attack", "Dead");
         foreach (SoldierSpritesInfo info in new[] { units.CivilFranceFlagInfo, units.CivilRussianFlagInfo }.Concat(units.civilsInfo))
             Set(info, "spriteAnimatorController", clips);
     }
@@ -80,7 +77,6 @@ public class MatchTests : World
     {
         BattleScene battle = BattleScene.Build();
         Set(battle.Level, "team2BaseStartHp", 3f);
-        BattleScene.Child(battle.Root.transform, "Money", typeof(MoneyManager));
         GameObject screen = BattleScene.Prefab("Winner Screen", typeof(LevelWinnerBackground));
         LevelWinnerBackground winner = BattleScene.Fill(screen.GetComponent<LevelWinnerBackground>());
         Set(winner, "flag", BattleScene.Child(screen.transform, "Flag", typeof(SpriteRenderer), typeof(Animator)).transform);

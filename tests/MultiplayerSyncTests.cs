@@ -6,15 +6,6 @@ using Xunit;
 // MultiplayerObjectManager, pooled traps, MultiplayerPlayer in host mode in one process, and MultiplayerEngineerSynchronizer.
 public class MultiplayerSyncTests : World
 {
-    /// <summary>The trap prefab as the level's environment data holds it: sprite, animator, trap, kill zone child.</summary>
-    public static void TrapPrefabs(EnviormentManagerSO env)
-    {
-        GameObject trap = BattleScene.Prefab("Trap", typeof(SpriteRenderer), typeof(Animator), typeof(Trap));
-        BattleScene.Child(trap.transform, "Kill Zone", typeof(BoxCollider2D), typeof(TrapKillZone)).GetComponent<BoxCollider2D>().isTrigger = true;
-        env.TrapPrefab = BattleScene.Seal(trap);
-        env.DestroyedTrap = BattleScene.Seal(BattleScene.Prefab("Destroyed Trap", typeof(SpriteRenderer)));
-    }
-
     [Fact]
     public void ASquadsIdentityTravelsInAUshortAndRemoteTrapAndEngineerChangesReachTheSameObjects()
     {
@@ -23,8 +14,6 @@ public class MultiplayerSyncTests : World
         Assert.Equal((false, SquadInfo.SquadType.Canon, (byte)200), (back.inTeam1, back.squadType, back.squadId));
 
         BattleScene battle = BattleScene.Build();
-        TrapPrefabs(battle.Enviorment);
-        EngineersTests.EngineerPrefabs(battle.Units);
         battle.Start();
         Frames(3);
         Pool.instance.CreateTrap(new Vector3(-2f, 0f), "Team2");

@@ -52,6 +52,7 @@ public class SceneryTests : World
         GameObject gabion = Prop<GabionDestroy>(5f, -1f, typeof(CoverManager)).gameObject;
         GameObject haystack = Prop<StuffDestroy>(5.5f, -1.5f, typeof(CoverManager)).gameObject;
         GameObject farHaystack = Prop<StuffDestroy>(12f, -1f, typeof(CoverManager)).gameObject;
+        UnityEngine.Random.InitState(7); // the herd's places are drawn: the same whatever the scene's start has drawn
         CowYard yard = Yard(new Vector2(5f, -2f), 3);
         Frames(2);
         Assert.Equal(3, AllCoversManager.instance.AllCovers.Count);

@@ -8,18 +8,10 @@ using Xunit;
 /// <summary>the general's skin chosen per team in the skin tent, saved to PlayerPrefs and read back.</summary>
 public class SkinTests : World
 {
-    static SpriteAnimatorController Controller()
-    {
-        Sprite frame = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
-        var controller = ScriptableObject.CreateInstance<SpriteAnimatorController>();
-        Set(controller, "animations", new[] { new SpriteAnimation("Idle", new[] { frame }, SpriteAnimation.FrameRateType.Constant, 0.1f, null, false, null, true, false, null) });
-        return controller;
-    }
-
     static SkinPart Part(params Color[] colors)
     {
         var part = ScriptableObject.CreateInstance<SkinPart>();
-        Set(part, "controller", Controller());
+        Set(part, "controller", BattleScene.Clips(1, "Idle"));
         Set(part, "possibleColors", colors);
         return part;
     }

@@ -2,13 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>team ultra abilities started at a point with a seed, on the battle scene of CanonsTests.Battle.</summary>
+/// <summary>team ultra abilities started at a point with a seed, on the battle scene.</summary>
 public class UltrasTests : World
 {
     [Fact]
     public void MinesAndBarrelsLandAroundThePointAndDeminingWithTheSameSeedClearsEveryMine()
     {
-        BattleScene battle = CanonsTests.Battle();
+        BattleScene battle = BattleScene.Booted();
         UltraBase mines = battle.Squads.GetTeamUltrasHandler(true).GetUltra(UltraType.Mines);
         UltraBase unmine = battle.Squads.GetTeamUltrasHandler(false).GetUltra(UltraType.Unmine);
         UltraBase barrels = battle.Squads.GetTeamUltrasHandler(true).GetUltra(UltraType.ExplosiveBarrels);
@@ -31,7 +31,7 @@ public class UltrasTests : World
     [Fact]
     public void AnUltraStillRunningRefusesASecondStartAndTheHandlerDoesNotReloadIt()
     {
-        BattleScene battle = CanonsTests.Battle();
+        BattleScene battle = BattleScene.Booted();
         UltrasHandler handler = battle.Squads.GetTeamUltrasHandler(true);
         int started = 0;
         handler.UltraStarted += (point, ultra) => started++;
