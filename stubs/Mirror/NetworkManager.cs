@@ -26,7 +26,7 @@ namespace Mirror
             {
                 if (singleton != null && singleton != this)
                 {
-                    UnityEngine.Debug.LogWarning("Multiple NetworkManagers detected in the scene. The duplicate NetworkManager will be destroyed.");
+                    UnityEngine.Debug.LogWarning("A network manager already lives on from an earlier scene: this one removes itself.");
                     Destroy(gameObject);
                     return;
                 }

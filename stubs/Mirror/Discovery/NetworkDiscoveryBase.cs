@@ -10,7 +10,7 @@ namespace Mirror.Discovery
     {
         private static readonly List<NetworkDiscoveryBase<TRequest, TResponse>> advertising = new List<NetworkDiscoveryBase<TRequest, TResponse>>();
 
-        private static readonly IPEndPoint loopback = new IPEndPoint(IPAddress.Loopback, 47777);
+        private static readonly IPEndPoint loopback = new IPEndPoint(IPAddress.Loopback, 0);
 
         private readonly Queue<TResponse> responses = new Queue<TResponse>();
 
