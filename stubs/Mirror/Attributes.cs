@@ -7,13 +7,11 @@ namespace Mirror
     [AttributeUsage(AttributeTargets.Method)]
     public class CommandAttribute : Attribute
     {
-        public bool requiresAuthority = true;
     }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class ClientRpcAttribute : Attribute
     {
-        public bool includeOwner = true;
     }
 
     // One process holds one copy of each networked object, so a field set on the server is what every client reads.

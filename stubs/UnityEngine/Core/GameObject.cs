@@ -136,13 +136,5 @@ namespace UnityEngine
                     return go;
             return null;
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.SceneObjects())
-                if (go.tagValue == tag && go.activeInHierarchy)
-                    return go;
-            return null;
-        }
     }
 }

@@ -267,13 +267,6 @@ namespace UnityEngine
             useLayerMask = true;
         }
 
-        public ContactFilter2D NoFilter()
-        {
-            useLayerMask = false;
-            useTriggers = true;
-            return this;
-        }
-
         internal bool Accepts(Collider2D c) => (!useLayerMask || (layerMask.value & (1 << c.gameObject.layer)) != 0) && (useTriggers || !c.isTrigger || Physics2D.queriesHitTriggers);
     }
 
