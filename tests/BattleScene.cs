@@ -265,24 +265,16 @@ public class BattleScene
         for (Type t = owner.GetType(); t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (f.FieldType == typeof(SpriteAnimatorController))
-                    f.SetValue(owner, HitClip());
+                    f.SetValue(owner, Clips(0, "Hit"));
                 else if (f.FieldType == typeof(SpriteAnimatorController[]))
-                    f.SetValue(owner, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new int[6], _ => HitClip())));
+                    f.SetValue(owner, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new int[6], _ => Clips(0, "Hit"))));
                 else if (f.GetValue(owner) is object value)
                     foreach (object item in value is Array array ? System.Linq.Enumerable.Cast<object>(array) : new[] { value })
                         if (item is GameObject prefab)
                             foreach (SpriteAnimator animator in prefab.GetComponentsInChildren<SpriteAnimator>(true))
-                                Set(animator, "controller", HitClip());
+                                Set(animator, "controller", Clips(0, "Hit"));
                         else if (item is ScriptableObject data && depth < 2)
                             EffectClips(data, depth + 1);
-    }
-
-    private static SpriteAnimatorController HitClip()
-    {
-        SpriteAnimatorController controller = ScriptableObject.CreateInstance<SpriteAnimatorController>();
-        Set(controller, "animations", new[] { new SpriteAnimation("Hit", new[] { (Sprite)Placeholder(typeof(Sprite), 0) }, SpriteAnimation.FrameRateType.Constant,
-            0.1f, AnimationCurve.Constant(0, 1, 1), false, new Gradient(), false, false, string.Empty) });
-        return controller;
     }
 
     // ---- infantry: soldier and squad templates as GameManagerSO and Pool hand them out ----

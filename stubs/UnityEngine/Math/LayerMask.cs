@@ -34,8 +34,19 @@ namespace UnityEngine
             new[] { "FindTeam2AndSoldier", "Team2AZ", "Team2AZSoldier" },
         };
 
-        // Whether colliders on the two layers meet in trigger callbacks.
-        internal static bool LayersMeet(int a, int b) => FindLayerAllows(a, b) && FindLayerAllows(b, a);
+        // Whether colliders on the two layers meet in trigger callbacks: worked out once, as physics asks it for every pair.
+        private static readonly bool[,] layersMeet = MeetingLayers();
+
+        internal static bool LayersMeet(int a, int b) => layersMeet[a, b];
+
+        private static bool[,] MeetingLayers()
+        {
+            var meets = new bool[32, 32];
+            for (int a = 0; a < 32; a++)
+                for (int b = 0; b < 32; b++)
+                    meets[a, b] = FindLayerAllows(a, b) && FindLayerAllows(b, a);
+            return meets;
+        }
 
         private static bool FindLayerAllows(int find, int other)
         {
