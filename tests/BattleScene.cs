@@ -253,7 +253,7 @@ public class BattleScene
                 Set(unmine, "layerToHit", (LayerMask)(-1));
             }
             if (ultra.GetComponent<CreateFireUltra>() is CreateFireUltra fire)
-                Set(fire, "fire", Child(ultra.transform, "Fire Zone", typeof(FireDamage)).GetComponent<FireDamage>());
+                Set(fire, "fire", Child(ultra.transform, "Fire Zone", typeof(BoxCollider2D), typeof(FireDamage)).GetComponent<FireDamage>());
             ultras.Add(Seal(ultra));
         }
         env.ultraAttacks = ultras.ToArray();

@@ -6,15 +6,17 @@ using Xunit;
 public class UltrasTests : World
 {
     [Fact]
-    public void MinesAndBarrelsLandAroundThePointAndDeminingWithTheSameSeedClearsEveryMine()
+    public void MinesBarrelsAndFireLandAroundThePointAndDeminingWithTheSameSeedClearsEveryMine()
     {
         BattleScene battle = BattleScene.Booted();
         UltraBase mines = battle.Squads.GetTeamUltrasHandler(true).GetUltra(UltraType.Mines);
         UltraBase unmine = battle.Squads.GetTeamUltrasHandler(false).GetUltra(UltraType.Unmine);
         UltraBase barrels = battle.Squads.GetTeamUltrasHandler(true).GetUltra(UltraType.ExplosiveBarrels);
+        UltraBase fire = battle.Squads.GetTeamUltrasHandler(true).GetUltra(UltraType.Fire);
 
         Assert.True(mines.StartUltra(new Vector2(30f, -2f), true, 42));
         Assert.True(barrels.StartUltra(new Vector2(-5f, -2f), true, 7));
+        Assert.True(fire.StartUltra(new Vector2(60f, -2f), true, 3));
         Frames((int)(mines.WorkingTime + 4f) * 10, 0.1f);
         Trap[] laid = Object.FindObjectsOfType<Trap>();
         Assert.Equal(6, laid.Length); // one mine a shell, 6 shells
