@@ -43,7 +43,6 @@ public class BattleScene
         SceneManager_SetBuild(levelBuildIndex);
 
         b.Army = Army_();
-        typeof(LevelData).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, b.Army);
 
         // The persistent root the boot scene brings, awake from here on (the level is no logo scene, so it stays).
         b.Boot = Program.Boot().gameObject;
@@ -137,11 +136,11 @@ public class BattleScene
         Input.SetTouches();
     }
 
-    // ---- the army the level data gives both teams ----
+    // ---- the army the level data gives both teams (the shipped asset holds only their skins) ----
 
     private static LevelData Army_()
     {
-        LevelData data = ScriptableObject.CreateInstance<LevelData>();
+        LevelData data = LevelData.Instance;
         foreach (string team in new[] { "team1Army", "team2Army" })
         {
             object army = typeof(LevelData).GetField(team, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(data);

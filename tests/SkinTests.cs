@@ -8,29 +8,6 @@ using Xunit;
 /// <summary>the general's skin chosen per team in the skin tent, saved to PlayerPrefs and read back.</summary>
 public class SkinTests : World
 {
-    static SkinPart Part(params Color[] colors)
-    {
-        var part = ScriptableObject.CreateInstance<SkinPart>();
-        Set(part, "controller", BattleScene.Clips(1, "Idle"));
-        Set(part, "possibleColors", colors);
-        return part;
-    }
-
-    static SkinPartGroup Group(SkinPart[][] slots)
-    {
-        var onGeneral = new SkinPartGroupOnGeneral[slots.Length];
-        for (int i = 0; i < slots.Length; i++)
-        {
-            onGeneral[i] = new SkinPartGroupOnGeneral();
-            Set(onGeneral[i], "allParts", slots[i]);
-            Set(onGeneral[i], "defaultPart", slots[i][0]);
-            Set(onGeneral[i], "canTakeOff", true);
-        }
-        var group = ScriptableObject.CreateInstance<SkinPartGroup>();
-        Set(group, "allParts", onGeneral);
-        return group;
-    }
-
     static T UI<T>(string name, Transform parent = null) where T : Component
     {
         GameObject go = Make(name, typeof(Image), typeof(T) == typeof(Image) ? typeof(RectTransform) : typeof(T));
@@ -46,17 +23,14 @@ public class SkinTests : World
     SkinGroupSelector selector;
     SkinPartSelector partSelector;
 
-    /// <summary>The skin tent: the general's two-layer preview, the slot and colour pickers; slot 1 of the French general has a plain part and a red/blue one and can be taken off.</summary>
+    /// <summary>The skin tent with the armies' shipped skin parts: the general's two-layer preview, the slot and colour pickers; slot 1 has a plain part and a red/blue one and can be taken off.</summary>
     void Build()
     {
         GameObject cam = Make("Camera", typeof(Camera));
         cam.tag = "MainCamera";
 
-        french = Group(new[] { new[] { Part(Color.white) }, new[] { Part(Color.white), Part(red, blue) } });
-        russian = Group(new[] { new[] { Part(Color.white) }, new[] { Part(Color.white) } });
-        LevelData.Instance.SetSkinData(true, SkinGroupSelector.LoadSkinData(true, french));
-        LevelData.Instance.SetSkinData(false, SkinGroupSelector.LoadSkinData(false, russian));
-        LevelData.Instance.LastUsedSkinIsTeam1 = true;
+        french = LevelData.Instance.GetSkinPartGroup(true);
+        russian = LevelData.Instance.GetSkinPartGroup(false);
 
         GameObject general = Make("General", typeof(GeneralSkin));
         parts = new SpriteAnimator[2];
@@ -118,25 +92,35 @@ public class SkinTests : World
     }
 
     [Fact]
-    public void PartAndColourChosenForATeamAreSavedAndReadBack()
+    public void PartAndColourChosenForATeamAreSavedAndWornAgainAfterANewStart()
     {
+        string prefs = System.IO.Path.GetTempFileName();
+        PlayerPrefs.LoadFrom(prefs);
         Build();
 
-        // Slot 1 of the French general: the next part, then its blue swatch.
+        // Slot 1 of the Russian general: the next part, then its blue swatch.
+        selector.SetSkinGroup(false);
         selector.OpenSkinPartSelector(1);
         partSelector.NextSkin();
         colors.SetActive(true);
         blueButton.onClick.Invoke();
         Assert.Equal(blue, parts[1].GetComponent<SpriteRenderer>().color);
-        Assert.True(parts[1].gameObject.activeSelf);
-
         selector.ReturnToMenu(true);
-
-        Vector2Int[] saved = SkinGroupSelector.LoadSkinData(true, french);
-        Assert.Equal(new Vector2Int(1, blue.ColorToInt()), saved[1]);
-        Assert.Equal(new Vector2Int(0, Color.white.ColorToInt()), SkinGroupSelector.LoadSkinData(false, russian)[1]);
-        Assert.True(SkinGroupSelector.LoadLastUsedSkinTeam());
         Assert.Empty(Errors);
+
+        // A new start: the saved PlayerPrefs are read again and LevelData is loaded afresh. The tent opens on the
+        // Russian general in the saved part and colour; the French one, never saved, wears its default.
+        PlayerPrefs.Save();
+        Restart();
+        PlayerPrefs.LoadFrom(prefs);
+        Build();
+        Assert.False(Get<bool>(selector, "isTeam1"));
+        Assert.Equal(new Vector2Int(1, blue.ColorToInt()), LevelData.Instance.GetSkinDataOfTeam(false)[1]);
+        Assert.Equal(blue, parts[1].GetComponent<SpriteRenderer>().color);
+        Assert.True(parts[1].gameObject.activeSelf);
+        Assert.Equal(new Vector2Int(0, Color.white.ColorToInt()), LevelData.Instance.GetSkinDataOfTeam(true)[1]);
+        System.IO.File.Delete(prefs);
+        PlayerPrefs.filePath = null;
     }
 
     [Fact]

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// What the player carries into a level: the side to start on and the general's skin for each
-/// team. An asset, loaded from Resources on first use, so it lasts across scene loads.
+/// team. An asset, loaded from Resources on first use together with the saved skins, so it lasts
+/// across scene loads.
 /// </summary>
 [CreateAssetMenu(fileName = "LevelData", menuName = "Managers/Level Data")]
 public class LevelData : ScriptableObject
@@ -15,7 +16,10 @@ public class LevelData : ScriptableObject
         get
         {
             if (instance == null)
+            {
                 instance = Resources.Load<LevelData>("LevelData");
+                instance.LoadSavedSkins();
+            }
             return instance;
         }
     }
@@ -55,6 +59,17 @@ public class LevelData : ScriptableObject
             team1Skin = skinData;
         else
             team2Skin = skinData;
+    }
+
+    /// <summary>
+    /// Both teams' skins and the last used team as the skin selector saved them. A team with
+    /// nothing saved wears the default of its army's skin part group.
+    /// </summary>
+    private void LoadSavedSkins()
+    {
+        team1Skin = Skins.SkinGroupSelector.LoadSkinData(true, team1Army.skinParts);
+        team2Skin = Skins.SkinGroupSelector.LoadSkinData(false, team2Army.skinParts);
+        LastUsedSkinIsTeam1 = Skins.SkinGroupSelector.LoadLastUsedSkinTeam();
     }
 
     private TeamArmy ArmyOfTeam(bool team1) => team1 ? team1Army : team2Army;
