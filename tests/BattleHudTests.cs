@@ -5,9 +5,9 @@ using Xunit;
 
 /// <summary>
 /// Money and the HUD counters, the capture flag, dialogs/questions/objectives, the pause menu and settings, each
-/// followed by the rules it rests on; hiring from the HUD is tested with the battle scene. The level itself
-/// (LevelSettings boot) is not run: a level-settings holder is set as the instance, and team wallets are placed
-/// as LevelSettings would have made them.
+/// followed by the rules it rests on; hiring from the HUD and the capture flag are tested with the battle scene.
+/// Elsewhere the level itself (LevelSettings boot) is not run: a level-settings holder is set as the instance, and
+/// team wallets are placed as LevelSettings would have made them.
 /// </summary>
 public class BattleHudTests : World
 {
@@ -29,13 +29,11 @@ public class BattleHudTests : World
         return audio;
     }
 
-    private static LevelSettings Level(int pvtM = 40, int civilW = 4)
+    private static LevelSettings Level()
     {
         LevelSettings level = Make("Level").AddComponent<LevelSettings>();
         LevelSettings.instance = level;
         level.team1Prices = ScriptableObject.CreateInstance<PriceList>();
-        level.team1Prices.pvtM = pvtM;
-        level.team1Prices.civilW = civilW;
         level.team2Prices = ScriptableObject.CreateInstance<PriceList>();
         level.basePrices = ScriptableObject.CreateInstance<BaseInfoPrices>();
         return level;
@@ -127,31 +125,6 @@ public class BattleHudTests : World
         Assert.Equal((0, 0), (wallet.MoneyCount, wallet.WoodCount));
     }
 
-    private static BackgroundFlagPole Pole()
-    {
-        GameObject go = Make("Pole", typeof(SpriteRenderer), typeof(BackgroundFlagPole));
-        GameObject flag = new GameObject("Flag");
-        flag.AddComponent<SpriteRenderer>();
-        flag.AddComponent<Animator>();
-        flag.transform.SetParent(go.transform);
-        BackgroundFlagPole pole = go.GetComponent<BackgroundFlagPole>();
-        Set(pole, "flagTransform", flag.transform);
-        Set(pole, "flagManager", ScriptableObject.CreateInstance<FlagManagerSO>());
-        Set(pole, "setSortingOrder", false);
-        go.SetActive(true);
-        return pole;
-    }
-
-    private static CaptureFlag Flag(float x, BackgroundFlagPole pole)
-    {
-        GameObject go = Make("CaptureFlag", typeof(CaptureFlag));
-        go.transform.position = new Vector3(x, 0f, 0f);
-        CaptureFlag flag = go.GetComponent<CaptureFlag>();
-        Set(flag, "flagPole", pole);
-        go.SetActive(true);
-        return flag;
-    }
-
     private static GameObject Unit(bool team1, float x)
     {
         GameObject unit = new GameObject("Unit");
@@ -161,41 +134,37 @@ public class BattleHudTests : World
         return unit;
     }
 
+    // After 30 counted seconds of the level a team 1 squad alone at the village flag takes it: team 1 is paid the
+    // capture bonus (the timed income goes to both teams alike) and the HUD names the owner; a capture soon after pays nothing.
     [Fact]
-    public void ATeamAloneAtTheFlagTakesIt_AndIsPaidOncePerThirtySeconds()
+    public void ATeamAloneAtTheFlagTakesIt_IsPaidAndShownOnTheHud_OncePerThirtySeconds()
     {
-        Audio();
-        Level(pvtM: 40, civilW: 4);
-        RecourceOfTeam team1 = Wallet(true, 0, 0);
-        RecourceOfTeam team2 = Wallet(false, 0, 0);
-        MoneyManager money = Money(false);
-        BackgroundFlagPole pole = Pole();
-        CaptureFlag flag = Flag(50f, pole);
-        // The scene wires the flag's event to the money manager.
-        flag.OnFlagOwnerChanged.AddListener(money.OwnerChanged);
-
+        BattleScene battle = BattleScene.Build();
+        CaptureFlag flag = battle.Village(20f);
+        battle.Start();
         Frames(62, 0.5f);
-        GameObject french = Unit(true, 53f);
+        RecourceOfTeam team1 = RecourceOfTeam.team1, team2 = RecourceOfTeam.team2;
+        (int money, int wood) = (team1.MoneyCount - team2.MoneyCount, team1.WoodCount - team2.WoodCount);
+        battle.Squads.InstantiateSquad(InfantrySquadType.LineInfantry, true, 3, false, false, false,
+            new Vector2(22f, -2f), false, true, true);
         Frames(12, 0.5f);
+        PriceList prices = LevelSettings.instance.team1Prices;
         Assert.Equal(CaptureFlag.VillageOwner.France, flag.villageOwner);
-        Assert.Equal(CaptureFlag.VillageOwner.France, Get<CaptureFlag.VillageOwner>(pole, "flagOwner"));
-        Assert.Equal(1000, team1.MoneyCount);
-        Assert.Equal(100, team1.WoodCount);
+        Assert.Equal((money + prices.pvtM * 25, wood + prices.civilW * 25), (team1.MoneyCount - team2.MoneyCount, team1.WoodCount - team2.WoodCount));
+        Assert.Equal(LocalizationManager.GetTerritoryOwner(CaptureFlag.VillageOwner.France), battle.Canvas.VillageOwnerText.text);
 
-        Object.Destroy(french);
-        Unit(false, 47f);
-        Frames(12, 0.5f);
-        Assert.Equal(CaptureFlag.VillageOwner.None, flag.villageOwner);
-        Frames(12, 0.5f);
-        Assert.Equal(CaptureFlag.VillageOwner.Russia, flag.villageOwner);
-        Assert.Equal(0, team2.MoneyCount);
+        money = team2.MoneyCount;
+        MoneyManager.instance.OwnerChanged(CaptureFlag.VillageOwner.Russia);
+        Assert.Equal(money, team2.MoneyCount);
+        Assert.Empty(Errors);
     }
 
     [Fact]
     public void CaptureFlag_BothTeamsOrNobodyHoldTheFlag_AndALeavingTeamRestartsTheCount()
     {
-        BackgroundFlagPole pole = Pole();
-        CaptureFlag flag = Flag(0f, pole);
+        BattleScene battle = BattleScene.Build();
+        CaptureFlag flag = battle.Village(0f);
+        battle.Start();
         GameObject french = Unit(true, 2f);
         GameObject russian = Unit(false, -2f);
         Unit(false, 9f);
@@ -211,6 +180,7 @@ public class BattleHudTests : World
         Assert.Equal(CaptureFlag.VillageOwner.None, flag.villageOwner);
         Frames(6, 0.5f);
         Assert.Equal(CaptureFlag.VillageOwner.France, flag.villageOwner);
+        Assert.Empty(Errors);
     }
 
     private static RectTransform Rect(string name, Vector2 size, Transform parent = null)

@@ -14,7 +14,8 @@ using UnityEngine.UI;
 ///   In place: infantry (squads, privates, officer, flag-bearer, fifer), engineers, field guns, traps, spike fields, the
 ///   team ultras and the level's prices: hire or battle.Squads.InstantiateSquad(...) / CreateEngineers / CreateCanonSquad.
 ///   Soldier(name, type) / Squad(name, type, spawnType) / Clips(looping, names) build more.
-///   Other prefabs (civils, sandbags, winner screen): set battle.Units / battle.Enviorment fields between Build() and Start().
+///   battle.Village(x) between Build() and Start(): a flag level's village flag and civils.
+///   Other prefabs (sandbags, winner screen): set battle.Units / battle.Enviorment fields between Build() and Start().
 /// </summary>
 public class BattleScene
 {
@@ -119,6 +120,19 @@ public class BattleScene
         hire.GetChild(3).GetComponent<Button>().onClick.AddListener(buttons.OnShotgunAdd);
         b.Root.AddComponent<AviableSoldiers>();
         return b;
+    }
+
+    /// <summary>What a flag level's scene holds: the village flag at x with its background pole, and the civils prefabs.</summary>
+    public CaptureFlag Village(float x)
+    {
+        CivilPrefabs(Units);
+        GameObject pole = Child(Root.transform, "Flag Pole", typeof(SpriteRenderer), typeof(BackgroundFlagPole));
+        Set(pole.GetComponent<BackgroundFlagPole>(), "flagTransform", Child(pole.transform, "Flag", typeof(SpriteRenderer), typeof(Animator)).transform);
+        Set(pole.GetComponent<BackgroundFlagPole>(), "flagManager", Fill(ScriptableObject.CreateInstance<FlagManagerSO>()));
+        CaptureFlag flag = Child(Root.transform, "Village Flag", typeof(CaptureFlag)).GetComponent<CaptureFlag>();
+        flag.transform.position = new Vector3(x, 0f);
+        Set(flag, "flagPole", pole.GetComponent<BackgroundFlagPole>());
+        return flag;
     }
 
     /// <summary>Wakes the scene as Unity does after loading it.</summary>
@@ -342,6 +356,32 @@ public class BattleScene
             Child(look.transform, part, typeof(SpriteRenderer));
         env.EmptyCanonPrefab = Seal(empty);
         units.ArtillerySoldierPrefab.GetComponent<SpriteRenderer>().sprite = (Sprite)Placeholder(typeof(Sprite), 0);
+    }
+
+    /// <summary>
+    /// The civils prefabs of the unit data: the squad (destination marker first, its crowd sound), a group of
+    /// four (body; hit box first, close-combat trigger second) and the plain sprite man each of the four is.
+    /// </summary>
+    private static void CivilPrefabs(GameManagerSO units)
+    {
+        GameObject squad = Prefab("Civils", typeof(SquadCivils));
+        Child(squad.transform, "Destination", typeof(SpriteRenderer));
+        Child(squad.transform, "Crowd", typeof(AudioSource));
+        units.CivilsSquadPrefab = Seal(squad);
+
+        GameObject group = Prefab("Civilian", typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(Civilian));
+        Child(group.transform, "Hit", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+        GameObject fight = Child(group.transform, "Bayonet", typeof(CircleCollider2D), typeof(CivilBayonetFight));
+        fight.GetComponent<CircleCollider2D>().isTrigger = true;
+        fight.GetComponent<CircleCollider2D>().radius = 0.3f;
+        Set(group.GetComponent<Civilian>(), "MinChanceBayonet", 60f);
+        units.CivilsPrefab = Seal(group);
+
+        GameObject man = Prefab("Civil Guy", typeof(SpriteRenderer), typeof(SpriteAnimator));
+        units.SimpleSpriteSoldier = Seal(man);
+        SpriteAnimatorController clips = Clips(3, "Idle", "Run", "Attack", "Dead");
+        foreach (SoldierSpritesInfo info in System.Linq.Enumerable.Concat(new[] { units.CivilFranceFlagInfo, units.CivilRussianFlagInfo }, units.civilsInfo))
+            Set(info, "spriteAnimatorController", clips);
     }
 
     /// <summary>A squad soldier template: sprite, animators, body, its own bayonet check and a cover zone child, which is his hit collider on his team's layer.</summary>

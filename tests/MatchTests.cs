@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -6,32 +5,6 @@ using Xunit;
 /// <summary>Civilians of a capture-flag level, and a whole short battle to the winner screen.</summary>
 public class MatchTests : World
 {
-    /// <summary>
-    /// The civils prefabs of the unit data: the squad (destination marker first, its crowd sound), a group of
-    /// four (body; hit box first, close-combat trigger second) and the plain sprite man each of the four is.
-    /// </summary>
-    private static void CivilPrefabs(GameManagerSO units)
-    {
-        GameObject squad = BattleScene.Prefab("Civils", typeof(SquadCivils));
-        BattleScene.Child(squad.transform, "Destination", typeof(SpriteRenderer));
-        BattleScene.Child(squad.transform, "Crowd", typeof(AudioSource));
-        units.CivilsSquadPrefab = BattleScene.Seal(squad);
-
-        GameObject group = BattleScene.Prefab("Civilian", typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(Civilian));
-        BattleScene.Child(group.transform, "Hit", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
-        GameObject fight = BattleScene.Child(group.transform, "Bayonet", typeof(CircleCollider2D), typeof(CivilBayonetFight));
-        fight.GetComponent<CircleCollider2D>().isTrigger = true;
-        fight.GetComponent<CircleCollider2D>().radius = 0.3f;
-        Set(group.GetComponent<Civilian>(), "MinChanceBayonet", 60f);
-        units.CivilsPrefab = BattleScene.Seal(group);
-
-        GameObject man = BattleScene.Prefab("Civil Guy", typeof(SpriteRenderer), typeof(SpriteAnimator));
-        units.SimpleSpriteSoldier = BattleScene.Seal(man);
-        SpriteAnimatorController clips = BattleScene.Clips(3, "Idle", "Run", "Attack", "Dead");
-        foreach (SoldierSpritesInfo info in new[] { units.CivilFranceFlagInfo, units.CivilRussianFlagInfo }.Concat(units.civilsInfo))
-            Set(info, "spriteAnimatorController", clips);
-    }
-
     // A capture flag in the level brings both teams' civils squads; a field spawner hands team 1 two groups
     // of four, who walk to it. Sent at an enemy squad, they fight it hand to hand; an explosion among them
     // scares the squad off toward its own rear.
@@ -39,8 +12,7 @@ public class MatchTests : World
     public void CivilsOfAFlagLevelSpawnFightAndFleeFromAnExplosion()
     {
         BattleScene battle = BattleScene.Build();
-        CivilPrefabs(battle.Units);
-        BattleScene.Child(battle.Root.transform, "Village Flag", typeof(CaptureFlag)).transform.position = new Vector3(30f, 0f);
+        battle.Village(30f);
         GameObject spawner = BattleScene.Child(battle.Root.transform, "Civils Here", typeof(CreateCivilsInField));
         spawner.transform.position = new Vector3(-12f, -2f);
         Set(spawner.GetComponent<CreateCivilsInField>(), "inTeam1", true);

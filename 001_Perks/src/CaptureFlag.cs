@@ -6,9 +6,9 @@ using UnityEngine;
 /// SearchRadius of the flag (only x matters, as in the AI's capture zone). A team that is alone
 /// there for secondsToChange takes one step: an enemy flag turns neutral, a neutral flag becomes
 /// its own. Units of both teams, or none, hold the flag as it is and restart the count. Each
-/// change moves the background pole, tells the AI managers and raises OnFlagOwnerChanged, which
-/// the scene wires to MoneyManager.OwnerChanged, CanvasManager.ShowVillageOwner and
-/// AudioManager.PlayFlagCaptureSound.
+/// change moves the background pole, tells the AI managers, the money manager (capture pay), the
+/// canvas (owner on the HUD, civils spawn and button) and the audio manager (capture music), then
+/// raises OnFlagOwnerChanged.
 /// </summary>
 public class CaptureFlag : MonoBehaviour
 {
@@ -113,6 +113,9 @@ public class CaptureFlag : MonoBehaviour
             AI.AiManager.team1.OnFlagOwnerChanged(oldOwner, newOwner);
         if (AI.AiManager.team2)
             AI.AiManager.team2.OnFlagOwnerChanged(oldOwner, newOwner);
+        MoneyManager.instance.OwnerChanged(newOwner);
+        CanvasManager.instance.ShowVillageOwner(newOwner);
+        AudioManager.instance.PlayFlagCaptureSound(newOwner);
 
         OnFlagOwnerChanged.Invoke(newOwner);
     }
