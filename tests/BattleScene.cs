@@ -8,14 +8,15 @@ using UnityEngine.UI;
 /// <summary>
 /// A small battle level as its scene would hold it, wired the way Unity's loader sets [SerializeField] fields.
 ///   var battle = BattleScene.Build(levelBuildIndex);  // the level inactive (the boot root awake): adjust fields, prefabs, ChangeLevel perks before Start()
+///   Engine.SceneContent[name] = () => BattleScene.Build(loading: true).Start();  // a level that a scene change loads
 ///   battle.Start(); Frames(3);     or   BattleScene.Booted()  (build, start, three frames)
 ///   battle.Tap(worldPoint) taps the field through the camera (touch down, held a frame, up; three frames).
 ///   BattleScene.Prefab(name, types) / Seal(prefab): in-memory prefab templates (asset-like, never in the world).
 ///   In place: infantry (squads, privates, officer, flag-bearer, fifer), engineers, field guns, traps, spike fields, the
-///   team ultras and the level's prices: hire or battle.Squads.InstantiateSquad(...) / CreateEngineers / CreateCanonSquad.
+///   team ultras, the multiplayer winner screen and the level's prices: hire or battle.Squads.InstantiateSquad(...) / CreateEngineers / CreateCanonSquad.
 ///   Soldier(name, type) / Squad(name, type, spawnType) / Clips(looping, names) build more.
 ///   battle.Village(x) between Build() and Start(): a flag level's village flag and civils.
-///   Other prefabs (sandbags, winner screen): set battle.Units / battle.Enviorment fields between Build() and Start().
+///   Other prefabs (sandbags, the level's winner screen): set battle.Units / battle.Enviorment fields between Build() and Start().
 /// </summary>
 public class BattleScene
 {
@@ -37,16 +38,19 @@ public class BattleScene
         return battle;
     }
 
-    public static BattleScene Build(int levelBuildIndex = 3)
+    /// <summary>With loading, the level is built by Engine.SceneContent into the scene being loaded, the boot root already up.</summary>
+    public static BattleScene Build(int levelBuildIndex = 3, bool loading = false)
     {
         var b = new BattleScene();
         PlayerPrefs.SetInt("ai", 0);
-        SceneManager_SetBuild(levelBuildIndex);
+        if (!loading)
+        {
+            SceneManager_SetBuild(levelBuildIndex);
+            // The persistent root the boot scene brings, awake from here on (the level is no logo scene, so it stays).
+            b.Boot = Program.Boot().gameObject;
+        }
 
         b.Army = Army_();
-
-        // The persistent root the boot scene brings, awake from here on (the level is no logo scene, so it stays).
-        b.Boot = Program.Boot().gameObject;
 
         // Scene data assets.
         b.Units = Fill(ScriptableObject.CreateInstance<GameManagerSO>());
@@ -81,6 +85,7 @@ public class BattleScene
             Set(kill, "team2KillLayerMask", (LayerMask)LayerMask.GetMask("Team2AZ"));
         }
         EffectClips(b.Enviorment);
+        b.Enviorment.WinnerScreenMultiplayer = MultiplayerWinnerScreen();
         EffectClips(explosives);
         foreach (GameObject ultra in b.Enviorment.ultraAttacks)
             EffectClips(ultra.GetComponent<UltraBase>());
@@ -270,6 +275,21 @@ public class BattleScene
             ultras.Add(Seal(ultra));
         }
         env.ultraAttacks = ultras.ToArray();
+    }
+
+    /// <summary>The multiplayer winner screen: the flag on its pole, the texts and the winner's general in two layers.</summary>
+    private static GameObject MultiplayerWinnerScreen()
+    {
+        GameObject screen = Prefab("Multiplayer Winner Screen", typeof(LevelWinnerMultiplayerBackground));
+        LevelWinnerMultiplayerBackground winner = screen.GetComponent<LevelWinnerMultiplayerBackground>();
+        Set(winner, "flagManager", Fill(ScriptableObject.CreateInstance<FlagManagerSO>()));
+        Set(winner, "flag", Child(Child(screen.transform, "Flagpole").transform, "Flag", typeof(SpriteRenderer), typeof(Animator)).transform);
+        Set(winner, "battleTimeText", Child(screen.transform, "Battle Time", typeof(Text), typeof(Animator)).GetComponent<Text>());
+        GeneralSkin general = Child(screen.transform, "General", typeof(GeneralSkin)).GetComponent<GeneralSkin>();
+        Set(general, "parts", System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new[] { "Body", "Hat" },
+            part => Child(general.transform, part, typeof(SpriteRenderer), typeof(SpriteAnimator)).GetComponent<SpriteAnimator>())));
+        Set(winner, "winnerGeneralSkin", general);
+        return Seal(Wire(winner).gameObject);
     }
 
     /// <summary>Every effect animation of the owner's data (nested data too) and effect prefabs: one "Hit" frame that plays once.</summary>

@@ -95,16 +95,14 @@ public class MultiplayerChatTests : World
         NWarsRoomPlayer host = (NWarsRoomPlayer)room.roomSlots[0];
         NetworkConnectionToClient guestConnection = room.ConnectRemoteClient();
         NWarsRoomPlayer guest = guestConnection.identity.GetComponent<NWarsRoomPlayer>();
-        // Name and team are the room players' SyncVars, set in the room and synced to every copy.
-        Set(host, "playerName", "Anna");
-        Set(host, "inTeam1", true);
-        Set(guest, "playerName", "Boris");
+        // The guest's own client, on its start, sends its name and skin as the host's did.
+        guest.CmdSetPlayerInfo(SystemInfo.deviceName, LevelData.Instance.GetSkinDataOfTeam(guest.InTeam1));
 
         // The quick phrase fills the input; sending it shows it with the sender's name, and the closed chat pops it up.
         phraseButton.onClick.Invoke();
         chat.SendChatMessage();
         guest.CmdSendChatMessage("Bonjour\u2009");
-        Assert.Equal("<Anna>: Привет!" + Environment.NewLine + "<Boris>: Bonjour", messages.text);
+        Assert.Equal("<" + SystemInfo.deviceName + ">: Привет!" + Environment.NewLine + "<" + SystemInfo.deviceName + ">: Bonjour", messages.text);
         Assert.Equal(2, Get<System.Collections.IList>(popUps, "usedMessages").Count);
         Assert.Same(guest, NWarsRoomPlayer.GetPlayerByTeam(false));
 

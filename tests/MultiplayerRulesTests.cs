@@ -101,7 +101,7 @@ public class MultiplayerRulesTests : World
     }
 
     [Fact]
-    public void TheRoomHandsItsPlayersToTheGameplaySceneInTheirTeamsAndTheManagerLivesOn()
+    public void TheRoomHandsItsPlayersToTheBattleInTheirTeams_TheWinnerScreenShowsTheWinnerAndLeadsBackToTheRoom()
     {
         SceneManager.SetBuildScenes("Room", "Game");
         Program.Boot();
@@ -113,26 +113,35 @@ public class MultiplayerRulesTests : World
         room.playerPrefab = BattleScene.Seal(BattleScene.Prefab("player", typeof(MultiplayerPlayer)));
         room.RoomScene = "Room";
         room.GameplayScene = "Game";
+        Engine.SceneContent["Game"] = () => BattleScene.Build(loading: true).Start();
         chat.gameObject.SetActive(true);
         room.gameObject.SetActive(true);
         room.StartHost();
         NetworkConnectionToClient guest = room.ConnectRemoteClient();
-        // The team is a room player's SyncVar, set in the room and synced to every copy.
-        Set(room.roomSlots[0], "inTeam1", true);
         Frames(1);
 
         room.ServerChangeScene("Game");
-        Frames(1);
+        Frames(3);
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.True(NetworkServer.active);
         Assert.True(MultiplayerPlayer.LocalPlayer.inTeam1);
         Assert.Same(MultiplayerPlayer.LocalPlayer.gameObject, NetworkServer.localConnection.identity);
         Assert.False(guest.identity.GetComponent<MultiplayerPlayer>().inTeam1);
 
-        // After the winner screen the players go back to the room, whose own manager gives way to the running one.
+        // Team 2's base falls: the winner screen names the host and dresses his general in his team's skin.
+        SoldiersBase.team2.Hited(1000f);
+        LevelWinnerMultiplayerBackground shown = null;
+        for (int i = 0; i < 600 && shown == null; i++, Frames(1))
+            shown = Object.FindObjectOfType<LevelWinnerMultiplayerBackground>();
+        Frames(60);
+        Assert.Equal(SystemInfo.deviceName + " победил!", Get<Text>(shown, "winnerGeneral").text);
+        SpriteAnimator hat = Get<SpriteAnimator[]>(Get<GeneralSkin>(shown, "winnerGeneralSkin"), "parts")[1];
+        Assert.Same(LevelData.Instance.GetSkinPartGroup(true)[1].DefaultPart.Controller, hat.Controller);
+        Assert.True(hat.gameObject.activeSelf);
+
+        // Then the players go back to the room, whose own manager gives way to the running one.
         Engine.SceneContent["Room"] = () => Make("room", typeof(NWarsRoomManager)).SetActive(true);
-        room.LevelMultiplayerBackgroundEnded();
-        Frames(1);
+        Frames(700);
         Assert.Equal("Room", SceneManager.GetActiveScene().name);
         Assert.Same(room, NetworkManager.singleton);
         Assert.Single(Object.FindObjectsOfType<NWarsRoomManager>());

@@ -64,15 +64,35 @@ public class NWarsRoomPlayer : NetworkRoomPlayer
         ChatUI.Instance.AddPlayerToListen(this);
     }
 
+    /// <summary>
+    /// The room's first player, the host, plays team 1 and the next one team 2.
+    /// </summary>
+    public override void OnStartServer()
+    {
+        inTeam1 = index == 0;
+    }
+
+    /// <summary>
+    /// Sends the name the discovery answers under and the general's skin of this player's team.
+    /// </summary>
     public override void OnStartLocalPlayer()
     {
         ChatUI.Instance.SetSenderRoomPlayer(this);
+        CmdSetPlayerInfo(SystemInfo.deviceName, LevelData.Instance.GetSkinDataOfTeam(inTeam1));
     }
 
     public override void OnStopClient()
     {
         allPlayers.Remove(this);
         Disconneced?.Invoke(isLocalPlayer, this);
+    }
+
+    [Command]
+    public void CmdSetPlayerInfo(string name, Vector2Int[] skin)
+    {
+        playerName = name;
+        skinItems.Clear();
+        skinItems.AddRange(skin);
     }
 
     [Command]
