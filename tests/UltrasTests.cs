@@ -13,6 +13,7 @@ public class UltrasTests : World
         UltraBase unmine = battle.Squads.GetTeamUltrasHandler(false).GetUltra(UltraType.Unmine);
         UltraBase barrels = battle.Squads.GetTeamUltrasHandler(true).GetUltra(UltraType.ExplosiveBarrels);
         UltraBase fire = battle.Squads.GetTeamUltrasHandler(true).GetUltra(UltraType.Fire);
+        Assert.True(CanvasManager.instance.activateUlta.gameObject.activeSelf); // the level allows ultras: their menu button shows
 
         Assert.True(mines.StartUltra(new Vector2(30f, -2f), true, 42));
         Assert.True(barrels.StartUltra(new Vector2(-5f, -2f), true, 7));

@@ -323,7 +323,7 @@ public class AviableSoldiers : MonoBehaviour
             new ButtonSettings(canvas.activateSoldiers.gameObject, ButtonType.ChangeInfButton, infantryButtons),
             new ButtonSettings(canvas.activateBuilding.gameObject, ButtonType.ChangeBuildButton, buildingButtons),
             new ButtonSettings(canvas.activateFlags.gameObject, ButtonType.ChangeFlagsButtons, flagsButtons),
-            new ButtonSettings(canvas.activateUlta.gameObject, ButtonType.ChangeToUltaButton, false)
+            new ButtonSettings(canvas.activateUlta.gameObject, ButtonType.ChangeToUltaButton, ultaButtons)
             };
 
             //---------// Turn Build Menu Buttons //
@@ -432,7 +432,8 @@ public class AviableSoldiers : MonoBehaviour
 
         // Runs after every activation step above, because the layout is worked out from each
         // button's isActive.
-        RepositionButtons();
+        if (canvas)
+            RepositionButtons();
 
         //Disable Auto Squad Connect
         if (disableAutoSquadConnect)
