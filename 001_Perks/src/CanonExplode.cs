@@ -86,7 +86,7 @@ public class CanonExplode : MonoBehaviour
         t += deltaTime / timeToReachTarget;
         HandleMoving(deltaTime);
         float curveValue = scaleChangeCurve.Evaluate(t);
-        float scaleValue = Mathf.Lerp(maxScale, minScale, curveValue);
+        float scaleValue = Mathf.Lerp(minScale, maxScale, curveValue);
         thisTransform.localScale = scaleValue.Vector3FromSingleNumber();
         // Strict > means the shell explodes on the first frame past the full flight time.
         if (t > 1)
