@@ -11,6 +11,7 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
 {
     [SerializeField]
     private float Speed = 4;
+    private float baseSpeed;
     [MinMaxSlider(0, 10)]
     [SerializeField]
     private Vector2 timeToReachFullSpeed = new(0.1f, 1f);
@@ -76,6 +77,7 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
     public void Initialize()
     {
         thisTransform = GetComponent<Transform>();
+        baseSpeed = Speed;
         SquadScript = transform.parent.GetComponent<SquadCivils>();
         thisRB = GetComponent<Rigidbody2D>();
         activeSprite = GetComponent<SpriteRenderer>();
@@ -109,7 +111,7 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
         // that id.
         Random.InitState(MultiplayerId);
 
-        Speed += Random.Range(-0.25f, 0.25f);
+        Speed = baseSpeed + Random.Range(-0.25f, 0.25f);
         // Inverse of the time to full speed: 0.5 s gives 2 per second, so the multiplier reaches 1
         // after 0.5 s.
         acceleration = 1 / Random.Range(timeToReachFullSpeed.x, timeToReachFullSpeed.y);
@@ -686,7 +688,7 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
             if (targetDestination.y > 2.6f) targetDestination.y = 2.6f;
             else if (targetDestination.y < -7) targetDestination.y = -6.8f;
 
-            allSquadsScript.SoldierGoToHelp(SquadScript.MultplayerInfo, MultiplayerId, TargetToMove);
+            allSquadsScript.SoldierGoToHelp(SquadScript.MultplayerInfo, MultiplayerId, targetDestination);
             SetTargetToMove(targetDestination);
         }
     }
