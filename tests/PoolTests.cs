@@ -70,4 +70,44 @@ public class PoolTests : World
         Assert.Same(b, again);
         Assert.False(list.TryAddNewItem(out _));
     }
+
+    [Fact]
+    public void DetailsShowOnlyAroundTheCameraAwayFromTheStartAndAfterMoreAreAdded()
+    {
+        GameObject view = new GameObject("Main Camera", new System.Type[] { typeof(Camera) });
+        view.tag = "MainCamera";
+        view.GetComponent<Camera>().orthographic = true;
+        view.GetComponent<Camera>().orthographicSize = 5f;
+        view.transform.position = new Vector3(100f, 0f, -10f);
+        DetailPool details = new GameObject("Details", new System.Type[] { typeof(DetailPool) }).GetComponent<DetailPool>();
+        Sprite grass = Sprite.Create(new Texture2D(10, 10), new Rect(0, 0, 10, 10), new Vector2(5f, 0f), 100f);
+        for (int x = -300; x < 300; x++)
+            details.AddDetail(grass, new Vector2(x, -2f), false);
+        Frames(1);
+        AssertShownAroundCamera(details, 100f);
+
+        // A detail added later, in view, shifts every index after it.
+        details.AddDetail(grass, new Vector2(100.5f, -3f), true);
+        Frames(1);
+        Assert.Contains(100.5f, AssertShownAroundCamera(details, 100f));
+
+        view.transform.position = new Vector3(60f, 0f, -10f);
+        CachedMath.UpdateCameraPosition(); // as the camera script does when it moves
+        Frames(1);
+        AssertShownAroundCamera(details, 60f);
+    }
+
+    // Every detail within the big view is shown once, and nothing else.
+    private static System.Collections.Generic.List<float> AssertShownAroundCamera(DetailPool details, float cameraX)
+    {
+        var shown = new System.Collections.Generic.List<float>();
+        foreach (SpriteRenderer renderer in details.GetComponentsInChildren<SpriteRenderer>())
+            if (renderer.enabled)
+                shown.Add(renderer.transform.position.x);
+        shown.Sort();
+        Assert.NotEmpty(shown);
+        Assert.All(shown, x => Assert.InRange(x, cameraX - CachedMath.CameraSizeBigX - 1f, cameraX + CachedMath.CameraSizeBigX + 1f));
+        Assert.Equal(shown.Count, new System.Collections.Generic.HashSet<float>(shown).Count);
+        return shown;
+    }
 }

@@ -165,7 +165,7 @@ public class DetailVisualizer : IUpdate
     private readonly Transform thisTransform;
 
     /// <summary>
-    /// Starts at 0, so nothing updates until the camera x differs from 0.
+    /// Starts at 0, so nothing updates until the camera x differs from 0 or details are added.
     /// </summary>
     private float oldCameraPosition;
 
@@ -187,6 +187,16 @@ public class DetailVisualizer : IUpdate
     {
         float newCameraPosition = CachedMath.CameraPositionX;
 
+        // Inserted details shift indexes, so the shown window is rebuilt from scratch.
+        if (allDetails.Count != lastDetailsCount)
+        {
+            lastDetailsCount = allDetails.Count;
+            oldCameraPosition = newCameraPosition;
+            HideAllVisibleDetails();
+            UpdateVisibleDetails();
+            return;
+        }
+
         //No need to do anything if camera hasnt moved
         if (newCameraPosition == oldCameraPosition)
         {
@@ -203,6 +213,7 @@ public class DetailVisualizer : IUpdate
     private DetailPool.StaticDetailInfo sortingDetailInfoHelper = new DetailPool.StaticDetailInfo();
     private int oldLeftObjectIndex = -1;
     private int oldRightObjectIndex = -1;
+    private int lastDetailsCount = 0;
 
     private void UpdateVisibleDetails()
     {
@@ -269,7 +280,7 @@ public class DetailVisualizer : IUpdate
         else if(maxRightDetailIndexExclusive > oldRightObjectIndex)
         {
             // Walks upwards, so each AddToBack keeps the back at the highest index.
-            for (int i = oldRightObjectIndex + 1; i <= maxRightDetailIndexExclusive; i++)
+            for (int i = Mathf.Max(oldRightObjectIndex + 1, maxLeftDetailIndexInclusive); i <= maxRightDetailIndexExclusive; i++)
             {
                 if (i >= allDetails.Count)
                 {
@@ -431,6 +442,20 @@ public class DetailVisualizer : IUpdate
         //| | | |
         //result is 3 - 1
         return searchIndex - 1;
+    }
+
+    private void HideAllVisibleDetails()
+    {
+        while (visibleDetailObjects.Count > 0)
+        {
+            var detailObject = visibleDetailObjects.RemoveFromFront();
+            detailObject.Disable();
+            activeCount--;
+            freeDetailObjects.Push(detailObject);
+        }
+
+        oldLeftObjectIndex = -1;
+        oldRightObjectIndex = -1;
     }
 
     /// <summary>
