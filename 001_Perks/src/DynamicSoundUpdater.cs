@@ -59,7 +59,9 @@ public class DynamicSoundUpdater : MonoBehaviour
         }
         else
         {
-            return new DynamicSource(CreateCopyOfAudioSourceTo(exampleSource, thisGameObject), distanceToFullRolloff);
+            var newSound = new DynamicSource(CreateCopyOfAudioSourceTo(exampleSource, thisGameObject), distanceToFullRolloff);
+            activeDynamicSounds.Add(newSound);
+            return newSound;
         }
     }    
 
@@ -81,7 +83,7 @@ public class DynamicSoundUpdater : MonoBehaviour
     {
         var cameraPosition = CachedMath.CameraPositionX;
         var count = activeDynamicSounds.Count;
-        // Every source created at startup stays in this list whether it is free or handed out, so
+        // Every source the pool creates stays in this list whether it is free or handed out, so
         // all of them are updated each frame.
         for (int i = count - 1; i >= 0; i--)
         {
