@@ -91,7 +91,7 @@ public class EmptyCanon : MonoBehaviour, IClickable, IPosition {
     GeneralFieldCanonInfoGroup group = LevelData.Instance.GetAllFieldCanonInfoGroup();
     this.fieldCanonType = fieldCanonType;
     transform.position = position;
-    bool isRightPos = rotation == CanonInSquad.LookRight;
+    bool isRightPos = lookRight = rotation == CanonInSquad.LookRight;
     SetPositions(position, isRightPos);
     transform.rotation = rotation;
     int sortingOrder = CachedMath.GetSortingOrderByPosition(position.y);
@@ -119,7 +119,8 @@ public class EmptyCanon : MonoBehaviour, IClickable, IPosition {
       belongToTeam = true;
       inTeam1 = false;
     }
-    AllSquadsController.instance.GetTeamCanonSquads(inTeam1).AddEmptyCanon();
+    if (belongToTeam)
+      AllSquadsController.instance.GetTeamCanonSquads(inTeam1).AddEmptyCanon();
     AllSquadsController.instance.CheckCanonsCount();
   }
 
@@ -187,7 +188,7 @@ public class EmptyCanon : MonoBehaviour, IClickable, IPosition {
     Pool.instance.ReturnEmptyCanon(this);
 
     if (belongToTeam) {
-      AllSquadsController.instance.GetTeamCanonSquads(inTeam1).RemoveEmptyCanon();
+      AllSquadsController.instance.GetTeamCanonSquads(this.inTeam1).RemoveEmptyCanon();
       AllSquadsController.instance.CheckCanonsCount();
     }
   }
