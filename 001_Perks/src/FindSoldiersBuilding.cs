@@ -19,10 +19,10 @@ public class FindSoldiersBuilding : MonoBehaviour
     public BuildingStatus buildingStatus = BuildingStatus.Middle;
 
     /// <summary>
-    /// Static, so every building shares one reference; each Start assigns its own parent's
+    /// Each building holds its own reference; each Start assigns its own parent's
     /// FadeBuildings to it.
     /// </summary>
-    private static FadeBuildings fade;
+    private FadeBuildings fade;
     private RepeatingAction checkSoldiersInside;
 
     private float size;
