@@ -51,7 +51,7 @@ public class FireDamage : MonoBehaviour, IInitializeable
 
     public bool InstantKillZoneAviable
     {
-        get => killZone.enabled;
+        get => initialized ? killZone.enabled : GetComponent<BoxCollider2D>().enabled;
         set => killZone.enabled = value;
     }
 
