@@ -66,7 +66,8 @@ public class FlyingProjectile : IUpdateCompletable
 	{
         if (Executing)
         {
-            onHitedGround?.Invoke(endPosition, this.projectileType);
+            if (!Completed)
+                this.hitedGround?.Invoke(this.endPosition, this.projectileType);
         }
 
         t = 0f;
