@@ -68,7 +68,7 @@ public class GetCanonFromLevelEnd : MonoBehaviour
 
         cameraMove.CanControlSoldiers = true;
 
-        canonReachedRoutineStarted = false;
+        canonReachedRoutineStarted = true;
 
         yield return CachedWaitTime.TwoSeconds;
         // Two seconds after the slide, team 2 takes a 1000 hit.
