@@ -45,6 +45,7 @@ public class LevelTrap : MonoBehaviour, IEngineerTarget
 
     public void ActivateTrap()
     {
+        activated = true;
         // Subscribers are notified before the animation starts.
         TrapActivated?.Invoke(this);
         animator.enabled = true;
