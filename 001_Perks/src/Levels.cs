@@ -42,13 +42,12 @@ public class Levels : MonoBehaviour
         levels = new GameObject[length];
         for (int i = 0; i < length; i++)
         {
-            // Only children that are active at start are recorded; an inactive child leaves a null
-            // slot.
+            // Every child is recorded; children that are active at start are hidden first.
+            levels[i] = transform.GetChild(i).gameObject;
             if (transform.GetChild(i).gameObject.activeInHierarchy)
             {
                 GameObject level = transform.GetChild(i).gameObject;
                 level.SetActive(false);
-                levels[i] = level;
             }
         }
 
