@@ -278,6 +278,7 @@ namespace MainMenu
             // The size scales by old/new spacing. Fingers spreading from 100 to 200 px take size 6
             // to 3, zooming in. The 0.1 floor is raised again to minOrthographicSize later.
             float newSize = Mathf.Max(0.1f, mainCamera.orthographicSize * oldDistance / newDistance);
+            mainCamera.orthographicSize = Mathf.Max(newSize, minOrthographicSize);
 
             Vector3 newCamToWorldPos = mainCamera.ScreenToWorldPoint(center);
             Vector3 newCamPos = cameraTransform.position;
