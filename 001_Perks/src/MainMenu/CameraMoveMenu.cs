@@ -63,7 +63,7 @@ namespace MainMenu
                 if (targets.Count == 2)
                     return (targets[0].position + targets[1].position) / 2;
 
-                Vector3 minTargetPosition = Vector3.zero;
+                Vector3 minTargetPosition = targets.Count > 0 ? targets[0].position : Vector3.zero;
                 Vector3 maxTargetPosition = minTargetPosition;
                 for (int i = 0; i < targets.Count; i++)
                 {
@@ -452,7 +452,7 @@ namespace MainMenu
         {
             prevSize = MainCamera.orthographicSize;
             UpdateMinMaxCameraPosition(newSize);
-            this.newSize = newSize;
+            this.newSize = MainCamera.orthographicSize;
             t = 1;
             CachedMath.UpdateCamera(MainCamera);
         }
