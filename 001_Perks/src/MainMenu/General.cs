@@ -432,7 +432,8 @@ namespace MainMenu
 
         void AnimatorsSetBool(string name, bool value)
         {
-            unityAnimator.SetBool(name, value);
+            if (unityAnimator != null)
+                unityAnimator.SetBool(name, value);
 
             if (hasItemIn1Hand)
                 item1HandAnimator.SetBool(name, value);
@@ -442,7 +443,8 @@ namespace MainMenu
 
         void AnimatorsSetState(string state)
         {
-            unityAnimator.Play(state, 0, 0);
+            if (unityAnimator != null)
+                unityAnimator.Play(state, 0, 0);
             if (hasItemIn1Hand)
                 item1HandAnimator.Play(state, 0, 0);
             if (hasItemIn2Hand)
