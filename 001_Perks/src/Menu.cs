@@ -74,7 +74,7 @@ public class Menu : MonoBehaviour
         }
         else
         {
-            RestartButton.interactable = true;
+            RestartButton.interactable = SceneManager.GetActiveScene().name != "betaLevelEditor";
             Time.timeScale = 0;
         }
         goToMainMenu.text = LocalizationManager.GetGoToMainMenuText(LevelSettings.instance.IsMultiplayerLevel);
