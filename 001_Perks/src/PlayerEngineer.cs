@@ -153,8 +153,7 @@ public class PlayerEngineer : MonoBehaviour
         buildingOrCutting = true;
         soundPlayed = false;
 
-        // Every click trigger stays off during the work. Only the end actions that change wood
-        // turn them back on.
+        // Every click trigger stays off during the work. The end actions turn them back on.
         SetCanTriggerToClickTriggers(buildTargets, false);
         SetCanTriggerToClickTriggers(woodTargets, false);
 
@@ -324,5 +323,6 @@ public class PlayerEngineer : MonoBehaviour
     private void EndCutWithoutWoodPickUp()
     {
         playerAnimator.SetBool("Cut", false);
+        UpdateClickTriggersShow();
     }
 }
