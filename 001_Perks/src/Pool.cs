@@ -936,6 +936,7 @@ public class Pool : MonoBehaviour
         else
         {
             fireDamage = Instantiate(EnviormentManager.instance.GetFireDamagePrefab(), thisTransform);
+            fireDamage.Initialize();
         }
         return fireDamage;
     }
