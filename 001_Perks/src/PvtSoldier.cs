@@ -588,13 +588,13 @@ public class PvtSoldier : SquadSoldier
 
         if (TargetToKill.HasFullCover) 
         {
-            if (headSquadScript.inTeam1 && !EnemyIsRight)
+            if (!headSquadScript.inTeam1 && !EnemyIsRight)
             {
-                chanceToShoot += TargetToKill.CoverChanceToSurvive;
+                chanceToShoot -= TargetToKill.CoverChanceToSurvive;
             }
             else if (headSquadScript.inTeam1 && EnemyIsRight)
             {
-                chanceToShoot += TargetToKill.CoverChanceToSurvive;
+                chanceToShoot -= TargetToKill.CoverChanceToSurvive;
             }
         }
         // The roll below is 0–100, so capping at 90 leaves every shot at least a 10% miss. A
