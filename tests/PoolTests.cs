@@ -69,6 +69,11 @@ public class PoolTests : World
         Assert.True(list.TryAddNewItem(out Slot again));
         Assert.Same(b, again);
         Assert.False(list.TryAddNewItem(out _));
+
+        // Full: inserting past the end evicts the last item in place.
+        list.Insert(2, out Slot d);
+        Assert.Same(b, d);
+        Assert.Same(c, list[0]);
     }
 
     [Fact]

@@ -102,6 +102,11 @@ public class ResetableList<T> where T : IResetable, new()
         if (currentSize == items.Length)
         {
             numberForSwap = -1;
+
+            if (index == currentSize)
+            {
+                index--;
+            }
         }
 
         item = items[currentSize + numberForSwap];
