@@ -235,17 +235,21 @@ public class PlayerLevelsTests : World
         Set(canons, "waitBeforeShowBullet", 0.2f);
         canons.gameObject.SetActive(true);
 
-        // One stage: the Russian line at x 200; it ends when fewer than two Russians stand.
+        // Two stages: the Russian line at x 200, which ends when fewer than two Russians stand; then
+        // one at x 400 whose French are already gone when it is shown, so it ends at once.
         SmokenskCanonLevel level = Make("Level", typeof(SmokenskCanonLevel)).GetComponent<SmokenskCanonLevel>();
         Type stageType = typeof(SmokenskCanonLevel).GetNestedType("LevelTargets", System.Reflection.BindingFlags.NonPublic);
-        object stage = Activator.CreateInstance(stageType, new Vector2(180f, -10f), new Vector2(220f, 6f));
-        Set(stage, "aliveRussiansToEnd", 2);
-        Set(stage, "frenchSquads", french);
-        Set(stage, "russianSquads", russians);
-        Set(stage, "objectsToActivate", new GameObject[0]);
-        Set(stage, "objectsToDeactivate", new GameObject[0]);
-        Array stages = Array.CreateInstance(stageType, 1);
-        stages.SetValue(stage, 0);
+        Array stages = Array.CreateInstance(stageType, 2);
+        for (int i = 0; i < 2; i++)
+        {
+            object stage = Activator.CreateInstance(stageType, new Vector2(180f + 200f * i, -10f), new Vector2(220f + 200f * i, 6f));
+            Set(stage, "aliveRussiansToEnd", 2);
+            Set(stage, "frenchSquads", i == 0 ? french : Squad("Fled French"));
+            Set(stage, "russianSquads", russians);
+            Set(stage, "objectsToActivate", new GameObject[0]);
+            Set(stage, "objectsToDeactivate", new GameObject[0]);
+            stages.SetValue(stage, i);
+        }
         Set(level, "cameraBounds", stages);
         Text count = new GameObject("French Count", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
         Set(level, "frenchSoldiersCount", count);
@@ -268,6 +272,8 @@ public class PlayerLevelsTests : World
         Assert.Equal(1, russians.SoldiersCount);
         Assert.False(russians.transform.GetChild(2).GetComponent<Animator>().GetBool("Dead"));
         Assert.Equal(1, french.SoldiersCount);
+        Frames(4 * 60);
+        Assert.Equal(new Vector2(400f, -2f), sniper.Position);
         Frames(6 * 60);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.Empty(Errors);

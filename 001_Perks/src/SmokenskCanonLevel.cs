@@ -44,7 +44,7 @@ public class SmokenskCanonLevel : MonoBehaviour
 			new Vector2(102f, -22.58f), new Vector2(298f, 16.04f)
 		),
 		new LevelTargets( // Second
-			new Vector2(560, 20), new Vector2(440, -20)
+			new Vector2(440, -20), new Vector2(560, 20)
 		),
 	};
 	
@@ -72,7 +72,7 @@ public class SmokenskCanonLevel : MonoBehaviour
 
 	public void ActivateNextBoundsSmooth(float fadeInOutTime, float startDelay)
 	{
-		// Ignores calls while a switch, including its dialog wait, is still running.
+		// Ignores calls while a switch is still running, until the new stage is shown.
 		if (activatingNextTargets)
 		{
 			return;
@@ -157,6 +157,8 @@ public class SmokenskCanonLevel : MonoBehaviour
 		// Waits one frame after the swap before showing the canvas and subscribing.
 		yield return null;
 		shootCanvas.SetActive(true);
+		// Cleared before subscribing, so a stage that ends during the dialog wait can still switch.
+		activatingNextTargets = false;
 		currentTargets.frenchSquads.SoldierDied += UpdateFrenchSoldiersCount;
 		currentTargets.russianSquads.SoldierDied += OnRussianSoldierDied;
 		UpdateFrenchSoldiersCount();
@@ -168,8 +170,6 @@ public class SmokenskCanonLevel : MonoBehaviour
 		{
 			DialogSystem.instance.StartDialog(targetsLoadedDialog);
 		}
-		// Cleared only after the dialog starts, so the whole sequence blocks another switch.
-		activatingNextTargets = false;
 	}
 
 	private void UpdateFrenchSoldiersCount()
