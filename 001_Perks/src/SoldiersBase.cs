@@ -43,7 +43,7 @@ public class SoldiersBase : Killable {
     public float StartHP => startHp;
 
     /// <summary>
-    /// startHp must exceed 1. currentHp is clamped to 1..100, so a restored base never starts
+    /// startHp must exceed 1. currentHp is clamped to 1..startHp, so a restored base never starts
     /// destroyed.
     /// </summary>
     public void SetStartAndCurrentHp(float startHp, float currentHp) {
@@ -53,7 +53,7 @@ public class SoldiersBase : Killable {
         }
 
         this.startHp = startHp;
-        currentHp = Mathf.Clamp(currentHp, 1, 100);
+        currentHp = Mathf.Clamp(currentHp, 1, startHp);
         hp = currentHp;
         
         SetFlagPosition();
@@ -119,9 +119,9 @@ public class SoldiersBase : Killable {
     }
 
     void Update() {
-        // Outside multiplayer, Space deals 1000 to team 2's base, enough to destroy it at default
-        // hp.
-        if (!inTeam1 && Input.GetKeyDown(KeyCode.Space) && !gameEnded && !LevelSettings.instance.IsMultiplayerLevel)
+        // In development builds, outside multiplayer, Space deals 1000 to team 2's base, enough to
+        // destroy it at default hp.
+        if (Debug.isDebugBuild && !inTeam1 && Input.GetKeyDown(KeyCode.Space) && !gameEnded && !LevelSettings.instance.IsMultiplayerLevel)
             Hited(1000, false);
     }
 

@@ -33,6 +33,9 @@ namespace UnityEngine
     {
         public static bool writeToConsole = true;
 
+        // The host plays as a release build, so development-only shortcuts stay off.
+        public static bool isDebugBuild => false;
+
         public static void Log(object message) => Write(LogType.Log, message);
 
         public static void LogWarning(object message) => Write(LogType.Warning, message);
