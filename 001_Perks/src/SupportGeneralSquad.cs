@@ -143,7 +143,7 @@ public class SupportGeneralSquad : MonoBehaviour
         }
         // A missing squad, or a squad without its officer, counts as the general's death and hits
         // team 1's base for 1000.
-        if (generalsSquad == null || (!generalsSquad.HasOfficer && !generalDied))
+        if (!generalDied && (generalsSquad == null || !generalsSquad.HasOfficer))
         {
             generalDied = true;
             DialogSystem.instance.StartDialog(generalDiedDialog);
@@ -174,6 +174,7 @@ public class SupportGeneralSquad : MonoBehaviour
         // later checks follow the new general.
         exitedGeneralsSquad.SquadSize = enteredSoldiers;
         exitedGeneralsSquad.OnSquadCreated.AddListener(OnGeneralSquadCreated);
+        repeatingAction = null;
         exitedGeneralsSquad.gameObject.SetActive(true);
         yield return CachedWaitTime.OneSecond;
         DialogSystem.instance.StartDialog(generalExitedBuildingDialog);
