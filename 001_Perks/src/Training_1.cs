@@ -423,11 +423,13 @@ public class Training_1 : MonoBehaviour
     }
     
     /// <summary>
-    /// The handler detaches on the first change, but the tutorial goes on only if that change
-    /// leaves no squad active.
+    /// The handler detaches and the tutorial goes on only once a change leaves no squad active.
     /// </summary>
     private void OnActivatedSquadChanged(bool hasActiveSquad)
     {
+        if (hasActiveSquad)
+            return;
+
         //Отписываемся, чтобы не беспокоиться лишний раз
         allSquads.SelectedSquads.OnActiveSquadChanged.RemoveListener(OnActivatedSquadChanged);
 
