@@ -266,6 +266,7 @@ public class Training_1_New : MonoBehaviour
         }
         else
         {
+            checkSquadTargetToMove = false;
             bottomZone.SetActive(false);
             allSquads.SelectedSquads.squadChanged -= OnSquadActiveChanged;
 
