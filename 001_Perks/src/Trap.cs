@@ -243,6 +243,7 @@ public class Trap : Destroyable, ITrapEliminateable, IHandableMultiplayerObject,
         }
 
         activating = false;
+        waitingBeforeUsed = false;
         hp = startHp;
         sprite.sprite = defaultState;
         sprite.sortingOrder = (int)(this.transform.position.y * -1000f - 1000f);
