@@ -884,18 +884,18 @@ public class AllSquadsController : MonoBehaviour
     public bool PlusToEngineerSquad()
     {
 
-        SquadEngineer Team1;
+        SquadEngineer engineers;
 
         int maxEngineersCount;
 
         if (CurrentTeamIs1)
         {
-            Team1 = Team1Engineers;
+            engineers = Team1Engineers;
             maxEngineersCount = maxEngineersTeam1;
         }
         else
         {
-            Team1 = Team2Engineers;
+            engineers = Team2Engineers;
             maxEngineersCount = maxEngineersTeam2;
         }
 
@@ -906,7 +906,7 @@ public class AllSquadsController : MonoBehaviour
         inCanonMode = false;
         canonClickPointCount = 0;
         RenderCanonButton();
-        if (Team1.EngineersCount < maxEngineersCount)
+        if (engineers.EngineersCount < maxEngineersCount)
         {
             if (!curRecource.HasEnoughMoneyAndWood(engineerPriceM * (engineersToCreateCount + 1), engineerPriceW * (engineersToCreateCount + 1)))
             {
@@ -927,21 +927,21 @@ public class AllSquadsController : MonoBehaviour
             // and the second gives 4, which is cut to 3.
             engineersToCreateCount += 2;
 
-            if (engineersToCreateCount + Team1.EngineersCount >= maxEngineersCount)
-                engineersToCreateCount = maxEngineersCount - Team1.EngineersCount;
+            if (engineersToCreateCount + engineers.EngineersCount >= maxEngineersCount)
+                engineersToCreateCount = maxEngineersCount - engineers.EngineersCount;
 
             CheckPrice(ref engineersToCreateCount, engineerPriceM, engineerPriceW);
             CurrentMoneyPrice = engineersToCreateCount * engineerPriceM;
             CurrentWoodPrice = engineersToCreateCount * engineerPriceW;
             moneyAndWood.SetCurrentPrice(CurrentMoneyPrice, CurrentWoodPrice);
-            if (engineersToCreateCount == maxEngineersCount - Team1.EngineersCount)
+            if (engineersToCreateCount == maxEngineersCount - engineers.EngineersCount)
             {
                 SetEngineersButtonMax();
             }
             canvas.engineerButton.SetCount(engineersToCreateCount);
 
             // Returns false once the pending engineers would fill the team to its maximum.
-            return engineersToCreateCount != maxEngineersCount - Team1.EngineersCount;
+            return engineersToCreateCount != maxEngineersCount - engineers.EngineersCount;
         }
         else
         {
@@ -1301,11 +1301,11 @@ public class AllSquadsController : MonoBehaviour
         // The squad id and first soldier id are read only after AddSquad has registered the squad.
         squads.AddSquad(squadScript, count);
         byte squadId = squadScript.MultiplayerSquadId;
-        ushort soldierStartIdmask = squads.GetCurrentNewSoldierMultiplayerId();
+        ushort soldierStartId = squads.GetCurrentNewSoldierMultiplayerId();
        
 
         // The creation event goes out before Initialize runs on the squad.
-        SquadCreated((int)spawnType, count, officer, flagman, fleitman, targetPosition, inTeam1, squadId, soldierStartIdmask);
+        SquadCreated((int)spawnType, count, officer, flagman, fleitman, targetPosition, inTeam1, squadId, soldierStartId);
         squadScript.Initialize(generalSquadInfo, spawnType);
         return squadScript;
     }
@@ -1343,15 +1343,15 @@ public class AllSquadsController : MonoBehaviour
 
     public void CreateCivilsSquad(bool inTeam1, int count, Vector3 targetToMove)
     {
-        SquadCivils Team1 = (inTeam1 == true) ? Team1CivilSquad : Team2CivilSquad;
+        SquadCivils civilSquad = (inTeam1 == true) ? Team1CivilSquad : Team2CivilSquad;
 
         // Here count is in people, capped so entries times four plus count stays at or below 120.
-        if (count + Team1.civilians.Count * 4 >= 120)
-            count = 120 - Team1.civilians.Count * 4;
+        if (count + civilSquad.civilians.Count * 4 >= 120)
+            count = 120 - civilSquad.civilians.Count * 4;
 
         if (count == 0)
             return;
-        Team1.InstantiateCivilians(count, targetToMove, false);
+        civilSquad.InstantiateCivilians(count, targetToMove, false);
     }
 
     void InstantiateCivilsSquad(Vector2 target)
@@ -1362,29 +1362,29 @@ public class AllSquadsController : MonoBehaviour
             return;
         }
 
-        SquadCivils Team1;
+        SquadCivils civilSquad;
 
         if (CurrentTeamIs1)
-            Team1 = Team1CivilSquad;
+            civilSquad = Team1CivilSquad;
         else
-            Team1 = Team2CivilSquad;
-        Team1.InstantiateCivilians(civilsToCreateCount, target, true);
+            civilSquad = Team2CivilSquad;
+        civilSquad.InstantiateCivilians(civilsToCreateCount, target, true);
         SetPvtSquadButtonsToNull(false);
         CheckCivilsCount();
     }
 
     public void AiInstantiateCivilsSquads(int civilsCount, bool team1)
     {
-        SquadCivils Team1 = (team1 == true) ? Team1CivilSquad : Team2CivilSquad;
+        SquadCivils civilSquad = (team1 == true) ? Team1CivilSquad : Team2CivilSquad;
 
         // The AI passes a count in groups of four. It is capped at 30 entries and multiplied by
         // four when spawning, so 5 groups become 20 civilians.
-        if (civilsCount + Team1.civilians.Count >= 30)
-            civilsCount = 30 - Team1.civilians.Count;
+        if (civilsCount + civilSquad.civilians.Count >= 30)
+            civilsCount = 30 - civilSquad.civilians.Count;
 
         if (civilsCount == 0)
             return;
-        Team1.InstantiateCivilians(civilsCount * 4, Team1.TargetToMove, false);
+        civilSquad.InstantiateCivilians(civilsCount * 4, civilSquad.TargetToMove, false);
     }
 
     /// <summary>

@@ -1314,11 +1314,11 @@ public void PlayVoiceCharge(VoiceLanguage language)
     /// </summary>
     IEnumerator FadeInSound(AudioSource source, float time)
     {
-        float startVolume = 0.2f;
+        float fadeInStep = 0.2f;
 
         while (source.volume < musicVolume)
         {
-            source.volume += startVolume * Time.deltaTime / time;
+            source.volume += fadeInStep * Time.deltaTime / time;
 
             yield return null;
         }

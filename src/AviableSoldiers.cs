@@ -244,9 +244,9 @@ public class AviableSoldiers : MonoBehaviour
         {
             // The icon Image is expected on child index 1 of the button. Its size is set on that
             // child, not on the button.
-            RectTransform parentRect = gameObject.transform.GetChild(1).GetComponent<RectTransform>();
-            parentRect.sizeDelta = iconSize;
-            parentRect.GetComponent<UnityEngine.UI.Image>().sprite = icon;
+            RectTransform iconRect = gameObject.transform.GetChild(1).GetComponent<RectTransform>();
+            iconRect.sizeDelta = iconSize;
+            iconRect.GetComponent<UnityEngine.UI.Image>().sprite = icon;
         }
 
         /// <summary>

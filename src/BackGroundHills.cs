@@ -39,7 +39,7 @@ public class BackGroundHills : MonoBehaviour {
     static float finalX;
 
     void Start() {
-        Vector3 TempV = LevelSettings.instance.StartPos;
+        Vector3 spawnPosition = LevelSettings.instance.StartPos;
         NearHills = transform.GetChild(0).GetComponent<Transform>();
         FarHills = transform.GetChild(1).GetComponent<Transform>();
 
@@ -47,7 +47,7 @@ public class BackGroundHills : MonoBehaviour {
         MoveCamera.instance.NearFar = FarHills;    
 
         int ind = 0;
-        int tempInd = -1;
+        int previousIndex = -1;
         float color = 0;
         // Hills whose sorting order falls below this midpoint go to the far layer. For example,
         // orders 0 and 100 give 50.
@@ -65,14 +65,14 @@ public class BackGroundHills : MonoBehaviour {
         if (LevelSettings.instance.backgroundCreateType == BackGrondCreateType.Dinamic) {
             // Each step moves right by at least MinDistBetwX, so that value must be positive for
             // the loop to end.
-            while (TempV.x <= finalX) {
+            while (spawnPosition.x <= finalX) {
                 ind = Random.Range(0, manager.HillSprites.Length);
                 // Rerolls only once, so the same sprite can still appear twice in a row.
-                if (ind == tempInd) {
+                if (ind == previousIndex) {
                     ind = Random.Range(0, manager.HillSprites.Length);
                 }
 
-                NewHill = Instantiate(manager.HillPrefab, TempV, transform.rotation);
+                NewHill = Instantiate(manager.HillPrefab, spawnPosition, transform.rotation);
                 HillSpriteRenderer = NewHill.GetComponent<SpriteRenderer>();
                 HillSpriteRenderer.sprite = manager.HillSprites[ind];
                 HillSpriteRenderer.sortingOrder = Random.Range(MaxSortingOrder, MinSortinOrder);
@@ -91,8 +91,8 @@ public class BackGroundHills : MonoBehaviour {
                     NewHill.transform.SetParent(NearHills);
                 }
 
-                TempV = new Vector3(TempV.x + Random.Range(MinDistBetwX, MaxDistBetwX), Random.Range(MaxPosY, MinPosY));
-                tempInd = ind;
+                spawnPosition = new Vector3(spawnPosition.x + Random.Range(MinDistBetwX, MaxDistBetwX), Random.Range(MaxPosY, MinPosY));
+                previousIndex = ind;
             }
         }
     }

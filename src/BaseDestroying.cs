@@ -32,13 +32,13 @@ public class BaseDestroying : MonoBehaviour {
         // The value is applied to red, green and blue with alpha left at 1, so each part gets its
         // own grey shade from 0.8 to 1. One value is drawn before the loop, then a fresh one at
         // the end of each pass.
-        float randomAlpha = Random.Range(.8f, 1f);
+        float shade = Random.Range(.8f, 1f);
         // sprites[i] always belongs to BaseParts[i]; every stage method relies on this index
         // pairing.
         for (int i = 0; i < BaseParts.Length; i++) {
             sprites[i] = BaseParts[i].obj.GetComponent<SpriteRenderer>();
             sprites[i].sortingOrder = CachedMath.GetSortingOrderByPosition(sprites[i].transform.position.y);
-            sprites[i].color = new Color(randomAlpha, randomAlpha, randomAlpha);
+            sprites[i].color = new Color(shade, shade, shade);
 
             // Tower children are taken by index 0, 1 and 2 and drawn above the tower at +3, +2 and
             // +1.
@@ -56,7 +56,7 @@ public class BaseDestroying : MonoBehaviour {
                 renPeople.sortingOrder = order + 1;
             }
             
-            randomAlpha = Random.Range(.8f, 1f);
+            shade = Random.Range(.8f, 1f);
         }
     }
 

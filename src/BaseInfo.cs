@@ -99,17 +99,17 @@ public class BaseInfo : MonoBehaviour
     /// </summary>
     private void FirstOpenInitialize()
     {
-        var fixBaseSize = FixBase.GetComponent<RectTransform>();
+        var fixBaseRect = FixBase.GetComponent<RectTransform>();
 
         if (CaptureFlag.instance == null)
         {
             villageStatus.SetActive(false);
-            fixBaseSize.sizeDelta = fixBaseSizeNoVillage;
+            fixBaseRect.sizeDelta = fixBaseSizeNoVillage;
         }
         else
         {
             CaptureFlag.instance.OnFlagOwnerChanged.AddListener(OnVillageOwnerChanged);
-            fixBaseSize.sizeDelta = fixBaseSizeWithVillage;
+            fixBaseRect.sizeDelta = fixBaseSizeWithVillage;
         }
 
         allSquads = AllSquadsController.instance;

@@ -163,8 +163,8 @@ public class CanonExplode : MonoBehaviour
 		{
 			return;
 		}
-		ICanonHitable earlierHited = hitedTargets[0];
-		int priority = earlierHited.Priority;
+		ICanonHitable priorityTarget = hitedTargets[0];
+		int priority = priorityTarget.Priority;
 		// Strict > keeps the earliest of equal priorities, in raycast order.
 		for (int i = 1; i < hitedTargets.Count; i++)
 		{
@@ -172,17 +172,17 @@ public class CanonExplode : MonoBehaviour
 			int newPriority = newHited.Priority;
 			if (newPriority > priority)
 			{
-				earlierHited = newHited;
+				priorityTarget = newHited;
 				priority = newPriority;
 			}
 		}
 		// Exactly one target gets firstPriority true, so only one hit visual effect plays per
 		// explosion.
-		earlierHited.Hited(target, true);
+		priorityTarget.Hited(target, true);
 		for (int i = 0; i < hitedTargets.Count; i++)
 		{
 			ICanonHitable newHited = hitedTargets[i];
-			if (newHited != earlierHited)
+			if (newHited != priorityTarget)
 			{
 				newHited.Hited(target, false);
 			}

@@ -404,12 +404,12 @@ public class CanonInSquad : Canon, IClickable
 
             KillSoldiers();
 
-            Quaternion offset = headTransform.rotation;
+            Quaternion rotation = headTransform.rotation;
 
             // The wreck is a pooled empty cannon that keeps the gun's sprites, facing and ammo
             // state.
             Pool.instance.CreateEmptyCanon(fieldCanonType, position,
-                offset, topColorIndex, bottomTypeIndex, wheelTypeIndex, squadScript.HasAmmo);
+                rotation, topColorIndex, bottomTypeIndex, wheelTypeIndex, squadScript.HasAmmo);
 
             MoneyManager.instance.OnCanonKilled(squadScript.InTeam1);
             AllSquadsController.instance.CheckCanonsCount();

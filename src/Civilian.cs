@@ -289,11 +289,11 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
         if (civilsCount > 0)
         {
             KillSoldier(civilsCount - 1, true);
-            var temp = SquadScript.MultplayerInfo;
+            var deathInfo = SquadScript.MultplayerInfo;
             if (sendMultiplayerMessage)
             {
-                temp.squadId = 1;
-                allSquadsScript.SoldierDied(temp, MultiplayerId, DeathCaseForNetwok.Other);
+                deathInfo.squadId = 1;
+                allSquadsScript.SoldierDied(deathInfo, MultiplayerId, DeathCaseForNetwok.Other);
             }
 
             SquadScript.UpdateSquadInfo();
@@ -301,8 +301,8 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
             // The IsAlive check keeps the whole-group death from being reported twice.
             if (civilsCount == 0 && IsAlive == true)
             {
-                temp.squadId = 5;
-                allSquadsScript.SoldierDied(temp, MultiplayerId, DeathCaseForNetwok.Other);
+                deathInfo.squadId = 5;
+                allSquadsScript.SoldierDied(deathInfo, MultiplayerId, DeathCaseForNetwok.Other);
                 IsAlive = false;
                 SquadScript.CiviliansDied(this);
                 SquadDied();
@@ -317,10 +317,10 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
         // carries the count, and the local kills send none.
         var random = Random.Range(1, 4);
         if (random > civilsCount) random = civilsCount;
-        var tempMulti = SquadScript.MultplayerInfo;
-        tempMulti.squadId = (byte)random;
+        var deathInfo = SquadScript.MultplayerInfo;
+        deathInfo.squadId = (byte)random;
         var deathCase = GetExplosionDeathCase(PositionX, explosionPosition.x, explosionPower);
-        allSquadsScript.SoldierDied(tempMulti, MultiplayerId, deathCase);
+        allSquadsScript.SoldierDied(deathInfo, MultiplayerId, deathCase);
 
         for (int i = 0; i < random; ++i)
         {
@@ -348,12 +348,12 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
             // capped at those alive.
             var random = Random.Range(2 * damageFromExplode, 5);
             if (random >= civilsCount) random = civilsCount;
-            var tempMulti = SquadScript.MultplayerInfo;
-            tempMulti.squadId = (byte)random;
+            var deathInfo = SquadScript.MultplayerInfo;
+            deathInfo.squadId = (byte)random;
             var deathCase = GetExplosionDeathCase(PositionX, explosionPosition.x, explosionPower);
             // Kill from the top index down to counter, so survivors stay at the front.
             int counter = civilsCount - random;
-            allSquadsScript.SoldierDied(tempMulti, MultiplayerId, deathCase);
+            allSquadsScript.SoldierDied(deathInfo, MultiplayerId, deathCase);
 
             for (int i = civilsCount - 1; i >= counter; --i)
             {
@@ -374,8 +374,8 @@ public class Civilian : Killable, IClickable, IMultiplayerObject, IPosition
 
             if (civilsCount == 0)
             {
-                tempMulti.squadId = 5;
-                allSquadsScript.SoldierDied(tempMulti, MultiplayerId, deathCase);
+                deathInfo.squadId = 5;
+                allSquadsScript.SoldierDied(deathInfo, MultiplayerId, deathCase);
                 IsAlive = false;
                 SquadScript.CiviliansDied(this);
                 SquadDied();

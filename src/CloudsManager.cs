@@ -88,8 +88,8 @@ public class CloudsManager : MonoBehaviour
             if (!setSpecialColor)
             {
                 // One value drives all three channels, giving a grey shade; alpha stays 1.
-                float alfa = Random.Range(MinColor, MaxColor);
-                color = new Color(alfa, alfa, alfa);
+                float shade = Random.Range(MinColor, MaxColor);
+                color = new Color(shade, shade, shade);
             }
             else color = specialColor;
             CloudMover cloudMover = new CloudMover(newCloud.transform, startPosition, GetRandomSpeed(), sprite, color, sortingOrder);

@@ -42,8 +42,8 @@ public class CustomObjectDestroy : Destroyable
 
         spriteRenderer.sortingOrder = CachedMath.GetSortingOrderByPosition(transform.position.y);
 
-        float randomAlpha = Random.Range(0.8f, 1f);
-        spriteRenderer.color = new Color(randomAlpha, randomAlpha, randomAlpha);
+        float shade = Random.Range(0.8f, 1f);
+        spriteRenderer.color = new Color(shade, shade, shade);
 
         if (setRandomFlipX)
         {

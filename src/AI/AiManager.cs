@@ -306,7 +306,7 @@ namespace AI
                     // Each minute the rate drops by slowPerMinute from its last clamped value. At
                     // 0.013, a rate of 1 reaches the 0.1 floor after about 70 minutes, which
                     // stretches the median wait from 15 s to 150 s.
-                    SetNewAiSpawnRate(clampedWaitTime - slowPerMinute);
+                    SetNewAiSpawnRate(clampedSpawnRate - slowPerMinute);
                 }
                 if (aiGetLessAccurate)
                 {
@@ -1507,11 +1507,11 @@ namespace AI
         public void SetNewAiSpawnRate(float value)
         {
             value = Mathf.Clamp(value, 0.1f, 10f);
-            clampedWaitTime = value;
+            clampedSpawnRate = value;
             medianWaitTime = 15f / value;
             minusWaitTime = medianWaitTime / 3;
         }
-        float clampedWaitTime;
+        float clampedSpawnRate;
         float medianWaitTime;
         float minusWaitTime;
 
@@ -1641,19 +1641,19 @@ namespace AI
         {
             // This listens to both teams' ultras, so fire zones from either side steer this team's
             // squads.
-            UltrasHandler team1Handler = allSquads.GetTeamUltrasHandler(false);
-            UltrasHandler team2Handler = allSquads.GetTeamUltrasHandler(true);
-            team1Handler.UltraStarted += OnUltraStarted;
+            UltrasHandler team2Handler = allSquads.GetTeamUltrasHandler(false);
+            UltrasHandler team1Handler = allSquads.GetTeamUltrasHandler(true);
             team2Handler.UltraStarted += OnUltraStarted;
+            team1Handler.UltraStarted += OnUltraStarted;
         }
 
         void UnSubscribeToUltraEvents()
         {
-            UltrasHandler team1Handler = allSquads.GetTeamUltrasHandler(false);
-            UltrasHandler team2Handler = allSquads.GetTeamUltrasHandler(true);
+            UltrasHandler team2Handler = allSquads.GetTeamUltrasHandler(false);
+            UltrasHandler team1Handler = allSquads.GetTeamUltrasHandler(true);
 
-            team1Handler.UltraStarted -= OnUltraStarted;
             team2Handler.UltraStarted -= OnUltraStarted;
+            team1Handler.UltraStarted -= OnUltraStarted;
         }
         #endregion
 

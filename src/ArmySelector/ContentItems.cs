@@ -276,8 +276,8 @@ namespace ArmySelector
 			var button = allButtons[index];
 			// Copied before TurnOffCurrentSelectedButton, which may reset lastClickedButtonIndex
 			// to -1.
-			int lastClickedButtonIndexW = lastClickedButtonIndex;
-			float passedTimeSinceLastClickW = passedTimeSinceLastClick;
+			int previousClickedButtonIndex = lastClickedButtonIndex;
+			float previousTimeSinceLastClick = passedTimeSinceLastClick;
 
 			TurnOffCurrentSelectedButton();
 
@@ -293,7 +293,7 @@ namespace ArmySelector
 			passedTimeSinceLastClick = 0;
 			lastClickedButtonIndex = index;
 
-			if(lastClickedButtonIndexW  == index && passedTimeSinceLastClickW <= timeToDoubleClick)
+			if(previousClickedButtonIndex  == index && previousTimeSinceLastClick <= timeToDoubleClick)
 			{
 				var group = GetSelectableGroupByIndex(index);
 				SelectDeselectButton(button, group);
@@ -593,7 +593,7 @@ namespace ArmySelector
 			selectedResult.Clear();
 			tempSelectedButtons.Clear();
 
-			int hz = 0;
+			int rowIndex = 0;
 
 			for (int d = 0; d < allItems.Length; d++)
 			{
@@ -601,13 +601,13 @@ namespace ArmySelector
 
 				for(int s = 0; s < group.rows.Length; s++)
 				{
-					var rowz = group.rows[s];
+					var row = group.rows[s];
 
-					for (int i = 0; i < rowz.ItemsCount; i++)
+					for (int i = 0; i < row.ItemsCount; i++)
 					{
-						// hz counts rows across all groups, so it matches the row numbering used
+						// rowIndex counts rows across all groups, so it matches the row numbering used
 						// when the buttons were built.
-						int index = i + hz * columnsCount;
+						int index = i + rowIndex * columnsCount;
 						var button = allButtons[index];
 
 						if (button.Selected)
@@ -616,7 +616,7 @@ namespace ArmySelector
 						}
 					}
 
-					hz++;
+					rowIndex++;
 				}
 
 				AddTempToSelectedResult();
