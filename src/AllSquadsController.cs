@@ -2232,7 +2232,7 @@ public class AllSquadsController : MonoBehaviour
             DisabelAllSquads();
             canvas.ShowClickZone();
             canvas.ultraButtons[newUltra].SetPressedState(true);
-            UltraBase ultra = GetTeamUltrasHandler(CurrentTeamIs1).GetUltra((UltraType)newUltra);
+            UltraBase ultra = GetTeamUltrasHandler(CurrentTeamIs1).GetUltra(newUltra);
             ultraRangeVisualizer.VisualizeZones(CurrentTeamIs1, ultra.OffsetFromTeamBase,ultra.OffsetFromEnemyBase);
         }
         else if (isClear)

@@ -455,8 +455,7 @@ namespace ArmySelector
 		private SelectableGroup GetSelectableGroupByIndex(int index)
 		{
 			int row = index / columnsCount;
-			var group = allGroups[row];
-			return group;
+			return allGroups[row];
 		}
 
 		private void InitializeRowsAndGroups()
@@ -580,8 +579,7 @@ namespace ArmySelector
 			int buttonIndexInRow = index % columnsCount;
 			int row = index / columnsCount;
 
-			var information = allRows[row].Descriptions[buttonIndexInRow].AllInfo;
-			return information;
+			return allRows[row].Descriptions[buttonIndexInRow].AllInfo;
 		}
 
 		/// <summary>
