@@ -1469,7 +1469,7 @@ public void PlayVoiceCharge(VoiceLanguage language)
     /// </summary>
     public static float RandomStereoDistance()
     {
-        return UnityEngine.Random.Range(-40f, DISTANCE_TO_MAX_STEREO);
+        return UnityEngine.Random.Range(-DISTANCE_TO_MAX_STEREO, DISTANCE_TO_MAX_STEREO);
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ public class CreateBarrelsUltra : UltraBase
         ShootsManager.instance.CreateVisualDirtExplosion(position + dirtHitPositionOffset);
         ShootsManager.instance.PlaySimpleAnimation(position, hitSmoke, 1f, false);
         ShakeCamera(position.x);
-        TryPlayHitSound(position.x, 128);
+        TryPlayHitSound(position.x, AudioManager.STANDART_PRIORITY);
         
         BarrelsPool.GetItem(position, byTeam1);
     }

@@ -92,7 +92,7 @@ public class CreateFireUltra : UltraBase
         dynamicFireSource = DynamicSoundUpdater.Instance.GetDynamicSource(distanceToFullRolloff);
         dynamicFireSource.Loop = true;
         dynamicFireSource.Volume = fireVolume;
-        dynamicFireSource.Priority = 64;
+        dynamicFireSource.Priority = AudioManager.HIGH_PRIORITY;
         dynamicFireSource.SetConstantPosition(position);
         dynamicFireSource.Play(fireSoundClip);
 
@@ -145,7 +145,7 @@ public class CreateFireUltra : UltraBase
         // at least 1.
         currentHit++;
         
-        TryPlayHitSound(position.x, 128);
+        TryPlayHitSound(position.x, AudioManager.STANDART_PRIORITY);
         
         var speed = Random.Range(fireAnimationSpeed.x, fireAnimationSpeed.y);
         var delay = Random.Range(startFireDelay.x, startFireDelay.y);
