@@ -19,7 +19,7 @@ internal class AnimatorRandomSpeed : MonoBehaviour
 
         // Lower objects draw in front: y = 1.2 gives order -1200.
         if (setSortingOrder)
-            GetComponent<SpriteRenderer>().sortingOrder = (int)(transform.position.y * -1000);
+            GetComponent<SpriteRenderer>().sortingOrder = CachedMath.GetSortingOrderByPosition(transform.position.y);
 
         // Removes only this component; the random speeds stay set.
         Destroy(this);

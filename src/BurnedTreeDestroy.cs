@@ -36,7 +36,7 @@ public class BurnedTreeDestroy : RecourceDestroy
         thisSpriteRenderer.sprite = EnviormentManager.instance.GetTreeEmpty(1, randomState);
 
         // Lower trees draw on top; for example, y 1.5 gives order -1500.
-        thisSpriteRenderer.sortingOrder = (int)(transform.position.y * -1000);
+        thisSpriteRenderer.sortingOrder = CachedMath.GetSortingOrderByPosition(transform.position.y);
         thisSpriteRenderer.flipX = Random.Range(0, 2) == 1;
 
         float randomColor = Random.Range(0.7f, 1f);

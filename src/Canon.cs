@@ -299,7 +299,7 @@ public class Canon : Killable
         }
         else
         {//player's canon
-            topSpriteRenderer.sortingOrder = (int) (bottomSpriteRenderer.transform.position.y * -1000) + 1;
+            topSpriteRenderer.sortingOrder = CachedMath.GetSortingOrderByPosition(bottomSpriteRenderer.transform.position.y) + 1;
         }
         
         bottomSpriteRenderer.sortingOrder = topSpriteRenderer.sortingOrder - 1;

@@ -77,7 +77,7 @@ public class CivilRun : Killable
         {
             rb.position = Vector2.MoveTowards(rb.position, destination, speed * Time.fixedDeltaTime);
             // Lower on screen draws on top: y = -2.5 gives order 2500, y = 1 gives -1000.
-            sr.sortingOrder = (int)(rb.position.y * -1000);
+            sr.sortingOrder = CachedMath.GetSortingOrderByPosition(rb.position.y);
             // Exact equality works because MoveTowards returns the destination itself once within
             // one step.
             if (rb.position == destination)

@@ -274,7 +274,7 @@ public class Cow : Destroyable
     private void SetSortingOrder()
     {
         // A lower cow draws in front: y -2.5 gives order 2500 and y 1 gives -1000.
-        _spriteRenderer.sortingOrder = (int)(_rigidbody2D.position.y * -1000);
+        _spriteRenderer.sortingOrder = CachedMath.GetSortingOrderByPosition(_rigidbody2D.position.y);
     }
 
     private void TryPlayMooSound()
