@@ -6,8 +6,8 @@ using System.Collections;
 /// </summary>
 public class Cow : Destroyable
 {
-    private readonly static Color deadColor = new Color(0.6f, 0.6f, 0.6f);
-    private readonly static Color normalColor = new Color(1f, 1f, 1f);
+    private readonly static Color deadColor = CachedColors.deadBody;
+    private readonly static Color normalColor = CachedColors.white;
 
     private readonly static int a_dead = Animator.StringToHash("dead");
     private readonly static int a_walk = Animator.StringToHash("walk");

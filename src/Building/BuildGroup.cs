@@ -11,7 +11,7 @@ namespace Building
     /// </summary>
     public abstract class BuildGroup : MonoBehaviour, IBuildable
     {
-        private static readonly Color fadeColor = new Color(1, 1, 1, 0.5f);
+        private static readonly Color fadeColor = CachedColors.semiTransperent;
         private static readonly Color redColor = Color.red;
 
         protected readonly List<GameObject> pieces = new List<GameObject>();
