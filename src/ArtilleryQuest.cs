@@ -52,7 +52,7 @@ public class ArtilleryQuest : MonoBehaviour
         // The camera is locked for 1.5 s before the opening dialog. The repeated phrases begin 7 s
         // after it.
         cameraMenu.CameraEnabled = false;
-        yield return new WaitForSeconds(1.5f);
+        yield return CachedWaitTime.OneAndHalfSeconds;
 
         dialogSystem.StartDialog(startDialog);
 

@@ -41,7 +41,7 @@ public class BackgroundCanonShoots : MonoBehaviour
 
     private IEnumerator BeginProcess()
     {
-        yield return new WaitForSeconds(1);
+        yield return CachedWaitTime.OneSecond;
 
         SetCanonsSortingOrder(_spriteRenderer.sortingOrder + sortingOrderOffset);
 

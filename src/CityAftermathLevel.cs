@@ -111,16 +111,16 @@ public class CityAftermathLevel : MonoBehaviour
     {
         audioManager.ChangeBackgroundAmbient(partyAmbient, 0.8f);
 
-        yield return new WaitForSeconds(2f);
+        yield return CachedWaitTime.TwoSeconds;
 
         DialogSystem.instance.StartDialog(startDialog2);
 
-        yield return new WaitForSeconds(0.5f);
+        yield return CachedWaitTime.HalfSecond;
 
         QuestionSystem.instance.OnQuestionAnswered.AddListener(OnQuestionEnd);
         QuestionSystem.instance.StartQuestrion(startQuestion);
 
-        yield return new WaitForSeconds(0.5f);
+        yield return CachedWaitTime.HalfSecond;
 
         camera.CameraEnabled = true;
 

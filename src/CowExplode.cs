@@ -49,7 +49,7 @@ public class CowExplode : MonoBehaviour
     }
     IEnumerator AfterExplosion()
     {
-        yield return new WaitForSeconds(1);
+        yield return CachedWaitTime.OneSecond;
         DialogSystem.instance.StartDialog(onCowExplode);
         // Destroying the object ends this coroutine, so the dialog must start before it.
         Destroy(gameObject);
