@@ -87,8 +87,8 @@ public class AllSquadsController : MonoBehaviour
     bool inCanonMode;
     //This int is showing how many civil people will be recruting
     int civilsToCreateCount = 0;
-    //This int is showink which team controls.
-    //If it 1, squads created by clicking will be in team1, and if is 0, they goin to team 2
+    //This bool is showing which team controls.
+    //If it is true, squads created by clicking will be in team1, and if it is false, they go to team 2
     [Space]
     public bool CurrentTeamIs1 = true;
     public int maxEngineersTeam1 = 8;
