@@ -24,7 +24,7 @@ public class DecalsGroupBaker : MonoBehaviour
     public int BakePerFrameCount { get; set; } = 1;
 
 
-    private Stack<DecalTexture> tempDecalsToBakeOn = new Stack<DecalTexture>(32);
+    private Stack<DecalTexture> tempTexturesToBakeOn = new Stack<DecalTexture>(32);
     private List<DecalTexture> tempTexturesToBake= new List<DecalTexture>(32);
 
     private int startSortingOrder = -15000;
@@ -128,10 +128,10 @@ public class DecalsGroupBaker : MonoBehaviour
 
         position = RoundPositionToPixelPerfect(position, decalSprite);
 
-        // Fills tempDecalsToBakeOn with the target textures; their count becomes the decal's
+        // Fills tempTexturesToBakeOn with the target textures; their count becomes the decal's
         // usedCount, so the sprite stays visible until every texture reports back.
-        decalsGenerator.FindTexturesToBakeDecal(tempDecalsToBakeOn, position, decalSprite, flipX, decalColor);
-        var decal = ShowDecal(currentNewDecalIndex, position, decalSprite, flipX, decalColor, sortingOrder, tempDecalsToBakeOn.Count);
+        decalsGenerator.FindTexturesToBakeDecal(tempTexturesToBakeOn, position, decalSprite, flipX, decalColor);
+        var decal = ShowDecal(currentNewDecalIndex, position, decalSprite, flipX, decalColor, sortingOrder, tempTexturesToBakeOn.Count);
 
         // Ring index, used only when the free stack is empty; it wraps at allDecals.Length.
         currentNewDecalIndex++;
@@ -140,13 +140,13 @@ public class DecalsGroupBaker : MonoBehaviour
             currentNewDecalIndex = 0;
         }
 
-        int itemsToBakeCount = tempDecalsToBakeOn.Count;
+        int itemsToBakeCount = tempTexturesToBakeOn.Count;
         var spriteInfo = SpritesForDecals.GetSpriteDecalInfo(decalSprite);
 
         // Pops exactly the number found, so the stack is empty again for the next call.
         for (int i = 0; i < itemsToBakeCount; i++)
         {
-            var texture = tempDecalsToBakeOn.Pop();
+            var texture = tempTexturesToBakeOn.Pop();
             var infoForThread = texture.GetBakeThreadInfo(position, spriteInfo, flipX, decalColor, decal);
             threadedBaker.AddItemToBake(infoForThread);
         }

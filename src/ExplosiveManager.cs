@@ -819,19 +819,19 @@ public class ExplosiveManager : MonoBehaviour
     private void ShowFireField(Vector2 position, Vector2 range, Fire.Type fireType, int count, 
         float maxDelay, float fireTime, float fadeInOutTime)
     {
-        var position0 = position - (range / 2);
+        var fieldMin = position - (range / 2);
 
         for (int i = 0; i < count; i++)
         {
-            Vector2 position2 = position0;
+            Vector2 firePosition = fieldMin;
 
-            position2.x += UnityEngine.Random.Range(0, range.x);
-            position2.y += UnityEngine.Random.Range(0, range.y);
+            firePosition.x += UnityEngine.Random.Range(0, range.x);
+            firePosition.y += UnityEngine.Random.Range(0, range.y);
 
             float delay = UnityEngine.Random.Range(0, maxDelay);
             var scale = UnityEngine.Random.Range(0.8f, 1.2f);
 
-            ShootsManager.instance.ShowFire(position2, fireType, false, delay, fadeInOutTime, fireTime, scale,
+            ShootsManager.instance.ShowFire(firePosition, fireType, false, delay, fadeInOutTime, fireTime, scale,
                 CachedMath.RandomBool, CachedMath.RandomBool);
         }
     }
@@ -983,9 +983,9 @@ public class ExplosiveManager : MonoBehaviour
     {
         maxDistanceToOfficer = 30;
 
-        var halfCameraX = team1Explosion ? 0 : LevelSettings.instance.CameraEndPose;
+        var teamReferenceX = team1Explosion ? 0 : LevelSettings.instance.CameraEndPose;
 
-        if (CachedMath.PositionInBounds(clickedPos.x, halfCameraX, maxDistanceToOfficer))
+        if (CachedMath.PositionInBounds(clickedPos.x, teamReferenceX, maxDistanceToOfficer))
         {
             range = 0f;
 

@@ -100,15 +100,15 @@ public class FallingArtillery : MonoBehaviour
 		doOnHit = onHit;
 		targetPosition = position;
 		// The x of the offset is mirrored for team 2, so its shells arrive from the other side.
-		Vector2 val = startOffset + UnityEngine.Random.insideUnitCircle * randomRadiusOffset;
+		Vector2 offset = startOffset + UnityEngine.Random.insideUnitCircle * randomRadiusOffset;
 		if (!fromTeam1)
 		{
-			val.x = 0f - val.x;
+			offset.x = 0f - offset.x;
 		}
 		// 57.29578 is degrees per radian, so the shell is turned to face along its start offset in
 		// degrees.
-		thisTransform.localRotation = Quaternion.Euler(0f, 0f, Mathfs.DirToAng(val) * 57.29578f);
-		startPosition = position + val;
+		thisTransform.localRotation = Quaternion.Euler(0f, 0f, Mathfs.DirToAng(offset) * 57.29578f);
+		startPosition = position + offset;
 		thisTransform.position = (Vector3)startPosition;
 		movingT = 0f;
 		trailFadeT = 0f;
@@ -137,8 +137,8 @@ public class FallingArtillery : MonoBehaviour
 			// The hit fires on the first frame where movingT reaches 1. With timeToHit 1 at 60
 			// fps, that is about 60 frames.
 			movingT += Time.deltaTime / timeToHit;
-			float num = fallSpeedCurve.Evaluate(movingT);
-			thisTransform.position = (Vector3)Vector2.Lerp(startPosition, targetPosition, num);
+			float fallProgress = fallSpeedCurve.Evaluate(movingT);
+			thisTransform.position = (Vector3)Vector2.Lerp(startPosition, targetPosition, fallProgress);
 			if (movingT >= 1f)
 			{
 				OnHitedGround();

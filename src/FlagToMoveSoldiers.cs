@@ -196,7 +196,7 @@ public class FlagToMoveSoldiers : MonoBehaviour
         float halfHeightOfNotUsedPlace = Mathf.Abs(2.6f - pos.y);
         Vector2 startPos = new Vector2(pos.x - halfHeightOfNotUsedPlace * (distanceBetween.x / distanceBetween.y), 2.6f);
 
-        int addToInvert = 0;
+        int overflowRowsCount = 0;
 
         int toCalculate = squadsToPostionate.Count;
         int countSoldierInRow = 0;
@@ -208,7 +208,7 @@ public class FlagToMoveSoldiers : MonoBehaviour
 
             if (countSoldierInRow + soldiersInTheSquad > maxSoldiersInRow)
             {
-                addToInvert++;
+                overflowRowsCount++;
                 countSoldierInRow = 0;
             }
             else
@@ -219,7 +219,7 @@ public class FlagToMoveSoldiers : MonoBehaviour
 
         // Shifts left by half the overflow count times 4. Two overflows move the start 4 units
         // left.
-        startPos.x -= (addToInvert / 2f) * distanceBetweenSquads;
+        startPos.x -= (overflowRowsCount / 2f) * distanceBetweenSquads;
 
         return startPos;
     }
@@ -268,28 +268,28 @@ public class FlagToMoveSoldiers : MonoBehaviour
     {
         // Grenadiers line up at the flag itself. For team 1, line infantry and shotguns go to the
         // right and snipers to the left; team 2 is mirrored.
-        var grenades = allSquads.GetTeamInfantrySquadsOfType(inTeam1, InfantrySquadType.Grenadiers);
-        SetSquadNearFlagPosition(pos, grenades);
+        var grenadiers = allSquads.GetTeamInfantrySquadsOfType(inTeam1, InfantrySquadType.Grenadiers);
+        SetSquadNearFlagPosition(pos, grenadiers);
 
         var line = allSquads.GetTeamInfantrySquadsOfType(inTeam1, InfantrySquadType.LineInfantry);
         var snipers = allSquads.GetTeamInfantrySquadsOfType(inTeam1, InfantrySquadType.Snipers);
         var shotguns = allSquads.GetTeamInfantrySquadsOfType(inTeam1, InfantrySquadType.Shotgun);
 
         // Half of each group's estimated width, used to keep the groups apart.
-        float grenadesSize = GetSquadsSizeInField(grenades.CurrentSoldiersCount) * 0.5f;
+        float grenadiersSize = GetSquadsSizeInField(grenadiers.CurrentSoldiersCount) * 0.5f;
         float lineSize = GetSquadsSizeInField(line.CurrentSoldiersCount) * 0.5f;
 
         if (inTeam1)
         {
-            SetSquadNearFlagPosition(new Vector3(pos.x + grenadesSize + 7, pos.y), line);
-            SetSquadNearFlagPosition(new Vector3(pos.x + grenadesSize + lineSize + 10f, pos.y), shotguns);
-            SetSquadNearFlagPosition(new Vector3(pos.x - grenadesSize - 5f, pos.y), snipers);
+            SetSquadNearFlagPosition(new Vector3(pos.x + grenadiersSize + 7, pos.y), line);
+            SetSquadNearFlagPosition(new Vector3(pos.x + grenadiersSize + lineSize + 10f, pos.y), shotguns);
+            SetSquadNearFlagPosition(new Vector3(pos.x - grenadiersSize - 5f, pos.y), snipers);
         }
         else
         {
-            SetSquadNearFlagPosition(new Vector3(pos.x - grenadesSize - 7f, pos.y), line);
-            SetSquadNearFlagPosition(new Vector3(pos.x - grenadesSize - lineSize - 10f, pos.y), shotguns);
-            SetSquadNearFlagPosition(new Vector3(pos.x + grenadesSize + 5f, pos.y), snipers);
+            SetSquadNearFlagPosition(new Vector3(pos.x - grenadiersSize - 7f, pos.y), line);
+            SetSquadNearFlagPosition(new Vector3(pos.x - grenadiersSize - lineSize - 10f, pos.y), shotguns);
+            SetSquadNearFlagPosition(new Vector3(pos.x + grenadiersSize + 5f, pos.y), snipers);
         }
     }
 }

@@ -66,10 +66,10 @@ public class GameManager : MonoBehaviour
     {
         // Converting !inTeam1 gives 0 for team1 and 1 for team2.
         int team = System.Convert.ToInt32(!inTeam1);
-        SquadEngineer tst = inTeam1 ? SquadEngineer.team1 : SquadEngineer.team2;
+        SquadEngineer teamEngineers = inTeam1 ? SquadEngineer.team1 : SquadEngineer.team2;
         // The static engineer reference may be null, so it is checked before reading IsHiding.
         // Hiding engineers use entries 2 and 3, so the array needs four.
-        if (tst != null && tst.IsHiding)
+        if (teamEngineers != null && teamEngineers.IsHiding)
         {
             return manager.EngineersControellers[team + 2];
         }

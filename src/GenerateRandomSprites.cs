@@ -85,13 +85,13 @@ public class GenerateRandomSprites : MonoBehaviour
 
     public static void CreateSprite(Sprite sprite, Color color, Vector2 position, int sortingOrder, bool flipX, Transform parent)
     {
-        Transform objeсt = new GameObject("Created Sprite", typeof(SpriteRenderer)).transform;
+        Transform spriteTransform = new GameObject("Created Sprite", typeof(SpriteRenderer)).transform;
 
-        objeсt.position = position;
+        spriteTransform.position = position;
         // worldPositionStays keeps the world position that was set just above.
-        objeсt.SetParent(parent, true);
+        spriteTransform.SetParent(parent, true);
 
-        var spriteRenderer = objeсt.GetComponent<SpriteRenderer>();
+        var spriteRenderer = spriteTransform.GetComponent<SpriteRenderer>();
         spriteRenderer.sprite = sprite;
         spriteRenderer.color = color;
         spriteRenderer.flipX = flipX;

@@ -404,8 +404,8 @@ public class LECreateManager : MonoBehaviour
         // SoldiersCount must be at least 1 when an officer, flag bearer or fifer is enabled,
         // because they read the first or last entry; a negative count throws here.
         SoldiersPos = new Vector3[SoldiersCount];
-        int minus = SoldiersCount / 2;
-        float halfX = DistBetwTo45 * minus - DistBetwSoldier.x / 2;
+        int halfSoldiersCount = SoldiersCount / 2;
+        float halfX = DistBetwTo45 * halfSoldiersCount - DistBetwSoldier.x / 2;
         // For 13 soldiers this is 2.52, mirrored to -2.52 for the second team.
         float additional = 2 + SoldiersCount * 0.04f;
         if (!InTeam1)
@@ -421,12 +421,12 @@ public class LECreateManager : MonoBehaviour
 
         // The click is already at most 2.5, so with 13 soldiers any click from about y = 0.96
         // upward pins the first soldier at 2.6.
-        if (ClickPosition.y + minus * DistBetwSoldier.y >= 3f)
+        if (ClickPosition.y + halfSoldiersCount * DistBetwSoldier.y >= 3f)
         {
             for (int i = 0; i < SoldiersCount; i++)
                 SoldiersPos[i].y = 2.6f - i * DistBetwSoldier.y;
         }
-        else if (ClickPosition.y - minus * DistBetwSoldier.y <= -6.9)
+        else if (ClickPosition.y - halfSoldiersCount * DistBetwSoldier.y <= -6.9)
         {
             // Used near the bottom edge; the last soldier always lands at -6.9 + 0.34 = -6.56.
             for (int i = 0; i < SoldiersCount; i++)
@@ -437,7 +437,7 @@ public class LECreateManager : MonoBehaviour
             // Each soldier is 0.34 below the previous one. For 13 soldiers, soldier 0 is at
             // click.y + 1.87 and soldier 12 at click.y - 2.21.
             for (int i = 0; i < SoldiersCount; i++)
-                SoldiersPos[i].y = ClickPosition.y + minus * DistBetwSoldier.y - i * DistBetwSoldier.y - DistBetwSoldier.y / 2;
+                SoldiersPos[i].y = ClickPosition.y + halfSoldiersCount * DistBetwSoldier.y - i * DistBetwSoldier.y - DistBetwSoldier.y / 2;
         }
 
         for (int i = 0; i < SoldiersCount; i++)
