@@ -47,7 +47,7 @@ public class DefenceLevel : MonoBehaviour
 
         // Pulls the camera's right limit back from the level end, e.g. CameraEndPose 100 and minus
         // 20 give 80.
-        MoveCamera.instance.CameraEndMoveRight = (float)LevelSettings.instance.CameraEndPose -  minusCameraMaxPosition;
+        MoveCamera.instance.CameraEndMoveRight = LevelSettings.instance.CameraEndPose -  minusCameraMaxPosition;
 
         if (AI.AiManager.team2 != null)
         {

@@ -69,7 +69,7 @@ public class DefenceLevelDeterministic : MonoBehaviour
     {
         yield return null;
 
-        MoveCamera.instance.CameraEndMoveRight = (float)LevelSettings.instance.CameraEndPose - minusCameraMaxPosition;
+        MoveCamera.instance.CameraEndMoveRight = LevelSettings.instance.CameraEndPose - minusCameraMaxPosition;
 
         AI.AiManager team2 = AI.AiManager.team2;
 

@@ -161,8 +161,7 @@ public class EmptyCanon : MonoBehaviour, IClickable, IPosition {
     if (!coroutineStarted) {
       StartCoroutine(DoubleClickCheck());
     } else {
-      bool inTeam1 = AllSquadsController.instance.CurrentTeamIs1;
-      AllSquadsController.instance.SquadArtilleryCanonsUpdater.SendSquadTo(inTeam1, this);
+      AllSquadsController.instance.SquadArtilleryCanonsUpdater.SendSquadTo(AllSquadsController.instance.CurrentTeamIs1, this);
       coroutineStarted = false;
     }
   }

@@ -364,10 +364,8 @@ public class ExplosiveManager : MonoBehaviour
     {
         float zOffset = 7;
 
-        var targetZone = ShootsManager.instance.ShowFadeInOutAnimation
+        return ShootsManager.instance.ShowFadeInOutAnimation
             (position, ShootTargetZoneAnimator, 1f, false, zOffset, 0f, 0.1f, showTime - 0.1f, targetZoneColor);
-
-        return targetZone;
     }
 
     public void HideTargetZone(FadeInOutAnimation targetZone)
@@ -768,13 +766,11 @@ public class ExplosiveManager : MonoBehaviour
             position.y = 2.465f;
         }
 
-        var smallFireType = Fire.Type.Small;
-        var firePitSprite = EnviormentManager.instance.GetFirePitSprite(smallFireType);
+        var firePitSprite = EnviormentManager.instance.GetFirePitSprite(Fire.Type.Small);
         Pool.instance.AddDecal(firePitSprite, position, CachedMath.RandomBool, CachedColors.semiTransperent);
 
 
-        var bigFireType = Fire.Type.Big;
-        var bigFirePitSprite = EnviormentManager.instance.GetFirePitSprite(bigFireType);
+        var bigFirePitSprite = EnviormentManager.instance.GetFirePitSprite(Fire.Type.Big);
         Pool.instance.CreateColorChangingDecal(bigFirePitSprite, position, CachedMath.RandomBool,
             CachedColors.invisible, CachedColors.explodedGrenadePit, molotovFireZone.FireTime,
             ColorChangingDecal.ToDoOnEnd.Bake, true);
