@@ -105,9 +105,7 @@ public class FallingArtillery : MonoBehaviour
 		{
 			offset.x = 0f - offset.x;
 		}
-		// 57.29578 is degrees per radian, so the shell is turned to face along its start offset in
-		// degrees.
-		thisTransform.localRotation = Quaternion.Euler(0f, 0f, Mathfs.DirToAng(offset) * 57.29578f);
+		thisTransform.localRotation = Quaternion.Euler(0f, 0f, Mathfs.DirToAng(offset) * Mathf.Rad2Deg);
 		startPosition = position + offset;
 		thisTransform.position = (Vector3)startPosition;
 		movingT = 0f;
