@@ -21,7 +21,7 @@ public class FlagMan : SquadSoldier
 
     public override void DoInFixedUpdate()
     {
-        timeSinceTargetToMoveChanged += 0.15f;
+        timeSinceTargetToMoveChanged += SquadScript.SoldiersUpdateDeltaTime;
         CancelBayonet();
         if (IsAlive)
         {

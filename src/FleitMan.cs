@@ -52,7 +52,7 @@ public class FleitMan : SquadSoldier
 
     public override void DoInFixedUpdate()
     {
-        timeSinceTargetToMoveChanged += 0.15f;
+        timeSinceTargetToMoveChanged += SquadScript.SoldiersUpdateDeltaTime;
         CancelBayonet();
         if (IsAlive)
         {
