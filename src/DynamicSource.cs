@@ -13,7 +13,7 @@ public class DynamicSource
     private bool isAttached;
     private Vector2 position;
 
-    public float DistanceToFullRolloff { get; set; } = 20;   
+    public float DistanceToFullRolloff { get; set; } = DynamicSoundUpdater.DISTANCE_TO_FULL_ROLLOFF;   
 
     public float MaxVolume
     {

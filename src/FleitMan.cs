@@ -27,7 +27,7 @@ public class FleitMan : SquadSoldier
         // on reuse.
         if (source == null)
         {
-            source = DynamicSoundUpdater.Instance.GetDynamicSource(20);
+            source = DynamicSoundUpdater.Instance.GetDynamicSource(DynamicSoundUpdater.DISTANCE_TO_FULL_ROLLOFF);
         }
 
         source.AttachTo(transform);
