@@ -191,7 +191,7 @@ public class EngineerBuildLevel : MonoBehaviour
 
     private global::System.Collections.IEnumerator RespawnPlayer()
     {
-        yield return CachedWaitTime.GetWaitTime(1);
+        yield return CachedWaitTime.OneSecond;
         ChangeLevel.instance.FadeInOut(2f, 1f, 2f);
         // The corpse copy and the teleport happen two seconds into the fade.
         yield return CachedWaitTime.TwoSeconds;
@@ -252,7 +252,7 @@ public class EngineerBuildLevel : MonoBehaviour
 
     private global::System.Collections.IEnumerator AllTargetsBuilded()
     {
-        yield return CachedWaitTime.GetWaitTime(1.5f);
+        yield return CachedWaitTime.OneAndHalfSeconds;
         DialogSystem.instance.StartDialog(allTargetsBuildedDialog);
         ChangeLevel.instance.FadeInOut(1f, 1f, 0.2f);
         // The switch happens 1.1 s into the fade started above.

@@ -406,7 +406,7 @@ public class ExplosiveManager : MonoBehaviour
 
         CreateBackCanons.instance.CanonShoot(team1);
 
-        yield return CachedWaitTime.GetWaitTime(0.3f);
+        yield return CachedWaitTime.PointThreeSeconds;
 
         var position = new Vector2(0, 0);
 
