@@ -67,7 +67,7 @@ public class DefenceLevel : MonoBehaviour
         if (invasionStartDialog != null) DialogSystem.instance.StartDialog(invasionStartDialog);
 
         // The AI starts one second after the start dialog opens.
-        yield return new WaitForSeconds(1f);
+        yield return CachedWaitTime.OneSecond;
         if (AI.AiManager.team2 != null)
         {
             AI.AiManager.team2.AIEnabled = true;

@@ -92,7 +92,7 @@ public class DefenceLevelDeterministic : MonoBehaviour
         onInvasionStart?.Invoke();
         if (invasionStartDialog != null) DialogSystem.instance.StartDialog(invasionStartDialog);
 
-        yield return new WaitForSeconds(1f);
+        yield return CachedWaitTime.OneSecond;
 
         // Example timing: timeBeforeInvasion 20, then 1, then two squads waiting 10 each puts the
         // last spawn at 41 s. With timeAfterInvasion 30, the end dialog comes at 71 s.

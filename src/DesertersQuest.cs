@@ -126,13 +126,13 @@ public class DesertersQuest : FindGeneral
             yield return null;
         }
 
-        yield return new WaitForSeconds(0.3f);
+        yield return CachedWaitTime.PointThreeSeconds;
         dialog.StartDialog(moreauStartDialog);
-        yield return new WaitForSeconds(0.1f);
+        yield return CachedWaitTime.PointOneSeconds;
         QuestionSystem.instance.StartQuestrion(moreauQuestion);
         // PlayerAnswered removes itself, so only the first answer to this question is stored.
         QuestionSystem.instance.OnQuestionAnswered.AddListener(PlayerAnswered);
-        yield return new WaitForSeconds(0.1f);
+        yield return CachedWaitTime.PointOneSeconds;
         // Answer 0 leads straight to the paper. Any other answer brings up a second question.
         if (playerAnswerIndex == 0)
         {
@@ -142,10 +142,10 @@ public class DesertersQuest : FindGeneral
         else
         {
             dialog.StartDialog(noGeneralAnswer);
-            yield return new WaitForSeconds(0.1f);
+            yield return CachedWaitTime.PointOneSeconds;
             QuestionSystem.instance.StartQuestrion(showPaperToMoreau);
             QuestionSystem.instance.OnQuestionAnswered.AddListener(ShowedPaperToMoreau);
-            yield return new WaitForSeconds(0.1f);
+            yield return CachedWaitTime.PointOneSeconds;
             if (showedPaperAnswerIndex == 0)
             {
                 showedPaperToMoreau = true;
@@ -157,7 +157,7 @@ public class DesertersQuest : FindGeneral
         {
             // The near-hand item is removed on both paths that show the paper.
             player.RemoveItemFromHand(MainMenu.General.Hand.NearHand);
-            yield return new WaitForSeconds(1f);
+            yield return CachedWaitTime.OneSecond;
             if (generalAnswerIndex == 0)
             {
                 dialog.StartDialog(generalSigned);
@@ -167,9 +167,9 @@ public class DesertersQuest : FindGeneral
                 dialog.StartDialog(generalNoSigned);
             }
         }
-        yield return new WaitForSeconds(0.1f);
+        yield return CachedWaitTime.PointOneSeconds;
         dialog.StartDialog(dupontCry);
-        yield return new WaitForSeconds(0.1f);
+        yield return CachedWaitTime.PointOneSeconds;
         StartCoroutine(ShootDeserters());
     }
 
@@ -177,10 +177,10 @@ public class DesertersQuest : FindGeneral
     {
         AudioManager.instance.ChangeMusicSmooth();
         AudioManager.instance.BackgroundSourceVolume = 0.2f;
-        yield return new WaitForSeconds(2f);
+        yield return CachedWaitTime.TwoSeconds;
         officerShooter.SetTrigger("Ready");
         AudioManager.instance.PlayVoiceFrReady();
-        yield return new WaitForSeconds(0.2f);
+        yield return CachedWaitTime.PointTwoSeconds;
         // Two frames between triggers stagger the aiming down the line.
         for (int i = 0; i < leftShooters.Length; i++)
         {
@@ -201,9 +201,9 @@ public class DesertersQuest : FindGeneral
         yield return new WaitForSeconds(4f);
         AudioManager.instance.PlayVoiceFrFire();
         dupont.SetTrigger("Before");
-        yield return new WaitForSeconds(0.2f);
+        yield return CachedWaitTime.PointTwoSeconds;
         officerShooter.SetTrigger("Shoot");
-        yield return new WaitForSeconds(0.3f);
+        yield return CachedWaitTime.PointThreeSeconds;
         int lastIndex = -1;
         // Shooter i drops deserter i. The last shooter drops Dupont and puts out the lamp. With no
         // left shooters lastIndex stays -1, and the loop below drops every deserter.
@@ -233,12 +233,12 @@ public class DesertersQuest : FindGeneral
         yield return new WaitForSeconds(3.5f);
         officerShooter.SetTrigger("Ended");
         survivedSoldiers.SetTrigger("Back");
-        yield return new WaitForSeconds(1f);
+        yield return CachedWaitTime.OneSecond;
         DialogSystem.instance.StartDialog(survivedSodldier);
-        yield return new WaitForSeconds(1f);
+        yield return CachedWaitTime.OneSecond;
         officerShooter.SetTrigger("Ready");
         AudioManager.instance.PlayVoiceFrReady();
-        yield return new WaitForSeconds(0.2f);
+        yield return CachedWaitTime.PointTwoSeconds;
         for (int i = 0; i < leftShooters.Length; i++)
         {
             leftShooters[i].SetTrigger("Sit");
@@ -247,12 +247,12 @@ public class DesertersQuest : FindGeneral
             yield return null;
         }
         rightShooters.Shuffle();
-        yield return new WaitForSeconds(2f);
+        yield return CachedWaitTime.TwoSeconds;
         AudioManager.instance.PlayVoiceFrFire();
         survivedSoldiers.SetTrigger("Before");
-        yield return new WaitForSeconds(0.2f);
+        yield return CachedWaitTime.PointTwoSeconds;
         officerShooter.SetTrigger("Shoot");
-        yield return new WaitForSeconds(0.3f);
+        yield return CachedWaitTime.PointThreeSeconds;
         for (int i = 0; i < rightShooters.Length; i++)
         {
             rightShooters[i].SetTrigger("Shoot");
@@ -284,7 +284,7 @@ public class DesertersQuest : FindGeneral
         }
         yield return new WaitForSeconds(1.8f);
         DialogSystem.instance.StartDialog(afterDead);
-        yield return new WaitForSeconds(1f);
+        yield return CachedWaitTime.OneSecond;
         // The level is marked finished before the main menu load is queued with a 3 s delay.
         ChangeLevel.instance.LevelFinished();
         ChangeLevel.instance.LoadMainMenu(ChangeLevel.MainMenuStartPoint.Map, 3f);

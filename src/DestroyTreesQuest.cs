@@ -151,7 +151,7 @@ public class DestroyTreesQuest : MonoBehaviour
 
     private IEnumerator KillEnemyBase()
     {
-        yield return new WaitForSeconds(2f);
+        yield return CachedWaitTime.TwoSeconds;
         SoldiersBase.team2.Hited(1000f, false);
     }
 }
