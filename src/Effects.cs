@@ -168,7 +168,7 @@ public class Effects : MonoBehaviour
         if (!treeFalls[currentFallEffect].IsPlaying)
         {
             // A tree at y 3 gets base order -3000, and its six sprites get -3000 to -2995.
-            treeFalls[currentFallEffect].ShowTreeFall(position + treeOffsets[(int)treeType], treeFallAnimators[(int)treeType], treeState, (int)(position.y * -1000), spriteColor);
+            treeFalls[currentFallEffect].ShowTreeFall(position + treeOffsets[(int)treeType], treeFallAnimators[(int)treeType], treeState, CachedMath.GetSortingOrderByPosition(position.y), spriteColor);
             activatedFallEffects.Add(treeFalls[currentFallEffect]);
             listSize++;
             currentFallEffect++;

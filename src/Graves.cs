@@ -103,7 +103,7 @@ public class Graves : MonoBehaviour
             SpriteRenderer spriteRenderer = grave.GetChild(0).GetComponent<SpriteRenderer>();
             spriteRenderer.sprite = GravesSprites[UnityEngine.Random.Range(0, GravesSprites.Length)];
             // Lower graves get a higher order and draw in front: y -4.5 gives 4500.
-            spriteRenderer.sortingOrder = (int)(grave.localPosition.y * -1000);
+            spriteRenderer.sortingOrder = CachedMath.GetSortingOrderByPosition(grave.localPosition.y);
             float color = UnityEngine.Random.Range(0.6f, 1f);
             spriteRenderer.color = new Color(color, color, color);
             grave.GetChild(1).GetComponent<SpriteRenderer>().sprite = GroundSprites[UnityEngine.Random.Range(0, GroundSprites.Length)];

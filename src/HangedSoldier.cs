@@ -22,11 +22,11 @@ public class HangedSoldier : MonoBehaviour
             // Lands up to 1 unit above or below the tree's base.
             targetPosition = new Vector3(transform.position.x, treeDestroy.transform.position.y + Random.Range(-1f, 1f));
             // Lower y draws in front: y -2.5 gives order 2500.
-            spriteRenderer.sortingOrder = (int)(targetPosition.y * -1000);
+            spriteRenderer.sortingOrder = CachedMath.GetSortingOrderByPosition(targetPosition.y);
 
         } else
         {
-            spriteRenderer.sortingOrder = (int)(Random.Range(-7f , 3f) * -1000);
+            spriteRenderer.sortingOrder = CachedMath.GetSortingOrderByPosition(Random.Range(-7f , 3f));
         }
 
         float colorValue = Random.Range(0.6f, 1f);
