@@ -364,10 +364,8 @@ public class ExplosiveManager : MonoBehaviour
     {
         float zOffset = 7;
 
-        var targetZone = ShootsManager.instance.ShowFadeInOutAnimation
+        return ShootsManager.instance.ShowFadeInOutAnimation
             (position, ShootTargetZoneAnimator, 1f, false, zOffset, 0f, 0.1f, showTime - 0.1f, targetZoneColor);
-
-        return targetZone;
     }
 
     public void HideTargetZone(FadeInOutAnimation targetZone)
@@ -408,7 +406,7 @@ public class ExplosiveManager : MonoBehaviour
 
         CreateBackCanons.instance.CanonShoot(team1);
 
-        yield return CachedWaitTime.GetWaitTime(0.3f);
+        yield return CachedWaitTime.PointThreeSeconds;
 
         var position = new Vector2(0, 0);
 
@@ -768,13 +766,11 @@ public class ExplosiveManager : MonoBehaviour
             position.y = 2.465f;
         }
 
-        var smallFireType = Fire.Type.Small;
-        var firePitSprite = EnviormentManager.instance.GetFirePitSprite(smallFireType);
+        var firePitSprite = EnviormentManager.instance.GetFirePitSprite(Fire.Type.Small);
         Pool.instance.AddDecal(firePitSprite, position, CachedMath.RandomBool, CachedColors.semiTransperent);
 
 
-        var bigFireType = Fire.Type.Big;
-        var bigFirePitSprite = EnviormentManager.instance.GetFirePitSprite(bigFireType);
+        var bigFirePitSprite = EnviormentManager.instance.GetFirePitSprite(Fire.Type.Big);
         Pool.instance.CreateColorChangingDecal(bigFirePitSprite, position, CachedMath.RandomBool,
             CachedColors.invisible, CachedColors.explodedGrenadePit, molotovFireZone.FireTime,
             ColorChangingDecal.ToDoOnEnd.Bake, true);
@@ -819,19 +815,19 @@ public class ExplosiveManager : MonoBehaviour
     private void ShowFireField(Vector2 position, Vector2 range, Fire.Type fireType, int count, 
         float maxDelay, float fireTime, float fadeInOutTime)
     {
-        var position0 = position - (range / 2);
+        var fieldMin = position - (range / 2);
 
         for (int i = 0; i < count; i++)
         {
-            Vector2 position2 = position0;
+            Vector2 firePosition = fieldMin;
 
-            position2.x += UnityEngine.Random.Range(0, range.x);
-            position2.y += UnityEngine.Random.Range(0, range.y);
+            firePosition.x += UnityEngine.Random.Range(0, range.x);
+            firePosition.y += UnityEngine.Random.Range(0, range.y);
 
             float delay = UnityEngine.Random.Range(0, maxDelay);
             var scale = UnityEngine.Random.Range(0.8f, 1.2f);
 
-            ShootsManager.instance.ShowFire(position2, fireType, false, delay, fadeInOutTime, fireTime, scale,
+            ShootsManager.instance.ShowFire(firePosition, fireType, false, delay, fadeInOutTime, fireTime, scale,
                 CachedMath.RandomBool, CachedMath.RandomBool);
         }
     }
@@ -983,9 +979,9 @@ public class ExplosiveManager : MonoBehaviour
     {
         maxDistanceToOfficer = 30;
 
-        var halfCameraX = team1Explosion ? 0 : LevelSettings.instance.CameraEndPose;
+        var teamReferenceX = team1Explosion ? 0 : LevelSettings.instance.CameraEndPose;
 
-        if (CachedMath.PositionInBounds(clickedPos.x, halfCameraX, maxDistanceToOfficer))
+        if (CachedMath.PositionInBounds(clickedPos.x, teamReferenceX, maxDistanceToOfficer))
         {
             range = 0f;
 
