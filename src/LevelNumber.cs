@@ -58,18 +58,18 @@ public class LevelNumber
     /// </summary>
     public int[] NumbersToDigits(int value)
     {
-        var previousReference = new Stack<int>();
+        var digits = new Stack<int>();
 
         while (value > 0)
         {
-            previousReference.Push(value % 10);
+            digits.Push(value % 10);
             value /= 10;
         }
 
         // Zero and negative values push no digits in the loop, so both come out as {0}.
-        if (previousReference.Count == 0)
-            previousReference.Push(0);
+        if (digits.Count == 0)
+            digits.Push(0);
 
-        return previousReference.ToArray();
+        return digits.ToArray();
     }
 }

@@ -27,16 +27,16 @@ public class MassiveArtilleryUltra : UltraBase
 
 	protected override void OnArtilleryHitedGround(Vector2 position, bool byTeam1)
 	{
-		bool flag = ShouldDoSomethingByCurve(chanceToSpawnPit);
-		bool flag2 = ShouldDoSomethingByCurve(chanceToFireAfterExplode);
+		bool makePit = ShouldDoSomethingByCurve(chanceToSpawnPit);
+		bool withFire = ShouldDoSomethingByCurve(chanceToFireAfterExplode);
 		TryPlayHitSound(position.x, AudioManager.instance.CanonExplodePriority);
-		if (flag2)
+		if (withFire)
 		{
-			ExplosiveManager.instance.ExplodeCanonHitExplosionWithFire(position, byTeam1, showDirt: false, playSound: true, makePit: flag);
+			ExplosiveManager.instance.ExplodeCanonHitExplosionWithFire(position, byTeam1, showDirt: false, playSound: true, makePit: makePit);
 		}
 		else
 		{
-			ExplosiveManager.instance.ExplodeCanonHitExplosion(position, byTeam1, showDirt: false, playSound: true, makePit: flag);
+			ExplosiveManager.instance.ExplodeCanonHitExplosion(position, byTeam1, showDirt: false, playSound: true, makePit: makePit);
 		}
 		currentHit++;
 	}
@@ -45,8 +45,8 @@ public class MassiveArtilleryUltra : UltraBase
 	{
 		// Progress is hit index over artilleryCount, so hit 10 of 40 reads each curve at 0.25. The
 		// roll uses UnityEngine.Random rather than the ultra's seed.
-		float num = (float)currentHit / (float)artilleryCount;
-		float num2 = curve.Evaluate(num);
-		return Random.Range(0f, 1f) < num2;
+		float progress = (float)currentHit / (float)artilleryCount;
+		float chance = curve.Evaluate(progress);
+		return Random.Range(0f, 1f) < chance;
 	}
 }

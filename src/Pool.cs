@@ -622,10 +622,10 @@ public class Pool : MonoBehaviour
 
         decalTexturesGroup.Initialize();
 
-        int tempTot = xCount * yCount;
+        int tileCount = xCount * yCount;
         // The baker's sorting order starts 10 above startSortingOrder plus the tile count. With
         // 348 tiles that is -15000 + 348 + 10 = -14642.
-        decalBaker = DecalsGroupBaker.CreateDecalsBaker(decalTexturesGroup, 512, startSortingOrder + tempTot + 10);
+        decalBaker = DecalsGroupBaker.CreateDecalsBaker(decalTexturesGroup, 512, startSortingOrder + tileCount + 10);
         decalBaker.BakePerFrameCount = 4;
     }
 

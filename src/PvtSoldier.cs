@@ -609,8 +609,8 @@ public class PvtSoldier : SquadSoldier
         if (UnityEngine.Random.Range(0f, 100f) <= chanceToShoot)
         {
             TargetToKill.Shooted(LevelSettings.instance.IsMainPlayer);
-            bool endOfTrue = !TargetToKill.IsAlive;
-            ShootsManager.instance.ShowBulletHit(TargetToKillPosition, endOfTrue, endOfTrue);
+            bool targetKilled = !TargetToKill.IsAlive;
+            ShootsManager.instance.ShowBulletHit(TargetToKillPosition, targetKilled, targetKilled);
             TargetPosition = TargetToKillPosition;
         }
         else

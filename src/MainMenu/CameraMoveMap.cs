@@ -194,9 +194,9 @@ namespace MainMenu
             IClickable standardClickable = hits[0].transform.GetComponent<IClickable>();
             for (var i = 0; i < hits.Length; i++)
             {
-                var hitPerk = hits[i].transform.GetComponent<IClickable>();
-                if (hitPerk.ClickPriority > standardClickable.ClickPriority)
-                    standardClickable = hitPerk;
+                var hitClickable = hits[i].transform.GetComponent<IClickable>();
+                if (hitClickable.ClickPriority > standardClickable.ClickPriority)
+                    standardClickable = hitClickable;
             }
 
             standardClickable.OnClick(ClickState.EndSingle);

@@ -285,8 +285,8 @@ namespace MainMenu
                 // the click sound plays only on release.
                 if (hit.transform.GetComponent<Tent>())
                 {
-                    Tent t = hit.transform.GetComponent<Tent>();
-                    general.TargetToMove = t.GetEnterPoint();
+                    Tent tent = hit.transform.GetComponent<Tent>();
+                    general.TargetToMove = tent.GetEnterPoint();
 
                     if (clickState == ClickState.End || clickState == ClickState.EndSingle)
                         AudioManager.instance.PlayMenuClick();

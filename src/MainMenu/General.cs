@@ -47,7 +47,7 @@ namespace MainMenu
         SpriteRenderer item2HandSprite;
 
         DirtParticlesManager dirts;
-        float frame, runtime;
+        float dustTimer, runtime;
         public bool showDirt = true;
 
         [Space]
@@ -179,14 +179,14 @@ namespace MainMenu
                 if (showDirt)
                 {
                     //dirts in steps
-                    frame += deltaTime;
+                    dustTimer += deltaTime;
                     runtime += deltaTime;
                     
                     // A dust puff every 0.16 s of walking, drawn 5 orders behind the commander.
                     // The timer resets to 0, so any overshoot is dropped.
-                    if (frame >= 0.16f)
+                    if (dustTimer >= 0.16f)
                     {
-                        frame = 0;
+                        dustTimer = 0;
 
                         dirts.ShowParticle(transform.position, sprite.flipX, sprite.sortingOrder - 5, 0.3f);
                     }
@@ -210,7 +210,7 @@ namespace MainMenu
                         skin.PlayAnimation(GeneralAnimation.Idle);
                     }
 
-                    frame = 0;
+                    dustTimer = 0;
 
                     if (MovingEnded != null)
                         MovingEnded();

@@ -63,12 +63,12 @@ namespace MainMenu
 
         LevelInfo CreateLevelInfo()
         {
-            LevelInfo loadLevel = null;
+            LevelInfo levelOnEnd = null;
 
             if (loadLevelOnEnd != null)
-                loadLevel = loadLevelOnEnd.LevelInfo;
+                levelOnEnd = loadLevelOnEnd.LevelInfo;
 
-            return new LevelInfo(levelType, levelName, levelIndex, loadLevel, openLevels);
+            return new LevelInfo(levelType, levelName, levelIndex, levelOnEnd, openLevels);
         }
     }
 

@@ -253,7 +253,7 @@ namespace MainMenu
         /// <summary>
         /// True while side 1's lists are the ones being shown and edited.
         /// </summary>
-        private bool team1Perks = true;
+        private bool showingTeam1 = true;
         [Space]
         [SerializeField]
         private float normalButtonPositionX = 485;
@@ -330,7 +330,7 @@ namespace MainMenu
         /// </summary>
         public void ChangeTeam(bool toTeam1)
         {
-            if (toTeam1 != team1Perks)
+            if (toTeam1 != showingTeam1)
             {
                 ChangeTeam(toTeam1, true);
             }
@@ -484,7 +484,7 @@ namespace MainMenu
             UpdatePrice();
             SetSelectionInAllPerks();
             // updatePage false keeps the player on the page they were viewing.
-            ChangeTeam(team1Perks, false, false);
+            ChangeTeam(showingTeam1, false, false);
         }
 
         // -------------- SIMPLE PERK BUTTON LIST --------------
@@ -643,7 +643,7 @@ namespace MainMenu
         /// </summary>
         private void ChangeTeam(bool toTeam1, bool playSound, bool updatePage = true)
         {
-            team1Perks = toTeam1;
+            showingTeam1 = toTeam1;
             if (playSound)
             {
                 AudioManager.instance.PlayMenuClick();
