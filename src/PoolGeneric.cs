@@ -54,7 +54,7 @@ public class PoolGeneric<T> : PoolGeneric where T : MonoBehaviour, IPoolable
 
 	private T CreateNewItem()
 	{
-		T _newIScript = ((GameObject)UnityEngine.Object.Instantiate(prefab, parent)).GetComponent<T>();
+		T _newIScript = UnityEngine.Object.Instantiate(prefab, parent).GetComponent<T>();
 		_newIScript.Initialize(false);
 
 		return _newIScript;
