@@ -754,8 +754,7 @@ public class MoveCamera : MonoBehaviour
         // For example, size 7 (height 14) with the UI line at y 4 gives (-7 + 14 - 4)/14 ≈ 0.214,
         // so the minimum size is (3 + 7)/(1 - 0.214)/2 ≈ 6.36.
         float minCameraoffsetPosition = (bottomCameraPosition + cameraHeight - worldUiHeight) / cameraHeight;
-        float minOrthographicSize = (maxHeightInUnits - bottomCameraPosition) / (1 - minCameraoffsetPosition) / 2;
-        return minOrthographicSize;
+        return (maxHeightInUnits - bottomCameraPosition) / (1 - minCameraoffsetPosition) / 2;
     }
 
 

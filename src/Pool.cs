@@ -261,8 +261,7 @@ public class Pool : MonoBehaviour
         }
         else
         {
-            var inst = Instantiate(prefab, position, Quaternion.identity, parent);
-            instance = inst.GetComponent<T>();
+            instance = Instantiate(prefab, position, Quaternion.identity, parent).GetComponent<T>();
         }
         instance.SetActive(true);
         return instance;

@@ -17,7 +17,6 @@ namespace Perks
         {
             var traps = Object.FindObjectsOfType<Trap>();
             var icon = EnviormentManager.instance.GetNoMinesSignSprite();
-            var count = 0;
 
             for(int i = 0; i < traps.Length; i++)
             {
@@ -26,7 +25,6 @@ namespace Perks
                     // The instance stays reachable through its listener on the trap's activation
                     // event.
                     new TrapTarget(traps[i], icon);
-                    count++;
                 }
             }
         }
