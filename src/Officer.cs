@@ -45,7 +45,7 @@ public class Officer : SquadSoldier
 
     public override void DoInFixedUpdate()
     {
-        timeSinceTargetToMoveChanged += 0.15f;
+        timeSinceTargetToMoveChanged += SquadScript.SoldiersUpdateDeltaTime;
         CancelBayonet();
         if (IsAlive)
         {

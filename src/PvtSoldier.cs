@@ -268,13 +268,13 @@ public class PvtSoldier : SquadSoldier
         // Timers advance by a fixed 0.15 per call, not by real time, so every wait and reload
         // length counts in steps of 0.15. A 2.0 wait ends on the 14th call, because 13 × 0.15 =
         // 1.95.
-        timeSinceTargetToMoveChanged += 0.15f;
+        timeSinceTargetToMoveChanged += SquadScript.SoldiersUpdateDeltaTime;
         // Order matters: SetVariables updates IsMoving before StartNewAction reads it, and the
         // chosen action gets its first Update in the same call.
         SetVariables();
         StartNewAction();
         HandleStop();
-        currentAction?.Update(0.15f);
+        currentAction?.Update(SquadScript.SoldiersUpdateDeltaTime);
     }
 
     private void SetVariables()
