@@ -88,10 +88,10 @@ public class LevelWinnerMultiplayerBackground : MonoBehaviour
         yield return CachedWaitTime.GetWaitTime(8);
         AudioManager.instance.FadeOutWinMusic();
 
-        yield return CachedWaitTime.GetWaitTime(1f);
+        yield return CachedWaitTime.OneSecond;
         AudioManager.instance.FadeInBackgroundMusic();
 
-        yield return CachedWaitTime.GetWaitTime(1f);
+        yield return CachedWaitTime.OneSecond;
         (NetworkManager.singleton as NWarsRoomManager).LevelMultiplayerBackgroundEnded();
     }
     IEnumerator ShowGeneral()

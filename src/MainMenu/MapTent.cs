@@ -81,7 +81,7 @@ namespace MainMenu
 
         IEnumerator ShowMeassage()
         {
-            yield return new WaitForSeconds(1f);
+            yield return CachedWaitTime.OneSecond;
 
             // Checked again after the delay, so no speech appears if the player left or opened the
             // map.
