@@ -52,10 +52,10 @@ public class PlayerEngineer : MonoBehaviour
 
     private SpriteRenderer playerSprite;
 
+    private List<IEngineerTarget> buildTargets = new List<IEngineerTarget>(64);
     /// <summary>
     /// Trees and pick-ups share one list because both are only clickable without wood.
     /// </summary>
-    private List<IEngineerTarget> buildTargets = new List<IEngineerTarget>(64);
     private List<IEngineerTarget> woodTargets = new List<IEngineerTarget>(64);
 
 
