@@ -185,13 +185,13 @@ public class SmokeTerritoryUltra : UltraBase
 
 	protected override void OnArtilleryHitedGround(Vector2 position, bool byTeam1)
 	{
-		Color val = Color.Lerp(randomColor1, randomColor2, hitedRandomGenerator.NextFloat());
+		Color smokeColor = Color.Lerp(randomColor1, randomColor2, hitedRandomGenerator.NextFloat());
 		TryPlayHitSound(position.x);
 		ShakeCamera(position.x);
 		// Smoke from the local player's own team is drawn at alphaIfCurrentTeam.
 		if (AllSquadsController.instance.CurrentTeamIs1 == byTeam1)
 		{
-			val.a = alphaIfCurrentTeam;
+			smokeColor.a = alphaIfCurrentTeam;
 		}
 		ShootsManager.instance.PlaySimpleAnimation(position, hitSmoke, 1f, false);
 		float randomLaunchSpeed;
@@ -200,16 +200,16 @@ public class SmokeTerritoryUltra : UltraBase
 		if (currentArtilleryHit < sideSmokesPositions.Length)
 		{
 			randomLaunchSpeed = hitedRandomGenerator.NextFloat(sideSmokeSpeed.x, sideSmokeSpeed.y);
-			ShootsManager.instance.ShowFadeInOutAnimation(position + sideSmokeOffset * sideSmokeScale, smokeSide, randomLaunchSpeed, !byTeam1, sideSmokeAdditionalSize, 0f, fadeInOut, showTime, val, sideSmokeScale);
+			ShootsManager.instance.ShowFadeInOutAnimation(position + sideSmokeOffset * sideSmokeScale, smokeSide, randomLaunchSpeed, !byTeam1, sideSmokeAdditionalSize, 0f, fadeInOut, showTime, smokeColor, sideSmokeScale);
 		}
 		else
 		{
 			randomLaunchSpeed = hitedRandomGenerator.NextFloat(tallSmokeSpeed.x, tallSmokeSpeed.y);
 			// This is 0 at maxY and 1 at minY, so lower smoke is larger. With a range of 2 to -6,
 			// y -2 gives 0.5, which makes a scale of 1.6 for 1 to 2.2.
-			float num = Mathf.InverseLerp(maxY, minY, position.y);
-			float sideScale = Mathf.Lerp(tallSmokeMinMaxScale.x, tallSmokeMinMaxScale.y, num);
-			ShootsManager.instance.ShowFadeInOutAnimation(position, tallSmoke, randomLaunchSpeed, !byTeam1, tallSmokeAdditionalSize, 0f, fadeInOut, tallSmokeShowTime, val, sideScale);
+			float lowness = Mathf.InverseLerp(maxY, minY, position.y);
+			float tallScale = Mathf.Lerp(tallSmokeMinMaxScale.x, tallSmokeMinMaxScale.y, lowness);
+			ShootsManager.instance.ShowFadeInOutAnimation(position, tallSmoke, randomLaunchSpeed, !byTeam1, tallSmokeAdditionalSize, 0f, fadeInOut, tallSmokeShowTime, smokeColor, tallScale);
 		}
 		currentArtilleryHit++;
 		// isExecuting is cleared only after every grid shell and every scattered shell has landed.
@@ -225,23 +225,23 @@ public class SmokeTerritoryUltra : UltraBase
 		// points, the columns sit at x -10, -6, -2, 2 and 6, and the rows step from maxY down by
 		// (maxY - minY) / 4.
 		sideSmokesPositions = new Vector2[sideSmokeRows * sideSmokeLines];
-		Vector2 zero = Vector2.zero;
-		zero.x -= distanceBetweenLines * (float)sideSmokeLines / 2f;
+		Vector2 gridStart = Vector2.zero;
+		gridStart.x -= distanceBetweenLines * (float)sideSmokeLines / 2f;
 		float positionOffset = 0f;
 		if (sideSmokeRows > 1)
 		{
 			positionOffset = Mathf.Abs(maxY - minY) / (float)(sideSmokeRows - 1);
 		}
-		int num = 0;
+		int index = 0;
 		for (int i = 0; i < sideSmokeLines; i++)
 		{
-			Vector2 val = zero;
-			val.x += distanceBetweenLines * (float)i;
+			Vector2 columnStart = gridStart;
+			columnStart.x += distanceBetweenLines * (float)i;
 			for (int j = 0; j < sideSmokeRows; j++)
 			{
-				Vector2 positionInNonstarightLine = CachedMath.GetPositionInNonstarightLine(val, maxY - positionOffset * (float)j);
-				sideSmokesPositions[num] = positionInNonstarightLine;
-				num++;
+				Vector2 positionInNonstarightLine = CachedMath.GetPositionInNonstarightLine(columnStart, maxY - positionOffset * (float)j);
+				sideSmokesPositions[index] = positionInNonstarightLine;
+				index++;
 			}
 		}
 	}

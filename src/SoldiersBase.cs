@@ -73,12 +73,12 @@ public class SoldiersBase : Killable {
     }
 
     void Start() {
-        int sortLayer;
+        int teamLayer;
         GameObject baseBack;
         if (CompareTag("Team1")) {
             inTeam1 = true;
 
-            sortLayer = LayerMask.NameToLayer("Team1AZ");
+            teamLayer = LayerMask.NameToLayer("Team1AZ");
 
             FlagTransform.GetComponent<Animator>().runtimeAnimatorController = manager.French;
             team1 = this; // reference to the soldiers base
@@ -87,7 +87,7 @@ public class SoldiersBase : Killable {
         }
         else {
             inTeam1 = false;
-            sortLayer = LayerMask.NameToLayer("Team2AZ");
+            teamLayer = LayerMask.NameToLayer("Team2AZ");
 
             FlagTransform.GetComponent<Animator>().runtimeAnimatorController = manager.Russian;
 
@@ -109,7 +109,7 @@ public class SoldiersBase : Killable {
 
         // Expects at least ten children and moves the first ten to the team layer.
         for (int i = 0; i < 10; i++)
-            transform.GetChild(i).gameObject.layer = sortLayer;
+            transform.GetChild(i).gameObject.layer = teamLayer;
 
         position = transform.position;
     }

@@ -206,19 +206,19 @@ public class Spikes : Destroyable, ITrapEliminateable, IHandableMultiplayerObjec
         // spikes each next one steps (+0.4, -0.68).
         Vector3 newVector = new Vector3(transform.position.x - minDist.x * coeff, transform.position.y + minDist.y * coeff);
 
-        float z = coeff * 2 * minDist.x;
-        float y = coeff * 2 * minDist.y;
+        float stepX = coeff * 2 * minDist.x;
+        float stepY = coeff * 2 * minDist.y;
 
         // A single spike needs no step; coeff 0 puts it at the trap's own position.
         if (spikesCount > 1)
         {
-            z /= spikesCount - 1;
-            y /= spikesCount - 1;
+            stepX /= spikesCount - 1;
+            stepY /= spikesCount - 1;
         }
 
         for (int i = 0; i < spikes.Length; i++)
         {
-            spikes[i].transform.position = new Vector3(newVector.x + z * i, newVector.y - y * i);
+            spikes[i].transform.position = new Vector3(newVector.x + stepX * i, newVector.y - stepY * i);
             spikes[i].GetComponent<SpriteRenderer>().sortingOrder = CachedMath.GetSortingOrderByPosition(spikes[i].transform.position.y);
         }
     }    

@@ -365,19 +365,19 @@ public class SquadEngineer : MonoBehaviour
     /// </summary>
     public void AddTrapToDisable(Transform trap, GameObject sender)
     {
-        bool add = false;
+        bool alreadyListed = false;
 
         for (int i = 0; i < trapsToDisable.Count; i++)
         {
             if (trapsToDisable[i].trap == trap)
             {
-                add = true;
+                alreadyListed = true;
                 trapsToDisable[i].weight++;
                 break;
             }
         }
 
-        if (!add)
+        if (!alreadyListed)
         {
             trapsToDisable.Add(new TrapToDisable(trap.transform));
 
@@ -392,17 +392,17 @@ public class SquadEngineer : MonoBehaviour
             return;
         }
 
-        bool addUnmineField = false;
+        bool senderListed = false;
         for (int i = 0; i < unmineFields.Count; i++)
         {
             if (unmineFields[i] == sender)
             {
-                addUnmineField = true;
+                senderListed = true;
                 break;
             }
         }
 
-        if (!addUnmineField)
+        if (!senderListed)
         {
             unmineFields.Add(sender);
         }

@@ -167,13 +167,13 @@ public class SquadInformationUI : MonoBehaviour
             var type = squadInfo.squadType;
             var solidersToTalk = GetSquadsSoldierCount(type);
 
-            var item      = multipleIcons[existedMultipleIconId];
-            var iconsType = multipleIconsInfo[(int) squadInfo.squadIconType].Sprite;
+            var item       = multipleIcons[existedMultipleIconId];
+            var iconSprite = multipleIconsInfo[(int) squadInfo.squadIconType].Sprite;
 
             var solidersToTextRepresent = CachedStrings.IntToString(solidersToTalk);
             item.SetText(solidersToTextRepresent);
             
-            item.SetIconAndType(iconsType, type);
+            item.SetIconAndType(iconSprite, type);
             item.SetActive(true);
             
             existedMultipleIconId++;

@@ -451,10 +451,10 @@ public class SquadScript : MonoBehaviour, ISquad, ISquadShootInfo, IMultiplayerS
 		int nearEnemySquadsCount = nearEnemySquads.Count;
 		// Picks are weighted by those counts. With 5 enemies and 2 squads, the range is 25, so an
 		// individual is chosen 5 times in 25. With no enemies at all, the method returns null.
-		int allEnemies = UnityEngine.Random.Range(0, nearEnemiesCount + nearEnemySquadsCount * 10);
-		if (nearEnemiesCount > 0 && allEnemies < nearEnemiesCount)
+		int randomIndex = UnityEngine.Random.Range(0, nearEnemiesCount + nearEnemySquadsCount * 10);
+		if (nearEnemiesCount > 0 && randomIndex < nearEnemiesCount)
 		{
-			return nearEnemies[allEnemies];
+			return nearEnemies[randomIndex];
 		}
 		if (nearEnemySquadsCount > 0)
 		{

@@ -23,9 +23,9 @@ public abstract class SquadSoldier : GeneralSettings, IClickable
 		{
 			// Dead soldiers give -1, living friendly ones 1 (-1 + 1*2) and living enemies 0 (-1 +
 			// 1*1).
-			int isDead = Convert.ToInt32(IsAlive);
+			int alive = Convert.ToInt32(IsAlive);
 			int isFriendly = Convert.ToInt32(headSquadScript.inTeam1 == AllSquadsController.instance.CurrentTeamIs1) + 1;
-			return -1 + isDead * isFriendly;
+			return -1 + alive * isFriendly;
 		}
 	}
 

@@ -55,10 +55,10 @@ public class StaticListUI : MonoBehaviour
         NewItemCreated?.Invoke(item);
         for (int i = 1; i < itemsInList; i++)
         {
-            var newHead = Instantiate(item, parent).GetComponent<RectTransform>();
-            newHead.anchoredPosition = new Vector2(newHead.anchoredPosition.x, itemHeight * -i);
-            Items[i] = newHead.gameObject;
-            NewItemCreated?.Invoke(newHead.gameObject);
+            var newItem = Instantiate(item, parent).GetComponent<RectTransform>();
+            newItem.anchoredPosition = new Vector2(newItem.anchoredPosition.x, itemHeight * -i);
+            Items[i] = newItem.gameObject;
+            NewItemCreated?.Invoke(newItem.gameObject);
         }
 
         UiCreated = true;

@@ -106,17 +106,17 @@ public class SurroundedFlag : Killable
         // Taken before the first SetFlagPosition, which divides by it.
         startHp = hp;
 
-        int layerMask;
+        int teamLayer;
         if (inTeam1)
         {
             transform.tag = "Team1";
-            layerMask = LayerMask.NameToLayer("Team1AZ");
+            teamLayer = LayerMask.NameToLayer("Team1AZ");
             flag.GetComponent<Animator>().runtimeAnimatorController = flagManager.French;
         }
         else
         {
             transform.tag = "Team2";
-            layerMask = LayerMask.NameToLayer("Team2AZ");
+            teamLayer = LayerMask.NameToLayer("Team2AZ");
             flag.GetComponent<Animator>().runtimeAnimatorController = flagManager.Russian;
         }
 
@@ -128,7 +128,7 @@ public class SurroundedFlag : Killable
         for (int i = 0;i < hitParts.Length; i++)
         {
             // Hit parts take the team's AZ layer and the ActiveZone tag.
-            hitParts[i].layer = layerMask;
+            hitParts[i].layer = teamLayer;
             hitParts[i].tag = "ActiveZone";
         }
 

@@ -349,15 +349,15 @@ public class Training_1_New : MonoBehaviour
     private IEnumerator CheckSoldiersCountForNewSquads()
     {
         // The list is fetched once, before the loop starts.
-        var team2Squad = allSquads.GetTeamInfantrySquadsOfType(true,
-                                                               InfantrySquadType.LineInfantry);
+        var team1LineInfantry = allSquads.GetTeamInfantrySquadsOfType(true,
+                                                                      InfantrySquadType.LineInfantry);
 
         while (!LevelSettings.instance.GameEnded)
         {
             yield return CachedWaitTime.OneSecond;
 
             // Each second the count stays under 20 starts another spawn of 25 and 15 soldiers.
-            if (team2Squad.CurrentSoldiersCount < 20)
+            if (team1LineInfantry.CurrentSoldiersCount < 20)
             {
                 StartCoroutine(SpawnAdditionalSquads(spawnedNewSquads));
             }

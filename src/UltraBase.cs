@@ -119,9 +119,9 @@ public abstract class UltraBase : MonoBehaviour
 	{
 		// The seed is picked locally and reported through UltraStarted before the run starts. The
 		// upper bound is exclusive, so int.MaxValue itself is never drawn.
-		int num = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
-		AllSquadsController.instance.UltraStarted(startByTeam1, position, Type, num);
-		return StartUltra(position, startByTeam1, num);
+		int ultraSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+		AllSquadsController.instance.UltraStarted(startByTeam1, position, Type, ultraSeed);
+		return StartUltra(position, startByTeam1, ultraSeed);
 	}
 
 	public bool StartUltra(Vector2 position, bool startByTeam1, int ultraSeed)
@@ -152,16 +152,16 @@ public abstract class UltraBase : MonoBehaviour
 	protected virtual IEnumerator LaunchAllArtillery(Vector2 position, bool startByTeam1, int seed)
 	{
 		yield return CachedWaitTime.GetWaitTime(delayBeforeStart);
-		Vector2 position2 = position;
+		Vector2 shellPosition = position;
 		// A fresh generator per run draws y, then x offset, then delay for each shell. The same
 		// seed therefore gives the same pattern, as long as that draw order is kept.
 		System.Random random = new System.Random(seed);
 		for (int i = 0; i < artilleryCount; i++)
 		{
-			position2 = CachedMath.PositionInNonStraightLoineToOrigin(position, random.NextFloat(minY, maxY));
-			position2.x += random.NextFloat(0f - artillerySpreadRadius, artillerySpreadRadius);
-			bool playSound = ShouldPlayFallSound(position2.x);
-			ShootsManager.instance.LaunchFallingArtillery(position2, startByTeam1, playSound, artilleryHitedGround, RandomLaunchSprite);
+			shellPosition = CachedMath.PositionInNonStraightLoineToOrigin(position, random.NextFloat(minY, maxY));
+			shellPosition.x += random.NextFloat(0f - artillerySpreadRadius, artillerySpreadRadius);
+			bool playSound = ShouldPlayFallSound(shellPosition.x);
+			ShootsManager.instance.LaunchFallingArtillery(shellPosition, startByTeam1, playSound, artilleryHitedGround, RandomLaunchSprite);
 			float time = random.NextFloat(timeBetweenShots.x, timeBetweenShots.y);
 			yield return CachedWaitTime.GetWaitTime(time);
 		}

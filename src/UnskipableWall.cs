@@ -58,28 +58,28 @@ public class UnskipableWall : Killable, IHandableMultiplayerObject
 
     private void InitializeTeams()
     {
-        string team1AttackZoneLayer;
-        string team2AttackZoneLayer;
+        string hitBoxLayer;
+        string killZoneLayer;
         
         if (team1Wall)
         {
             gameObject.tag = "Team1";
-            team1AttackZoneLayer = "Team1AZ";
-            team2AttackZoneLayer = "FindTeam2AndSoldier";
+            hitBoxLayer = "Team1AZ";
+            killZoneLayer = "FindTeam2AndSoldier";
         }
         else
         {
             gameObject.tag = "Team2";
-            team1AttackZoneLayer = "Team2AZ";
-            team2AttackZoneLayer = "FindTeam1AndSoldier";
+            hitBoxLayer = "Team2AZ";
+            killZoneLayer = "FindTeam1AndSoldier";
             // Team 2 walls mirror the offsets. The offsets are added to localPosition, so
             // InitializeTeams must run only once or the colliders drift further.
             hitBoxOffset = -hitBoxOffset;
             killZoneOffset = -killZoneOffset;
         }
         
-        UpdateHitBoxesPosiitonByOffsetAndLayer(hitBoxOffset, LayerMask.NameToLayer(team1AttackZoneLayer));
-        UpdateKillZonePositionByOffsetAndLayer(killZoneOffset, LayerMask.NameToLayer(team2AttackZoneLayer));
+        UpdateHitBoxesPosiitonByOffsetAndLayer(hitBoxOffset, LayerMask.NameToLayer(hitBoxLayer));
+        UpdateKillZonePositionByOffsetAndLayer(killZoneOffset, LayerMask.NameToLayer(killZoneLayer));
     }
 
 
