@@ -33,10 +33,10 @@ public class ShopWindowDestroy : RecourceDestroy
     {
         // Destroying stops a second call from starting the coroutine twice.
         if (recources.Destroying) { return; }
-        StartCoroutine(DestroyTree());
+        StartCoroutine(DestroyWindow());
     }
 
-    private IEnumerator DestroyTree()
+    private IEnumerator DestroyWindow()
     {
         recources.Destroying = true;
         yield return CachedWaitTime.PointPointFiveSeconds;

@@ -28,7 +28,7 @@ public class TreeFadeCover : MonoBehaviour
 
     private float t = 1f;
     private Color fadedColor;
-    private Color whiteColor;
+    private Color unfadedColor;
     private Color fromColor;
     private Color targetColor;
 
@@ -57,13 +57,13 @@ public class TreeFadeCover : MonoBehaviour
         allSquads = AllSquadsController.instance;
 
         // The faded colour keeps the sprite's own tint and changes only alpha.
-        whiteColor = spriteRenderer.color;
-        fadedColor = whiteColor;
+        unfadedColor = spriteRenderer.color;
+        fadedColor = unfadedColor;
         fadedColor.a = 0.6f;
 
         // With t at 1 and the target opaque, the tree rests unfaded and no blend runs until FlipT.
         fromColor = fadedColor;
-        targetColor = whiteColor;
+        targetColor = unfadedColor;
 
         TreeFadeManager.instance.AddNewTree(this);
 
