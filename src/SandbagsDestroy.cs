@@ -57,8 +57,7 @@ public class SandbagsDestroy : Destroyable
             {
                 // In the code shown, only the side variant releases its cover through
                 // CoverManager.
-                var stats = GetComponent<CoverManager>();
-                stats.CoverDestroyed();
+                GetComponent<CoverManager>().CoverDestroyed();
                 Destroy(GetComponent<Collider2D>());
                 Destroy(this);
             }

@@ -146,15 +146,13 @@ public class Settings : MonoBehaviour
 	{
 		AudioManager.instance.PlayMenuClick();
 		CanvasManager.instance.SetShowClikcZone(value);
-		int _result = value ? 1 : 0;
-		PlayerPrefs.SetInt("showClick", _result);
+		PlayerPrefs.SetInt("showClick", value ? 1 : 0);
 	}
 
 	public void ActivateAi(bool value)
 	{
 		AudioManager.instance.PlayMenuClick();
-		int _result = value == true ? 1 : 0;
-		PlayerPrefs.SetInt("ai", _result);
+		PlayerPrefs.SetInt("ai", value == true ? 1 : 0);
 	}
 	/// <summary>
 	/// Stored in LevelSettings so reopening the AI tab shows it. It is applied live only if a team
@@ -185,9 +183,7 @@ public class Settings : MonoBehaviour
             return;
         }
 
-		var MIV = MultiplayerIDVisualizer.Instance;
-
-		if (MIV == null)
+		if (MultiplayerIDVisualizer.Instance == null)
 			MultiplayerIDVisualizer.CreateInstance();
 
         MultiplayerIDVisualizer.Instance.GameObjectActive = value;

@@ -313,8 +313,7 @@ public static class SpritesForDecals
 
     private static SpriteDecalInfo CreateSpriteInfo(Sprite sprite, int textureWidth, Color32[] textureColors)
     {
-        var spriteInfo = new SpriteDecalInfo(sprite, textureWidth, textureColors);
-        return spriteInfo;
+        return new SpriteDecalInfo(sprite, textureWidth, textureColors);
     }
     
     //Used like that because there is no need to get texturePixels from AddSprite function but in SpriteInfo
