@@ -160,7 +160,7 @@ public class SmokeTerritoryUltra : UltraBase
 		dynamicSmokeSource = DynamicSoundUpdater.Instance.GetDynamicSource(distanceToFullRolloff);
 		dynamicSmokeSource.Loop = true;
 		dynamicSmokeSource.Volume = 0f;
-		dynamicSmokeSource.Priority = 64;
+		dynamicSmokeSource.Priority = AudioManager.HIGH_PRIORITY;
 		dynamicSmokeSource.SetConstantPosition(position);
 		dynamicSmokeSource.Play(smokeSoundClip);
 		float t3 = 0f;

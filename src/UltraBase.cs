@@ -188,7 +188,7 @@ public abstract class UltraBase : MonoBehaviour
 		}
 	}
 
-	protected void TryPlayHitSound(float positionX, int priority = 128)
+	protected void TryPlayHitSound(float positionX, int priority = AudioManager.STANDART_PRIORITY)
 	{
 		hitSoundCount++;
 		HitSounds hitSounds = (CachedMath.InCameraViewBig(positionX) ? inCameraHitSounds : offCameraHitSounds);

@@ -25,7 +25,7 @@ public class UnmineTerritoryUltra : UltraBase
     protected override void OnArtilleryHitedGround(Vector2 position, bool byTeam1)
     {
         ShakeCamera(position.x);
-        TryPlayHitSound(position.x, 128);
+        TryPlayHitSound(position.x, AudioManager.STANDART_PRIORITY);
 
         ShootsManager.instance.PlaySimpleAnimation(position, smokeHitController, smokeHitAnimationSpeed, CachedMath.RandomBool);
         FindAndDestroyTraps(position);
