@@ -230,7 +230,7 @@ public class SniperChallangeLevel : MonoBehaviour
         officer.position = officerKillPosition;
         officer.GetComponent<SpriteRenderer>().flipX = true;
 
-        yield return CachedWaitTime.GetWaitTime(0.5f);
+        yield return CachedWaitTime.HalfSecond;
 
         Animator officerAnimator = officer.GetComponent<Animator>();
         officerAnimator.SetBool("Battle", false);
