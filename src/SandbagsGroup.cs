@@ -18,7 +18,7 @@ public class SandbagsGroup : MonoBehaviour, IBuildable {
     List<SpriteRenderer> sideSprites = new List<SpriteRenderer>();
 
     static Vector2 dist = new Vector2(0.56f, 1f);
-    static Color fadeColor = new Color(1, 1, 1, 0.5f);
+    static Color fadeColor = CachedColors.semiTransperent;
     static Color RedColor = Color.red;
     static Vector2 frontdist = new Vector2(1, 0.4f);
 

@@ -72,7 +72,7 @@ public class Settings : MonoBehaviour
 	const float NOT_SELECTED_WIDTH = 300f;
     const float SELECTED_WIDTH = 350f;
 
-    static Color white = new Color(1f, 1f, 1f, 1f);
+    static Color white = CachedColors.white;
     static Color grey = new Color(0.7f, 0.7f, 0.7f, 1f);
 
 	bool initialized;

@@ -16,7 +16,7 @@ public class UnmineFieldGroup : MonoBehaviour, IBuildable {
     BuildingManager build;
     bool inRedColor;
     bool created;
-    static Color fadeColor = new Color(1, 1, 1, 0.5f);
+    static Color fadeColor = CachedColors.semiTransperent;
     static Color RedColor = Color.red;
 
     int IBuildable.CurrentMoneyPrice { get => LevelSettings.instance.team1BuildingsPrices.unmineFieldM; }

@@ -10,7 +10,7 @@ public class VillageHouseDestroy : Destroyable
     [SerializeField] private GameObject[] destroyedParts;
 
     private SpriteRenderer spriteRenderer;
-    private static Color deadColor = new Color(0.6f, 0.6f, 0.6f, 1);
+    private static Color deadColor = CachedColors.deadBody;
 
     private int hitedCount = 0;
     private int destroyedPartsIndex = 0;
