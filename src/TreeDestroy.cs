@@ -151,7 +151,7 @@ public class TreeDestroy : RecourceDestroy
     private IEnumerator DestroyTree()
     {
         recources.Destroying = true;
-        // Destroying is set before the wait, so FullDestroy calls during the half second return
+        // Destroying is set before the wait, so FullDestroy calls during the 0.05 s wait return
         // early.
         yield return CachedWaitTime.PointPointFiveSeconds;
 
