@@ -4,7 +4,7 @@ using Skins;
 using UnityEngine;
 using Xunit;
 
-// Random props and the shared rules jobs rest on: draw order by height, skin colours saved as packed ints,
+// Random props and the shared rules the game rests on: draw order by height, skin colours saved as packed ints,
 // seeded shuffles that both players repeat, and the in-place sorts by x.
 public class SharedHelpersTests : World
 {
