@@ -76,7 +76,7 @@ public class CanonsTests : World
     }
 
     [Fact]
-    public void AShotGunLosesItsOfficerAtHalfHealthAndDownIsLeftEmptyWithItsAmmoWhileUnarmedShotsDoNothing()
+    public void AHitFieldGunLosesItsOfficerAtHalfHealthAndDownIsLeftEmptyWithItsAmmoWhileUnarmedShotsDoNothing()
     {
         BattleScene battle = BattleScene.Booted();
         CanonSquad canon = battle.Squads.CreateCanonSquad(FieldCanonType.FarExplode, true, new Vector2(5f, -1f), false, startInField: true);

@@ -229,20 +229,20 @@ public class ScriptedLevelTests : World
         Set(training, "russianOfficerDialog", Line("Stand your ground"));
         battle.Start();
         Frames(3);
-        int squads = FindObjects();
+        int squads = SquadCount();
 
         Frames(60);
         Assert.True(DialogSystem.instance.InDialog);
-        Assert.Equal(squads, FindObjects());
+        Assert.Equal(squads, SquadCount());
         for (int i = 0; i < 10 && DialogSystem.instance.InDialog; i++)
         {
             DialogSystem.instance.OnClick();
             Frames(30);
         }
         Frames(70);
-        Assert.Equal(squads + 1, FindObjects());
+        Assert.Equal(squads + 1, SquadCount());
         Assert.Empty(Errors);
     }
 
-    private static int FindObjects() => UnityEngine.Object.FindObjectsOfType<SquadScript>().Length;
+    private static int SquadCount() => UnityEngine.Object.FindObjectsOfType<SquadScript>().Length;
 }
