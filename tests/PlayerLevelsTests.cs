@@ -15,8 +15,7 @@ public class PlayerLevelsTests : World
 
     private static T Under<T>(Transform parent, string name, params Type[] components) where T : Component
     {
-        GameObject go = BattleScene.Child(parent, name, components);
-        return go.GetComponent<T>();
+        return BattleScene.Child(parent, name, components).GetComponent<T>();
     }
 
     // ---- the engineer level ----

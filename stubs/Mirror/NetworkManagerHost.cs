@@ -13,8 +13,7 @@ namespace Mirror
 
         public virtual void OnServerAddPlayer(NetworkConnectionToClient conn)
         {
-            GameObject player = Instantiate(playerPrefab);
-            NetworkServer.AddPlayerForConnection(conn, player);
+            NetworkServer.AddPlayerForConnection(conn, Instantiate(playerPrefab));
         }
 
         /// <summary>Stand-in: a remote client joins the running host and gets its player, as its AddPlayer message would.</summary>
