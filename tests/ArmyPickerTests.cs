@@ -107,7 +107,7 @@ public class ArmyPickerTests : World
         Set(audio.GetComponent<AudioManager>(), "manager", sounds);
         Set(audio.GetComponent<AudioManager>(), "objectForAudioSources", new GameObject("Sources"));
         foreach (string mixer in new[] { "soundsMixer", "musicsMixer" })
-            Set(audio.GetComponent<AudioManager>(), mixer, (UnityEngine.Audio.AudioMixer)Activator.CreateInstance(typeof(UnityEngine.Audio.AudioMixer), true));
+            Set(audio.GetComponent<AudioManager>(), mixer, Activator.CreateInstance(typeof(UnityEngine.Audio.AudioMixer), true));
 
         foreach (GameObject go in new[] { cam, audio, canvas.gameObject, root })
             go.SetActive(true);

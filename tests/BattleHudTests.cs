@@ -23,8 +23,8 @@ public class BattleHudTests : World
         so.uiCoins = so.uiPrint = new[] { clip };
         Set(audio, "manager", so);
         Set(audio, "objectForAudioSources", new GameObject("Sources"));
-        Set(audio, "soundsMixer", (AudioMixer)System.Activator.CreateInstance(typeof(AudioMixer), true));
-        Set(audio, "musicsMixer", (AudioMixer)System.Activator.CreateInstance(typeof(AudioMixer), true));
+        Set(audio, "soundsMixer", System.Activator.CreateInstance(typeof(AudioMixer), true));
+        Set(audio, "musicsMixer", System.Activator.CreateInstance(typeof(AudioMixer), true));
         go.SetActive(true);
         return audio;
     }

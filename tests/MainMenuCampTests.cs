@@ -34,8 +34,8 @@ public class MainMenuCampTests : World
         sounds.uiMenuClick = AudioClip.Create("click", 100, 1, 44100, false);
         Set(audioManager, "manager", sounds);
         Set(audioManager, "objectForAudioSources", new GameObject("Sources"));
-        Set(audioManager, "soundsMixer", (UnityEngine.Audio.AudioMixer)System.Activator.CreateInstance(typeof(UnityEngine.Audio.AudioMixer), true));
-        Set(audioManager, "musicsMixer", (UnityEngine.Audio.AudioMixer)System.Activator.CreateInstance(typeof(UnityEngine.Audio.AudioMixer), true));
+        Set(audioManager, "soundsMixer", System.Activator.CreateInstance(typeof(UnityEngine.Audio.AudioMixer), true));
+        Set(audioManager, "musicsMixer", System.Activator.CreateInstance(typeof(UnityEngine.Audio.AudioMixer), true));
         GameObject dialog = Make("Dialog", typeof(DialogSystem));
         dialog.GetComponent<DialogSystem>().Initialize();
 
