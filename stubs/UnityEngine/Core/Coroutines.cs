@@ -129,28 +129,4 @@ namespace UnityEngine
         {
         }
     }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly System.Func<bool> predicate;
-
-        public WaitUntil(System.Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly System.Func<bool> predicate;
-
-        public WaitWhile(System.Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => predicate();
-    }
 }

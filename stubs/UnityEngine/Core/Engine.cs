@@ -21,9 +21,7 @@ namespace UnityEngine
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Object> pendingDestroys = new List<Object>();
-        private static readonly List<(Object target, float time)> timedDestroys = new List<(Object, float)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        private static readonly Dictionary<GameObject, int> sceneOf = new Dictionary<GameObject, int>(ReferenceEqualityComparer.Instance);
         private static float fixedAccumulator;
 
         /// <summary>Scene contents by scene name, built when SceneManager loads that scene (scenes are not shipped).</summary>
@@ -63,13 +61,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>Runs frames of deltaTime until seconds of game time have passed.</summary>
-        public static void Run(float seconds, float deltaTime = 1f / 60f)
-        {
-            for (float t = 0f; t < seconds; t += deltaTime)
-                Tick(deltaTime);
-        }
-
         /// <summary>Destroys every object, scene and DontDestroyOnLoad alike, and resets time, input and prefs.</summary>
         public static void Reset()
         {
@@ -79,8 +70,6 @@ namespace UnityEngine
             objects.Clear();
             coroutines.Clear();
             pendingDestroys.Clear();
-            timedDestroys.Clear();
-            sceneOf.Clear();
             SceneContent.Clear();
             fixedAccumulator = 0f;
             Time.Reset();
@@ -94,7 +83,6 @@ namespace UnityEngine
         internal static void Register(GameObject go)
         {
             objects.Add(go);
-            sceneOf[go] = SceneManager.activeHandle;
             for (int i = 0; i < go.transform.childCount; i++)
                 Register(go.transform.GetChild(i).gameObject);
         }
@@ -102,14 +90,6 @@ namespace UnityEngine
         internal static void Unregister(GameObject go)
         {
             objects.Remove(go);
-            sceneOf.Remove(go);
-        }
-
-        internal static Scene SceneOf(GameObject go)
-        {
-            if (go.transform.root.gameObject.dontDestroyOnLoad)
-                return SceneManager.DontDestroyOnLoadScene;
-            return sceneOf.TryGetValue(go.transform.root.gameObject, out int handle) ? SceneManager.SceneByHandle(handle) : default;
         }
 
         public static List<GameObject> SceneObjects()
@@ -251,24 +231,16 @@ namespace UnityEngine
                 Disable(b);
         }
 
-        internal static void ScheduleDestroy(Object target, float delay)
+        internal static void ScheduleDestroy(Object target)
         {
             if (target is null)
                 return;
-            if (delay > 0f)
-                timedDestroys.Add((target, Time.time + delay));
-            else if (!pendingDestroys.Contains(target))
+            if (!pendingDestroys.Contains(target))
                 pendingDestroys.Add(target);
         }
 
         private static void ProcessDestroys()
         {
-            for (int i = timedDestroys.Count - 1; i >= 0; i--)
-                if (timedDestroys[i].time <= Time.time)
-                {
-                    pendingDestroys.Add(timedDestroys[i].target);
-                    timedDestroys.RemoveAt(i);
-                }
             while (pendingDestroys.Count > 0)
             {
                 Object[] batch = pendingDestroys.ToArray();

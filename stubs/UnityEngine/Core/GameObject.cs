@@ -1,7 +1,6 @@
 // Stand-in for Unity's GameObject: components, active state, layer, tag and the hierarchy through its Transform.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -60,8 +59,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        public Scene scene => Engine.SceneOf(this);
 
         public bool CompareTag(string tag) => tagValue == tag;
 

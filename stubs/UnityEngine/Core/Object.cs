@@ -43,9 +43,7 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => o != null;
 
-        public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
+        public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -77,20 +75,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> found = new List<Object>();
-            foreach (GameObject go in Engine.SceneObjects())
-            {
-                if (!go.activeInHierarchy)
-                    continue;
-                foreach (Component c in go.components)
-                    if (type.IsInstanceOfType(c))
-                        found.Add(c);
-            }
-            return found.ToArray();
-        }
-
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null, false);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, null, false);
@@ -103,8 +87,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
             => (T)Clone(original, parent, position, rotation, true);
-
-        public static Object Instantiate(Object original) => Clone(original, null, null, null, false);
 
         private static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace)
         {

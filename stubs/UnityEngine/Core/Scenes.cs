@@ -11,21 +11,15 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public int handle { get; internal set; }
     }
 
     public static partial class SceneManager
     {
         private static string[] buildScenes = { "Boot" };
-        private static Scene active = new Scene { name = "Boot", buildIndex = 0, handle = 1 };
-        private static int nextHandle = 2;
+        private static Scene active = new Scene { name = "Boot", buildIndex = 0 };
         private static int? pendingIndex;
 
-        internal static readonly Scene DontDestroyOnLoadScene = new Scene { name = "DontDestroyOnLoad", buildIndex = -1, handle = -1 };
-
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        internal static int activeHandle => active.handle;
 
         public static Scene GetActiveScene() => active;
 
@@ -33,7 +27,7 @@ namespace UnityEngine.SceneManagement
         public static void SetBuildScenes(params string[] names)
         {
             buildScenes = names;
-            active = new Scene { name = names[0], buildIndex = 0, handle = active.handle };
+            active = new Scene { name = names[0], buildIndex = 0 };
         }
 
         public static string GetSceneNameByBuildIndex(int index) => index >= 0 && index < buildScenes.Length ? buildScenes[index] : null;
@@ -59,8 +53,6 @@ namespace UnityEngine.SceneManagement
             pendingIndex = sceneBuildIndex;
         }
 
-        internal static Scene SceneByHandle(int handle) => handle == active.handle ? active : new Scene { name = "", buildIndex = -1, handle = handle };
-
         internal static void LoadPending()
         {
             if (!pendingIndex.HasValue)
@@ -70,7 +62,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in Engine.SceneObjects())
                 if (go.transform.parent == null && !go.dontDestroyOnLoad)
                     Engine.DestroyNow(go);
-            active = new Scene { name = buildScenes[index], buildIndex = index, handle = nextHandle++ };
+            active = new Scene { name = buildScenes[index], buildIndex = index };
             Time.timeSinceLevelLoad = 0f;
             if (Engine.SceneContent.TryGetValue(active.name, out System.Action build))
                 build();
@@ -80,8 +72,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             buildScenes = new[] { "Boot" };
-            active = new Scene { name = "Boot", buildIndex = 0, handle = 1 };
-            nextHandle = 2;
+            active = new Scene { name = "Boot", buildIndex = 0 };
             pendingIndex = null;
             sceneLoaded = null;
         }
