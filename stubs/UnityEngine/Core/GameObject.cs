@@ -112,17 +112,11 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => transform.GetComponent(type);
 
-        public bool TryGetComponent<T>(out T component) => transform.TryGetComponent(out component);
-
         public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive) => transform.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>() => transform.GetComponentsInChildren<T>();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => transform.GetComponentsInChildren<T>(includeInactive);
-
-        public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
 
         public T[] GetComponents<T>() => transform.GetComponents<T>();
 

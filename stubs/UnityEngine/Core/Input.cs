@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input: mouse, keys and touches, fed by the host or a test (SetMousePosition,
-// PressMouseButton, ReleaseMouseButton, PressKey, SetTouches) before a frame; one-frame states clear after it.
+// PressMouseButton, ReleaseMouseButton, SetTouches) before a frame; one-frame states clear after it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -44,11 +44,6 @@ namespace UnityEngine
         {
             if (buttonsHeld.Remove(button))
                 buttonsUp.Add(button);
-        }
-
-        public static void PressKey(KeyCode key)
-        {
-            keysDown.Add(key);
         }
 
         public static void SetTouches(params Touch[] current)

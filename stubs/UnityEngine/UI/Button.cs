@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI Button: only the members the game calls, plus Click() for hosts and tests.
+// Stand-in for Unity's UI Button: only the members the game calls.
 using System;
 using UnityEngine.Events;
 
@@ -17,13 +17,6 @@ namespace UnityEngine.UI
         {
             get => onClickValue;
             set => onClickValue = value;
-        }
-
-        // A user click: ignored unless interactable, enabled and active.
-        public void Click()
-        {
-            if (IsClickable())
-                onClickValue.Invoke();
         }
     }
 }
