@@ -11,8 +11,6 @@ namespace UnityEngine
 
     public partial class Rigidbody2D : Component
     {
-        public Vector2 velocity { get; set; }
-
         public Vector2 position
         {
             get => transform.position;
@@ -250,7 +248,6 @@ namespace UnityEngine
         public Vector2 normal { get; set; }
         public float distance { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -259,15 +256,12 @@ namespace UnityEngine
     {
         public bool useLayerMask;
         public LayerMask layerMask;
-        public bool useTriggers;
 
         public void SetLayerMask(LayerMask mask)
         {
             layerMask = mask;
             useLayerMask = true;
         }
-
-        internal bool Accepts(Collider2D c) => (!useLayerMask || (layerMask.value & (1 << c.gameObject.layer)) != 0) && (useTriggers || !c.isTrigger || Physics2D.queriesHitTriggers);
     }
 
     public static partial class Physics2D
@@ -348,9 +342,6 @@ namespace UnityEngine
         public static int Raycast(Vector2 origin, Vector2 direction, ContactFilter2D contactFilter, List<RaycastHit2D> results, float distance = float.PositiveInfinity)
             => Fill(Cast(origin, direction, distance, Mask(contactFilter)), results);
 
-        public static int Raycast(Vector2 origin, Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance = float.PositiveInfinity)
-            => Fill(Cast(origin, direction, distance, Mask(contactFilter)), results);
-
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
             => Cast(origin, direction, distance, layerMask).ToArray();
 
@@ -377,15 +368,6 @@ namespace UnityEngine
             }
             return Fill(hits, results);
         }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            List<Collider2D> found = Overlap(Shape.Circle(point, radius), layerMask);
-            return found.Count > 0 ? found[0] : null;
-        }
-
-        public static int OverlapCircle(Vector2 point, float radius, ContactFilter2D contactFilter, Collider2D[] results)
-            => Fill(Overlap(Shape.Circle(point, radius), Mask(contactFilter)), results);
 
         public static int OverlapCircle(Vector2 point, float radius, ContactFilter2D contactFilter, List<Collider2D> results)
             => Fill(Overlap(Shape.Circle(point, radius), Mask(contactFilter)), results);

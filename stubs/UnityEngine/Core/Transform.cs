@@ -67,23 +67,11 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue);
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 localEulerAngles
         {
             get => localRotationValue.eulerAngles;
             set => localRotationValue = Quaternion.Euler(value);
         }
-
-        public Vector3 right => rotation * new Vector3(1f, 0f, 0f);
-
-        public Vector3 up => rotation * new Vector3(0f, 1f, 0f);
-
-        public Vector3 forward => rotation * new Vector3(0f, 0f, 1f);
 
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
 
