@@ -12,10 +12,6 @@ namespace UnityEngine
         public float inWeight;
         public float outWeight;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-        {
-        }
-
         public Keyframe(float time, float value, float inTangent, float outTangent)
             : this(time, value, inTangent, outTangent, 1f / 3f, 1f / 3f)
         {

@@ -7,7 +7,6 @@ namespace UnityEngine
         public const float Rad2Deg = (float)(180.0 / System.Math.PI);
 
         public static float Abs(float f) => System.Math.Abs(f);
-        public static int Abs(int value) => System.Math.Abs(value);
 
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;

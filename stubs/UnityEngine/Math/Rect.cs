@@ -23,9 +23,7 @@ namespace UnityEngine
         public float width { get => m_Width; set => m_Width = value; }
         public float height { get => m_Height; set => m_Height = value; }
 
-        public Vector2 position => new Vector2(m_XMin, m_YMin);
         public Vector2 size => new Vector2(m_Width, m_Height);
-        public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
 
         public float xMin => System.Math.Min(m_XMin, m_XMin + m_Width);
         public float xMax => System.Math.Max(m_XMin, m_XMin + m_Width);
