@@ -13,16 +13,14 @@ namespace UnityEngine
 
     public partial struct AnimatorStateInfo
     {
-        internal AnimatorStateInfo(int shortNameHash, int fullPathHash, float normalizedTime)
+        internal AnimatorStateInfo(int shortNameHash, int fullPathHash)
         {
             this.shortNameHash = shortNameHash;
             this.fullPathHash = fullPathHash;
-            this.normalizedTime = normalizedTime;
         }
 
         public int shortNameHash { get; }
         public int fullPathHash { get; }
-        public float normalizedTime { get; }
 
         // Matches either the short state name or the full "Layer.State" path.
         public bool IsName(string name)
@@ -41,7 +39,6 @@ namespace UnityEngine
         private float speedValue = 1f;
 
         private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
-        private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         private readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         private readonly HashSet<int> triggers = new HashSet<int>();
         private readonly Dictionary<int, AnimatorStateInfo> states = new Dictionary<int, AnimatorStateInfo>();
@@ -57,7 +54,6 @@ namespace UnityEngine
                     return;
                 m_Controller = value;
                 bools.Clear();
-                floats.Clear();
                 ints.Clear();
                 triggers.Clear();
                 states.Clear();
@@ -94,21 +90,14 @@ namespace UnityEngine
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out bool v) ? v : triggers.Contains(id);
 
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public void SetFloat(int id, float value) => floats[id] = value;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
-
         public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => ints.TryGetValue(id, out int v) ? v : 0;
 
         // With no transitions to consume them, triggers stay set (GetBool reads them).
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => triggers.Add(id);
 
-        // Layer -1 means the base layer; a normalizedTime of -infinity keeps the time at 0.
+        // Layer -1 means the base layer.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             if (layer < 0)
@@ -120,8 +109,7 @@ namespace UnityEngine
                 shortName = shortName.Substring(dot + 1);
             else
                 fullPath = (layer == 0 ? "Base Layer" : "Layer " + layer) + "." + shortName;
-            float time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-            states[layer] = new AnimatorStateInfo(StringToHash(shortName), StringToHash(fullPath), time);
+            states[layer] = new AnimatorStateInfo(StringToHash(shortName), StringToHash(fullPath));
         }
 
         // The state last started with Play on that layer; before any Play it matches no name.

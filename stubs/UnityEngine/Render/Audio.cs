@@ -65,13 +65,6 @@ namespace UnityEngine
         public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Mathf.Clamp(value, 0f, 1f); }
         public float reverbZoneMix { get => m_ReverbZoneMix; set => m_ReverbZoneMix = Mathf.Clamp(value, 0f, 1.1f); }
 
-        // Playback position of clip, in seconds.
-        public float time
-        {
-            get => timeValue;
-            set => timeValue = m_Clip == null ? 0f : Mathf.Clamp(value, 0f, m_Clip.length);
-        }
-
         // True while clip plays (from Play) or any PlayOneShot sound is still running.
         public bool isPlaying => playing || oneShotsLeft.Count > 0;
 

@@ -7,16 +7,6 @@ namespace UnityEngine.U2D
     {
         private readonly List<Sprite> sprites = new List<Sprite>();
 
-        public SpriteAtlas() { }
-
-        // Stand-in only: the real atlas is packed in the editor.
-        public SpriteAtlas(params Sprite[] sprites)
-        {
-            foreach (Sprite s in sprites)
-                if (s != null)
-                    this.sprites.Add(s);
-        }
-
         public int spriteCount => sprites.Count;
 
         // Fills the array with copies of the packed sprites, up to its length; returns how many were written.

@@ -17,12 +17,6 @@ namespace UnityEngine.UI
         [SerializeField] private float valueValue;
         [SerializeField] private SliderEvent onValueChangedValue = new SliderEvent();
 
-        public SliderEvent onValueChanged
-        {
-            get => onValueChangedValue;
-            set => onValueChangedValue = value;
-        }
-
         public float minValue
         {
             get => minValueValue;
@@ -33,12 +27,6 @@ namespace UnityEngine.UI
         {
             get => maxValueValue;
             set { maxValueValue = value; Set(valueValue, true); }
-        }
-
-        public bool wholeNumbers
-        {
-            get => wholeNumbersValue;
-            set { wholeNumbersValue = value; Set(valueValue, true); }
         }
 
         public virtual float value
