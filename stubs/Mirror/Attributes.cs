@@ -18,7 +18,6 @@ namespace Mirror
     [AttributeUsage(AttributeTargets.Field)]
     public class SyncVarAttribute : UnityEngine.PropertyAttribute
     {
-        public string hook;
     }
 
     // Mirror's base of every network message struct.

@@ -1,16 +1,12 @@
-// Stand-in for Mirror's NetworkBehaviour: where this copy runs (server, client, local player), its connection and
-// the start/stop callbacks, called by NetworkServer when a player is added or the host stops.
+// Stand-in for Mirror's NetworkBehaviour: where this copy runs (client, local player) and the start/stop
+// callbacks, called by NetworkServer when a player is added or the host stops.
 namespace Mirror
 {
     public abstract class NetworkBehaviour : UnityEngine.MonoBehaviour
     {
-        public bool isServer { get; internal set; }
-
         public bool isClient { get; internal set; }
 
         public bool isLocalPlayer { get; internal set; }
-
-        public NetworkConnectionToClient connectionToClient { get; internal set; }
 
         public virtual void OnStartServer()
         {

@@ -9,8 +9,6 @@ namespace Mirror
     {
         public GameObject playerPrefab;
 
-        public static string networkSceneName { get; protected set; } = "";
-
         public virtual void OnServerAddPlayer(NetworkConnectionToClient conn)
         {
             NetworkServer.AddPlayerForConnection(conn, Instantiate(playerPrefab));
@@ -27,7 +25,6 @@ namespace Mirror
         /// <summary>Loads the scene for the host and every client; OnServerSceneChanged follows once it is loaded.</summary>
         public virtual void ServerChangeScene(string newSceneName)
         {
-            networkSceneName = newSceneName;
             SceneManager.sceneLoaded += OnNetworkSceneLoaded;
             SceneManager.LoadScene(newSceneName);
         }

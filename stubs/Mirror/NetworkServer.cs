@@ -102,8 +102,6 @@ namespace Mirror
             NetworkBehaviour[] behaviours = player.GetComponents<NetworkBehaviour>();
             foreach (NetworkBehaviour behaviour in behaviours)
             {
-                behaviour.connectionToClient = conn;
-                behaviour.isServer = true;
                 behaviour.isClient = true;
                 behaviour.isLocalPlayer = conn == localConnection;
             }
