@@ -9,12 +9,9 @@ namespace Mirror
     {
         public GameObject playerPrefab;
 
-        public static string networkSceneName { get; protected set; } = "";
-
         public virtual void OnServerAddPlayer(NetworkConnectionToClient conn)
         {
-            GameObject player = Instantiate(playerPrefab);
-            NetworkServer.AddPlayerForConnection(conn, player);
+            NetworkServer.AddPlayerForConnection(conn, Instantiate(playerPrefab));
         }
 
         /// <summary>Stand-in: a remote client joins the running host and gets its player, as its AddPlayer message would.</summary>
@@ -28,7 +25,6 @@ namespace Mirror
         /// <summary>Loads the scene for the host and every client; OnServerSceneChanged follows once it is loaded.</summary>
         public virtual void ServerChangeScene(string newSceneName)
         {
-            networkSceneName = newSceneName;
             SceneManager.sceneLoaded += OnNetworkSceneLoaded;
             SceneManager.LoadScene(newSceneName);
         }

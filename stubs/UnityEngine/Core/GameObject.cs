@@ -1,7 +1,6 @@
 // Stand-in for Unity's GameObject: components, active state, layer, tag and the hierarchy through its Transform.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -61,8 +60,6 @@ namespace UnityEngine
             }
         }
 
-        public Scene scene => Engine.SceneOf(this);
-
         public bool CompareTag(string tag) => tagValue == tag;
 
         public void SetActive(bool value)
@@ -115,17 +112,11 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => transform.GetComponent(type);
 
-        public bool TryGetComponent<T>(out T component) => transform.TryGetComponent(out component);
-
         public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive) => transform.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>() => transform.GetComponentsInChildren<T>();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => transform.GetComponentsInChildren<T>(includeInactive);
-
-        public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
 
         public T[] GetComponents<T>() => transform.GetComponents<T>();
 
