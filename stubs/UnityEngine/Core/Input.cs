@@ -1,5 +1,6 @@
-// Stand-in for Unity's Input: mouse, keys and touches, fed by the host or a test (SetMousePosition,
+// Stand-in for Unity's Input: mouse and touches, fed by the host or a test (SetMousePosition,
 // PressMouseButton, ReleaseMouseButton, SetTouches) before a frame; one-frame states clear after it.
+// No keyboard is fed, so no key is ever down.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,7 +20,6 @@ namespace UnityEngine
     {
         private static readonly HashSet<int> buttonsHeld = new HashSet<int>();
         private static readonly HashSet<int> buttonsUp = new HashSet<int>();
-        private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         private static Touch[] touches = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
@@ -30,7 +30,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) => buttonsUp.Contains(button);
 
-        public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => false;
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
@@ -54,7 +54,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             buttonsUp.Clear();
-            keysDown.Clear();
             mouseScrollDelta = Vector2.zero;
             List<Touch> remaining = new List<Touch>();
             foreach (Touch t in touches)
@@ -72,7 +71,6 @@ namespace UnityEngine
         {
             buttonsHeld.Clear();
             buttonsUp.Clear();
-            keysDown.Clear();
             touches = new Touch[0];
             mousePosition = Vector3.zero;
             mouseScrollDelta = Vector2.zero;
