@@ -40,12 +40,13 @@ public class CoverManager : MonoBehaviour
         if (!HasSoldiersInCover)
             return;
 
-        // Frees every slot whose soldier's TargetToMove now lies outside the cover rectangle.
+        // Frees every slot whose soldier's TargetToMove now lies outside the cover rectangle, and the
+        // soldier lets go of its index, so his death later frees nothing.
         for (int i = 0; i < soldiersInCover.Length; i++)
         {
             if (soldiersInCover[i] != null && !SoldierPositionInCover(soldiersInCover[i].TargetToMove) )
             {
-                RemoveSoldierFromCover(i);
+                soldiersInCover[i].TryResetCover();
             }
         }
     }

@@ -170,6 +170,7 @@ public class PhrasesChatUI : MonoBehaviour
         else
         {
             //Боевым кастомные
+            isTeam1 = AllSquadsController.instance.CurrentTeamIs1;
             currentPhrases = isTeam1 ? levelPhrasesFr : levelPhrasesRu;
         }
 

@@ -126,9 +126,7 @@ public class Pool : MonoBehaviour
     public int CurrentDecalSortingOrder { get { return decalBaker.CurrentSortingOrder; } }
 
     /// <summary>
-    /// Applies the new start HP to every listed trap and removes it from the list, so after a
-    /// setter runs that team's list is empty. The loop goes backward so RemoveAt never shifts an
-    /// unvisited trap.
+    /// Applies the new start HP to every listed trap. The traps stay listed while alive.
     /// </summary>
     private void SetNewStartHpForTraps(List<Trap> traps, int newStartHp)
     {
@@ -136,7 +134,6 @@ public class Pool : MonoBehaviour
         for (int i = count - 1; i >= 0; i--)
         {
             traps[i].SetNewStartHp(newStartHp);
-            traps.RemoveAt(i);
         }
     }
 

@@ -123,6 +123,13 @@ public class BattleTests : World
         PvtSoldier next = squad.Soldiers.Find(s => !s.HasFullCover && s != first && cover.SoldierPositionInCover(s.Position));
         Assert.True(next.TryGoToCover(cover));
         Assert.Same(next.ThisCoverManager, slots[0]);
+
+        // When his target leaves the cover, the cover frees his slot; whoever takes it keeps it when he falls.
+        next.TargetToMove = new Vector2(30f, -2f);
+        cover.CheckSoldiersInCover();
+        Assert.True(first.TryGoToCover(cover));
+        next.Vanish();
+        Assert.Same(first.ThisCoverManager, slots[0]);
         Assert.Empty(Errors);
     }
 

@@ -256,6 +256,8 @@ public class EngineersTests : World
         // A new start hp refills only an unused trap.
         Pool.instance.TrapsStartHpTeam1 = 4;
         Assert.Equal((1, 4), (Get<int>(friend, "hp"), Get<int>(other, "hp")));
+        // Both stay listed as alive, so a later start hp reaches them too.
+        Assert.True(Pool.instance.aliveTeam1Traps.Contains(friend) && Pool.instance.aliveTeam1Traps.Contains(other));
         Assert.Empty(Errors);
     }
 }

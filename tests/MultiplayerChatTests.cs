@@ -17,7 +17,7 @@ public class MultiplayerChatTests : World
         return child.AddComponent<T>();
     }
 
-    private static PhrasesContainer Phrases(params string[] texts)
+    internal static PhrasesContainer Phrases(params string[] texts)
     {
         PhrasesContainer container = ScriptableObject.CreateInstance<PhrasesContainer>();
         Type entry = typeof(PhrasesContainer).GetNestedType("Container", BindingFlags.NonPublic);

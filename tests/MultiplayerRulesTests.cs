@@ -105,9 +105,20 @@ public class MultiplayerRulesTests : World
     {
         SceneManager.SetBuildScenes("Room", "Game");
         Program.Boot();
-        ChatUI chat = Make("chat", typeof(ChatUI)).GetComponent<ChatUI>();
+        ChatUI chat = Make("chat", typeof(ChatUI), typeof(PhrasesChatUI)).GetComponent<ChatUI>();
         Set(chat, "chatCanvasUI", BattleScene.Child(chat.transform, "canvas"));
         Set(chat, "messagesText", BattleScene.Child(chat.transform, "messages", typeof(Text)).GetComponent<Text>());
+        PhrasesChatUI phrases = chat.GetComponent<PhrasesChatUI>();
+        Button phraseButton = BattleScene.Child(chat.transform, "phrase", typeof(Button)).GetComponent<Button>();
+        BattleScene.Child(phraseButton.transform, "label", typeof(Text));
+        Set(phrases, "mainChat", chat);
+        Set(phrases, "pharesUI", BattleScene.Child(chat.transform, "phrases"));
+        Set(phrases, "openButton", BattleScene.Child(chat.transform, "open", typeof(Image)).GetComponent<Image>());
+        Set(phrases, "buttonsParent", chat.transform);
+        Set(phrases, "prefabPhraseButton", phraseButton);
+        Set(phrases, "roomPhrases", MultiplayerChatTests.Phrases("Привет!"));
+        Set(phrases, "levelPhrasesFr", MultiplayerChatTests.Phrases("Vive l'Empereur!"));
+        Set(phrases, "levelPhrasesRu", MultiplayerChatTests.Phrases("Ура!"));
         NWarsRoomManager room = Make("room", typeof(NWarsRoomManager)).GetComponent<NWarsRoomManager>();
         room.roomPlayerPrefab = BattleScene.Seal(BattleScene.Prefab("room player", typeof(NWarsRoomPlayer))).GetComponent<NWarsRoomPlayer>();
         room.playerPrefab = BattleScene.Seal(BattleScene.Prefab("player", typeof(MultiplayerPlayer)));
@@ -127,6 +138,8 @@ public class MultiplayerRulesTests : World
         Assert.True(MultiplayerPlayer.LocalPlayer.inTeam1);
         Assert.Same(MultiplayerPlayer.LocalPlayer.gameObject, NetworkServer.localConnection.identity);
         Assert.False(guest.identity.GetComponent<MultiplayerPlayer>().inTeam1);
+        // The team in control is team 1, the French, so the chat's quick phrases are theirs.
+        Assert.Equal("Vive l'Empereur!", phraseButton.transform.GetChild(0).GetComponent<Text>().text);
 
         // Team 2's base falls: the winner screen names the host and dresses his general in his team's skin.
         SoldiersBase.team2.Hited(1000f);
