@@ -33,6 +33,21 @@ public class MultiplayerChatTests : World
         return container;
     }
 
+    /// <summary>The chat's phrase panel with its one phrase button, offering roomPhrases off a combat level.</summary>
+    internal static Button PhrasePanel(ChatUI chat, PhrasesContainer roomPhrases)
+    {
+        PhrasesChatUI phrases = chat.GetComponent<PhrasesChatUI>();
+        Button phraseButton = Add<Button>(chat.gameObject);
+        Add<Text>(phraseButton.gameObject);
+        Set(phrases, "mainChat", chat);
+        Set(phrases, "pharesUI", Add<RectTransform>(chat.gameObject, "phrases").gameObject);
+        Set(phrases, "roomPhrases", roomPhrases);
+        Set(phrases, "openButton", Add<Image>(chat.gameObject));
+        Set(phrases, "buttonsParent", chat.transform);
+        Set(phrases, "prefabPhraseButton", phraseButton);
+        return phraseButton;
+    }
+
     [Fact]
     public void MessagesReachTheChatWithTheSendersNameAndPopUpWhoLeavesIsForgottenAndServersAreListed()
     {
@@ -51,15 +66,7 @@ public class MultiplayerChatTests : World
         Set(chat, "messagesText", messages);
         Set(chat, "messagesScroll", Add<ScrollRect>(chatGo));
 
-        PhrasesChatUI phrases = chatGo.GetComponent<PhrasesChatUI>();
-        Button phraseButton = Add<Button>(chatGo);
-        Add<Text>(phraseButton.gameObject);
-        Set(phrases, "mainChat", chat);
-        Set(phrases, "pharesUI", new GameObject("phrases"));
-        Set(phrases, "roomPhrases", Phrases("Привет!", "Удачи"));
-        Set(phrases, "openButton", Add<Image>(chatGo));
-        Set(phrases, "buttonsParent", chatGo.transform);
-        Set(phrases, "prefabPhraseButton", phraseButton);
+        Button phraseButton = PhrasePanel(chat, Phrases("Привет!", "Удачи"));
 
         MessageChatPopUp popUps = chatGo.GetComponent<MessageChatPopUp>();
         PopUpMessage popUp = Add<RectTransform>(chatGo, "popUp").gameObject.AddComponent<PopUpMessage>();
